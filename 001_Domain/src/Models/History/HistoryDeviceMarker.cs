@@ -1,0 +1,7 @@
+namespace Domain.Models.History;
+
+/// <summary>
+/// Has no members, so every instance compares equal to every other.
+/// </summary>
+public record HistoryDeviceMarker
+{ }

@@ -1,0 +1,24 @@
+using Common;
+using Domain.Models.SingleTests;
+
+namespace Domain.Models.History.SingleTestResults;
+
+/// <summary>
+/// Name and SingleTestType reach the base as default; InputVoltageFrequencyInHertz precedes
+/// InputVoltageInVolt here, the reverse of the tripod record, so positional calls differ.
+/// </summary>
+public record TouchLeakageSocketResult(
+    string Description,
+    MeasureStatus Status,
+    DateTime ExecutedAt,
+    TouchLeakageSocket Settings,
+    Maybe<double> MaximumCurrentInAmpere,
+    Maybe<double> AlternatingCurrentInAmpere,
+    Maybe<double> DirectCurrentInAmpere,
+    Maybe<double> CurrentPeakInAmpere,
+    Maybe<double> InputVoltageFrequencyInHertz,
+    Maybe<double> InputVoltageInVolt
+) : SingleTestResult(default, Description, default, Status, ExecutedAt)
+{
+    public override string HighlightedPropertyName => nameof(MaximumCurrentInAmpere);
+}

@@ -1,0 +1,24 @@
+using Common;
+using Domain.Models.SingleTests;
+
+namespace Domain.Models.History.SingleTestResults;
+
+/// <summary>
+/// Name and SingleTestType reach the base as default; InputVoltageInVolt precedes
+/// InputVoltageFrequencyInHertz here, the reverse of the socket record.
+/// </summary>
+public record TouchLeakageTripodResult(
+    string Description,
+    MeasureStatus Status,
+    DateTime ExecutedAt,
+    TouchLeakageTripod Settings,
+    Maybe<double> MaximumCurrentInAmpere,
+    Maybe<double> AlternatingCurrentInAmpere,
+    Maybe<double> DirectCurrentInAmpere,
+    Maybe<double> CurrentPeakInAmpere,
+    Maybe<double> InputVoltageInVolt,
+    Maybe<double> InputVoltageFrequencyInHertz
+) : SingleTestResult(default, Description, default, Status, ExecutedAt)
+{
+    public override string HighlightedPropertyName => nameof(MaximumCurrentInAmpere);
+}

@@ -1,0 +1,46 @@
+using Domain.Application.Services;
+using Domain.Exceptions;
+using Common.Archivers;
+using Domain.Application.Models;
+using Domain.Application.Mappers;
+using Common.Helpers;
+using Common.Logging;
+
+namespace Infrastructure.Exporters;
+
+public class HistoryImportPseudoService(
+    IArchiver archiver,
+    ILocalHistoryContext context) : IImportService
+{
+    private readonly IArchiver archiver = archiver ?? throw new ArgumentNullException(nameof(archiver));
+    private readonly ILocalHistoryContext context = context ?? throw new ArgumentNullException(nameof(context));
+
+    /// <summary>
+    /// Imports an archive file into the local history context, replacing any existing history data.
+    /// </summary>
+    /// <param name="archiveFilePath">The file system path to the archive file to import. Must reference a valid archive containing history data.</param>
+    public void Import(string archiveFilePath)
+    {
+        try
+        {
+            Log.Information("Import started");
+
+            CleanLocalHistory(context.LocalHistoryDirectory);
+            archiver.ExtractArchive(archiveFilePath, context.LocalHistoryDirectory);
+
+            Log.Information("Import completed successfully");
+        }
+        catch (Exception e)
+        {
+            Log.Critical("An error occurred during import");
+            Log.Critical(e);
+            throw new InfrastructureException("An error occurred during import", e);
+        }
+    }
+
+    private static void CleanLocalHistory(string measuresDirectory)
+    {
+        DirectoryHelper.CreateDirectoryIfNotExisting(measuresDirectory);
+        DirectoryHelper.ClearDirectory(measuresDirectory);
+    }
+}

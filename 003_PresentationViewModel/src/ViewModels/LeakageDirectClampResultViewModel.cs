@@ -1,0 +1,117 @@
+using Domain.Application.Humanizers;
+using Domain.Models.History;
+using Domain.Models.History.SingleTestResults;
+using Domain.Models.SingleTests;
+using Presentation.ViewModel.Languages;
+using System.Collections.Generic;
+
+namespace Presentation.ViewModel.ViewModels
+{
+    /// <summary>
+    /// Shows one stored direct clamp leakage test with its current limits and stop criterion.
+    /// </summary>
+    public class LeakageDirectClampResultViewModel : SingleTestResultViewModel
+    {
+        private readonly LeakageDirectClampResult leakageDirectClampResult;
+        private readonly LeakageDirectClamp settings;
+
+        public LeakageDirectClampResultViewModel(MeasureResult measureResult, IDateTimeHumanizer dateTimeHumanizer)
+            : base(measureResult, dateTimeHumanizer)
+        {
+            leakageDirectClampResult = MeasureResult.GetResult<LeakageDirectClampResult>();
+            Name = leakageDirectClampResult.Name;
+            settings = leakageDirectClampResult.Settings;
+        }
+
+        protected override IEnumerable<ResultItem> Results =>
+        [
+            GetCurrentLeakage(),
+            GetPower(),
+            GetVoltageLineNeutral(),
+            GetElapsedTime()
+        ];
+
+        public override IEnumerable<KeyValuePair<string, string>> Settings
+        {
+            get
+            {
+                var resource = new List<KeyValuePair<string, string>>
+                {
+                    GetLowLimitIntensity(),
+                    GetHighLimitIntensity(),
+                    GetStopCriterion()
+                };
+
+                // The duration row is added only when the stop criterion is Duration.
+                if (settings.StopCriterionType is Domain.Models.SingleTests.SharedTypes.StopCriterionType.Duration)
+                {
+                    resource.Add(GetDuration());
+                }
+
+                return resource;
+            }
+        }
+
+        private ResultItem GetCurrentLeakage()
+        {
+            var name = Languages.Resources.Current;
+            var value = Humanize(leakageDirectClampResult.CurrentInAmpere, Resources.AmpereSymbolUpperCase);
+
+            // Leakage current is always highlighted; no stored highlight name is consulted for
+            // this test type.
+            return new ResultItem(name, value, true);
+        }
+
+        private ResultItem GetPower()
+        {
+            var name = Languages.Resources.Power;
+            var value = Humanize(leakageDirectClampResult.PowerInWatt, Resources.PowerSymbolUpperCase);
+
+            return new ResultItem(name, value, false);
+        }
+
+        private ResultItem GetVoltageLineNeutral()
+        {
+            var name = Languages.Resources.VoltageLineNeutral;
+            var value = Humanize(leakageDirectClampResult.VoltageLineNeutralInVolt, Resources.VoltSymbolUpperCase);
+
+            return new ResultItem(name, value, false);
+        }
+
+        private ResultItem GetElapsedTime()
+        {
+            var name = Languages.Resources.ElapsedTime;
+            var value = Humanize(leakageDirectClampResult.ElapsedTime);
+
+            return new ResultItem(name, value, false);
+        }
+
+        private KeyValuePair<string, string> GetLowLimitIntensity()
+        {
+            var value = Humanize(settings.LowThresholdCurrent, Resources.AmpereSymbolUpperCase);
+
+            return new KeyValuePair<string, string>(Languages.Resources.LowLimitIntensity, value);
+        }
+
+        private KeyValuePair<string, string> GetHighLimitIntensity()
+        {
+            var value = Humanize(settings.HighThresholdCurrent, Resources.AmpereSymbolUpperCase);
+
+            return new KeyValuePair<string, string>(Languages.Resources.HighLimitIntensity, value);
+        }
+
+        private KeyValuePair<string, string> GetStopCriterion()
+        {
+            var value = Humanize(settings.StopCriterionType);
+
+            return new KeyValuePair<string, string>(Languages.Resources.StopCriterion, value);
+        }
+
+        private KeyValuePair<string, string> GetDuration()
+        {
+            var value = Humanize(settings.StopCriterionDuration);
+
+            return new KeyValuePair<string, string>(Languages.Resources.Duration, value);
+        }
+    }
+}
