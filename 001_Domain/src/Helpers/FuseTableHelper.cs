@@ -7,17 +7,17 @@ public static class FuseTableHelper
     public static FuseTable GetFuseTable()
     {
         var fuse = new Fuse(
-            fuseA: "1A",
-            fuseB: "2A"
+            nominalCurrent: "1A",
+            shortCircuitCurrent: "2A"
         );
 
         var fuseType = new FuseType(
-            typeName: "TypeA",
+            name: "TypeA",
             [fuse]
         );
 
         var fuseDelay = new FuseDelay(
-            delayName: "DelayA",
+            name: "DelayA",
             [fuseType]
         );
 

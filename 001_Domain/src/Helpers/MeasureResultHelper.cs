@@ -1,6 +1,5 @@
 using Common;
 using Domain.Models.History;
-using Domain.Models.History.AutomaticScripts;
 using Domain.Models.History.SingleTestResults;
 using Domain.Models.History.VisualInspections;
 using Domain.Models.SingleTests;

@@ -9,8 +9,6 @@ using Domain.Models.SingleTests;
 using Domain.Models.SingleTests.SharedTypes;
 
 using Domain.Languages;
-using Domain.Models.Results;
-using Domain.Models.Supervision;
 
 namespace Domain.StringProviders
 {

@@ -3,7 +3,6 @@ using Domain.Application.Mappers;
 using Domain.Exceptions;
 using Domain.Languages;
 using Domain.Models;
-using Domain.Models.Connection;
 
 namespace Domain.Application.Services;
 /// <summary>

@@ -1,11 +1,8 @@
 using Domain.Exceptions;
 using Domain.Languages;
 using Domain.Models.SingleTests;
-using Domain.Models.SingleTests.Characteristics;
 using Domain.Models.VisualInspections;
-using Domain.Models.VisualInspections.Characteristics;
 using Common;
-using Common.Interfaces;
 using Common.Logging;
 
 namespace Domain.Models.AutomaticScripts;
@@ -39,53 +36,53 @@ public record AutomaticScriptStep<TStep>
 	/// enum always matches the payload type. A new test kind needs its own overload here.
 	/// </summary>
 	public static AutomaticScriptStep<ContinuityExternal> FromSingleTestStep(ContinuityExternal step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.ContinuityExternal);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.ContinuityExternal);
 	public static AutomaticScriptStep<ContinuitySocket> FromSingleTestStep(ContinuitySocket step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.ContinuitySocket);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.ContinuitySocket);
 	public static AutomaticScriptStep<InsulationExternal> FromSingleTestStep(InsulationExternal step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.InsulationExternal);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.InsulationExternal);
 	public static AutomaticScriptStep<InsulationSocket> FromSingleTestStep(InsulationSocket step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.InsulationSocket);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.InsulationSocket);
 	public static AutomaticScriptStep<DielectricSingleVoltage> FromSingleTestStep(DielectricSingleVoltage step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.DielectricSingleVoltage);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.DielectricSingleVoltage);
 	public static AutomaticScriptStep<DielectricRamp> FromSingleTestStep(DielectricRamp step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.DielectricRamp);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.DielectricRamp);
 	public static AutomaticScriptStep<RCDNoTrip> FromSingleTestStep(RCDNoTrip step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.RCDNoTrip);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.RCDNoTrip);
 	public static AutomaticScriptStep<RCDPulse> FromSingleTestStep(RCDPulse step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.RCDPulse);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.RCDPulse);
 	public static AutomaticScriptStep<RCDRamp> FromSingleTestStep(RCDRamp step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.RCDRamp);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.RCDRamp);
 	public static AutomaticScriptStep<LoopImpedance> FromSingleTestStep(LoopImpedance step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.LoopImpedance);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.LoopImpedance);
 	public static AutomaticScriptStep<LineImpedance> FromSingleTestStep(LineImpedance step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.LineImpedance);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.LineImpedance);
 	public static AutomaticScriptStep<PowerSocket> FromSingleTestStep(PowerSocket step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.PowerSocket);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.PowerSocket);
 	public static AutomaticScriptStep<PowerClamp> FromSingleTestStep(PowerClamp step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.PowerClamp);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.PowerClamp);
 	public static AutomaticScriptStep<PowerAndLeakage> FromSingleTestStep(PowerAndLeakage step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.PowerAndLeakage);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.PowerAndLeakage);
 	public static AutomaticScriptStep<LeakageDirectSocket> FromSingleTestStep(LeakageDirectSocket step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.LeakageDirectSocket);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.LeakageDirectSocket);
 	public static AutomaticScriptStep<LeakageDirectClamp> FromSingleTestStep(LeakageDirectClamp step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.LeakageDirectClamp);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.LeakageDirectClamp);
 	public static AutomaticScriptStep<LeakageDifferentialSocket> FromSingleTestStep(LeakageDifferentialSocket step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.LeakageDifferentialSocket);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.LeakageDifferentialSocket);
 	public static AutomaticScriptStep<LeakageDifferentialClamp> FromSingleTestStep(LeakageDifferentialClamp step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.LeakageDifferentialClamp);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.LeakageDifferentialClamp);
 	public static AutomaticScriptStep<LeakageSubstitution> FromSingleTestStep(LeakageSubstitution step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.LeakageSubstitution);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.LeakageSubstitution);
 	public static AutomaticScriptStep<TouchLeakageSocket> FromSingleTestStep(TouchLeakageSocket step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.TouchLeakageSocket);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.TouchLeakageSocket);
 	public static AutomaticScriptStep<TouchLeakageTripod> FromSingleTestStep(TouchLeakageTripod step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.TouchLeakageTripod);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.TouchLeakageTripod);
 	public static AutomaticScriptStep<DischargeSocket> FromSingleTestStep(DischargeSocket step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.DischargeSocket);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.DischargeSocket);
 	public static AutomaticScriptStep<DischargeTripod> FromSingleTestStep(DischargeTripod step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.DischargeTripod);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.DischargeTripod);
 	public static AutomaticScriptStep<PhaseRotation> FromSingleTestStep(PhaseRotation step, int executionCount, string notes)
-		=> FromStep(step, StepType.SingleTest, executionCount, notes, SingleTestType.PhaseRotation);
+		=> FromStep(step, StepType.SingleTest, executionCount, notes, Models.SingleTests.SingleTestType.PhaseRotation);
 
 	#region Factory Methods
 	/// <summary>

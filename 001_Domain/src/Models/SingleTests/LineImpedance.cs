@@ -1,8 +1,6 @@
 using Common;
 using Domain.Exceptions;
-using Domain.Extensions;
 using Domain.Languages;
-using Domain.Models.Limits;
 using Domain.Models.SingleTests.SharedTypes;
 using Common.Logging;
 

@@ -282,7 +282,7 @@ public record RCDNoTrip
                 rcdType,
                 CurrentFactor,
                 signalForm
-            ) / 1000;
+            ) / 1000.0;
 
     public double GetVariableCurrentThresholdMaxFor(
         RcdType rcdType,
@@ -294,7 +294,7 @@ public record RCDNoTrip
                 CurrentFactor,
                 signalForm
             ) /
-        1000;
+        1000.0;
 
     /// <summary>
     /// The result depends on both the RCD type and the signal form, so it must be fetched again

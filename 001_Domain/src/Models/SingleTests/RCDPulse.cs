@@ -4,7 +4,6 @@ using System.Linq;
 using Domain.Exceptions;
 using Common;
 using Common.Logging;
-using Domain.Extensions;
 using Domain.Languages;
 using Domain.Models.SingleTests.SharedTypes;
 
@@ -217,16 +216,16 @@ public record RCDPulse
     public double GetVariableCurrentThresholdMinFor(RcdType rcdType, CurrentFactor currentFactor, SignalForm signalForm)
     {
         // The provider returns milliamps and the variable current is held in amps, so the value is
-        // divided by 1000. For example, 30 from the provider gives 0.03 A. Since the result is a
-        // double, the division keeps fractions.
+        // divided by 1000.0. For example, 30 from the provider gives 0.03 A. The provider returns
+        // an int, so the divisor must be a double for the division to keep fractions.
         return RCDVariableCurrentThresholdProvider.GetVariableCurrentThresholdMinInmAFor(
-            rcdType, currentFactor, signalForm) / 1000;
+            rcdType, currentFactor, signalForm) / 1000.0;
     }
 
     public double GetVariableCurrentThresholdMaxFor(RcdType rcdType, CurrentFactor currentFactor, SignalForm signalForm)
     {
         return RCDVariableCurrentThresholdProvider.GetVariableCurrentThresholdMaxInmAFor(
-            rcdType, currentFactor, signalForm) / 1000;
+            rcdType, currentFactor, signalForm) / 1000.0;
     }
 
     public IEnumerable<RCDTrippingCurrent> GetTrippingCurrentsFor(RcdType rcdType, CurrentFactor currentFactor, SignalForm signalForm)

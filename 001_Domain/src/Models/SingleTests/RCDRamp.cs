@@ -175,8 +175,8 @@ namespace Domain.Models.SingleTests
             var variableCurrentOfMilliAmpere = RCDVariableCurrentThresholdProvider.GetVariableCurrentThresholdMinInmAFor(rcdType, currentFactor, signalForm);
             
             // The provider works in milliamperes while VariableCurrent is in amperes, so the
-            // threshold is divided by 1000; for example a 300 mA limit becomes 0.3 A.
-            return variableCurrentOfMilliAmpere / 1000;
+            // threshold is divided by 1000.0; for example a 300 mA limit becomes 0.3 A.
+            return variableCurrentOfMilliAmpere / 1000.0;
         }
         
         public double GetVariableCurrentThresholdMaxFor(RcdType rcdType, SignalForm signalForm)
@@ -184,7 +184,7 @@ namespace Domain.Models.SingleTests
             var currentFactor = GetCurrentFactor(signalForm);
             var variableCurrentOfMilliAmpere = RCDVariableCurrentThresholdProvider.GetVariableCurrentThresholdMaxInmAFor(rcdType, currentFactor, signalForm);
             
-            return variableCurrentOfMilliAmpere / 1000;
+            return variableCurrentOfMilliAmpere / 1000.0;
         }
 
         public IEnumerable<RCDTrippingCurrent> GetTrippingCurrentsFor(RcdType rcdType, SignalForm signalForm)

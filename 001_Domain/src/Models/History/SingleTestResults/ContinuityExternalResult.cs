@@ -21,7 +21,7 @@ public record ContinuityExternalResult(
     Maybe<double> MaxResistanceInOhm,
     Maybe<double> InitialInputVoltageInVolt,
     Maybe<double> InitialInputVoltageFrequenceInHertz,
-    Maybe<TimeSpan> ElapsedTime) : SingleTestResult(Description, Status, ExecutedAt)
+    Maybe<TimeSpan> ElapsedTime) : SingleTestResult(nameof(SingleTestType.ContinuityExternal), Description, SingleTestType.ContinuityExternal, Status, ExecutedAt)
 {
     /// <summary>
     /// Uses nameof so the highlighted name follows a rename of ResistanceInOhm instead of going

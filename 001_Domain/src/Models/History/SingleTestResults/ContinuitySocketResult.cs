@@ -21,7 +21,7 @@ public record ContinuitySocketResult(
     Maybe<double> MaxResistanceInOhm,
     Maybe<double> InitialInputVoltageInVolt,
     Maybe<double> InitialInputVoltageFrequenceInHertz,
-    Maybe<TimeSpan> ElapsedTime) : SingleTestResult(Description, Status, ExecutedAt)
+    Maybe<TimeSpan> ElapsedTime) : SingleTestResult(nameof(SingleTestType.ContinuitySocket), Description, SingleTestType.ContinuitySocket, Status, ExecutedAt)
 {
     /// <summary>
     /// The name comes from nameof, so a rename of ResistanceInOhm keeps this pointing at the

@@ -20,7 +20,7 @@ public record DielectricRampResult(
     Maybe<double> MaxCurrentInAmpere,
     Maybe<double> InitialInputVoltageInVolt,
     Maybe<double> InitialInputVoltageFrequenceInHertz,
-    Maybe<TimeSpan> ElapsedTime) : SingleTestResult(Description, Status, ExecutedAt)
+    Maybe<TimeSpan> ElapsedTime) : SingleTestResult(nameof(SingleTestType.DielectricRamp), Description, SingleTestType.DielectricRamp, Status, ExecutedAt)
 {
     /// <summary>
     /// Leakage current is the value highlighted here; nameof keeps the name in step with the

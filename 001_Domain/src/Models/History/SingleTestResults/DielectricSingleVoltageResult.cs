@@ -1,6 +1,5 @@
 using System;
-using Ardalis.SmartEnum;
-using Ardalis.SmartEnum.SystemTextJson;
+using System.Diagnostics.CodeAnalysis;
 using Common;
 using Domain.Models.SingleTests;
 
@@ -11,6 +10,33 @@ namespace Domain.Models.History.SingleTestResults;
 /// </summary>
 public record DielectricSingleVoltageResult : SingleTestResult
 {
+    /// <summary>
+    /// Takes the values in the order Deconstruct gives them back, and passes this test's own name
+    /// and SingleTestType to the base.
+    /// </summary>
+    [SetsRequiredMembers]
+    public DielectricSingleVoltageResult(
+        string Description,
+        MeasureStatus Status,
+        DateTime ExecutedAt,
+        DielectricSingleVoltage Settings,
+        Maybe<double> CurrentInAmpere,
+        Maybe<double> AppliedVoltageInVolt,
+        Maybe<double> MaxCurrentInAmpere,
+        Maybe<double> InitialInputVoltageInVolt,
+        Maybe<double> InitialInputVoltageFrequenceInHertz,
+        Maybe<TimeSpan> ElapsedTime)
+        : base(nameof(SingleTestType.DielectricSingleVoltage), Description, SingleTestType.DielectricSingleVoltage, Status, ExecutedAt)
+    {
+        this.Settings = Settings;
+        this.CurrentInAmpere = CurrentInAmpere;
+        this.AppliedVoltageInVolt = AppliedVoltageInVolt;
+        this.MaxCurrentInAmpere = MaxCurrentInAmpere;
+        this.InitialInputVoltageInVolt = InitialInputVoltageInVolt;
+        this.InitialInputVoltageFrequenceInHertz = InitialInputVoltageFrequenceInHertz;
+        this.ElapsedTime = ElapsedTime;
+    }
+
     /// <summary>
     /// Settings.
     /// </summary>

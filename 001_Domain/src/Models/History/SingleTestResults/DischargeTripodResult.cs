@@ -1,6 +1,5 @@
 using System;
-using Ardalis.SmartEnum;
-using Ardalis.SmartEnum.SystemTextJson;
+using System.Diagnostics.CodeAnalysis;
 using Common;
 using Domain.Models.SingleTests;
 
@@ -11,6 +10,29 @@ namespace Domain.Models.History.SingleTestResults;
 /// </summary>
 public record DischargeTripodResult : SingleTestResult
 {
+    /// <summary>
+    /// Takes the values in the order Deconstruct gives them back, and passes this test's own name
+    /// and SingleTestType to the base.
+    /// </summary>
+    [SetsRequiredMembers]
+    public DischargeTripodResult(
+        string Description,
+        MeasureStatus Status,
+        DateTime ExecutedAt,
+        DischargeTripod Settings,
+        Maybe<TimeSpan> DischargeDuration,
+        Maybe<double> VoltageBetweenLineAndNeutralInVolt,
+        Maybe<double> PeakVoltageInVolt,
+        Maybe<double> InitialPeakVoltageInVolt)
+        : base(nameof(SingleTestType.DischargeTripod), Description, SingleTestType.DischargeTripod, Status, ExecutedAt)
+    {
+        this.Settings = Settings;
+        this.DischargeDuration = DischargeDuration;
+        this.VoltageBetweenLineAndNeutralInVolt = VoltageBetweenLineAndNeutralInVolt;
+        this.PeakVoltageInVolt = PeakVoltageInVolt;
+        this.InitialPeakVoltageInVolt = InitialPeakVoltageInVolt;
+    }
+
     /// <summary>
     /// Settings.
     /// </summary>

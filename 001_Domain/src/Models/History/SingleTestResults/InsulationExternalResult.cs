@@ -1,5 +1,4 @@
 using Common;
-using Domain.Extensions;
 using Domain.Models.SingleTests;
 using System;
 
@@ -20,7 +19,7 @@ public record InsulationExternalResult(
     Maybe<double> InitialInputVoltageInVolt,
     Maybe<double> InitialInputVoltageFrequencyInHertz,
     Maybe<TimeSpan> ElapsedTime
-) : SingleTestResult(Description, Status, ExecutedAt)
+) : SingleTestResult(nameof(SingleTestType.InsulationExternal), Description, SingleTestType.InsulationExternal, Status, ExecutedAt)
 {
     /// <summary>
     /// Built with nameof so that renaming ResistanceInOhm updates this name, which must match a

@@ -1,5 +1,4 @@
 using Common;
-using Domain.Extensions;
 using Domain.Models.SingleTests;
 using System;
 
@@ -20,7 +19,7 @@ public record InsulationSocketResult(
     Maybe<double> InputVoltageInVolt,
     Maybe<double> InputVoltageFrequenceInHertz,
     Maybe<TimeSpan> ElapsedTime
-) : SingleTestResult(Description, Status, ExecutedAt)
+) : SingleTestResult(nameof(SingleTestType.InsulationSocket), Description, SingleTestType.InsulationSocket, Status, ExecutedAt)
 {
     /// <summary>
     /// nameof keeps this name in step with the ResistanceInOhm property if that property is

@@ -1,5 +1,4 @@
 using Common;
-using Domain.Extensions;
 using Domain.Models.SingleTests;
 using System;
 
@@ -18,7 +17,7 @@ public record LeakageDifferentialClampResult(
     Maybe<double> PowerInWatt,
     Maybe<double> VoltageLineNeutralInVolt,
     Maybe<TimeSpan> ElapsedTime
-) : SingleTestResult(Description, Status, ExecutedAt)
+) : SingleTestResult(nameof(SingleTestType.LeakageDifferentialClamp), Description, SingleTestType.LeakageDifferentialClamp, Status, ExecutedAt)
 {
     /// <summary>
     /// nameof keeps this string tied to CurrentInAmpere, so a rename changes both together.

@@ -1,5 +1,4 @@
 using Common;
-using Domain.Extensions;
 using Domain.Models.SingleTests;
 using System;
 
@@ -18,7 +17,7 @@ public record LeakageDifferentialSocketResult(
     Maybe<double> PowerInWatt,
     Maybe<double> VoltageLineNeutralInVolt,
     Maybe<TimeSpan> ElapsedTime
-) : SingleTestResult(Description, Status, ExecutedAt)
+) : SingleTestResult(nameof(SingleTestType.LeakageDifferentialSocket), Description, SingleTestType.LeakageDifferentialSocket, Status, ExecutedAt)
 {
     /// <summary>
     /// nameof keeps this string matched to the CurrentInAmpere property when that property is

@@ -15,7 +15,7 @@ namespace Domain.Models.History.SingleTestResults
         Maybe<double> PowerInWatt,
         Maybe<double> VoltageLineNeutralInVolt,
         Maybe<TimeSpan> ElapsedTime)
-        : SingleTestResult(Description, Status, ExecutedAt)
+        : SingleTestResult(nameof(Models.SingleTests.SingleTestType.LeakageDirectSocket), Description, Models.SingleTests.SingleTestType.LeakageDirectSocket, Status, ExecutedAt)
     {
         public override string HighlightedPropertyName
         {

@@ -17,7 +17,7 @@ namespace Domain.Models.History.SingleTestResults
         Maybe<double> InductanceInHenry,
         Maybe<double> InitialInputVoltageInVolt,
         Maybe<double> InitialInputVoltageFrequenceInHertz)
-        : SingleTestResult(Description, Status, ExecutedAt)
+        : SingleTestResult(nameof(Models.SingleTests.SingleTestType.LineImpedance), Description, Models.SingleTests.SingleTestType.LineImpedance, Status, ExecutedAt)
     {
         public override string HighlightedPropertyName
         {

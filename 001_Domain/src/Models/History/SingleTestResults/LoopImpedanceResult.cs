@@ -19,7 +19,7 @@ public record LoopImpedanceResult(
   Maybe<double> InitialInputVoltageInVolt,
   Maybe<double> InitialInputVoltageFrequenceInHertz,
   Maybe<double> FaultVoltageInVolt)
-  : SingleTestResult(Description, Status, ExecutedAt)
+  : SingleTestResult(nameof(SingleTestType.LoopImpedance), Description, SingleTestType.LoopImpedance, Status, ExecutedAt)
 {
   /// <summary>
   /// nameof keeps this name in step with the property if it is renamed.

@@ -3,8 +3,8 @@ using Common;
 namespace Domain.Models.History.SingleTestResults;
 
 /// <summary>
-/// Passes default for Name and SingleTestType to the base, so both always hold their default values
-/// here.
+/// Passes its own name and SingleTestType to the base, so a wrapping MeasureResult is tagged as a
+/// phase rotation.
 /// </summary>
 public record PhaseRotationResult(
     string Description,
@@ -15,7 +15,7 @@ public record PhaseRotationResult(
     Maybe<double> U23InVolt,
     Maybe<double> U31InVolt,
     Maybe<double> FrequencyInHertz
-) : SingleTestResult(default, Description, default, Status, ExecutedAt)
+) : SingleTestResult(nameof(Models.SingleTests.SingleTestType.PhaseRotation), Description, Models.SingleTests.SingleTestType.PhaseRotation, Status, ExecutedAt)
 {
     public override string HighlightedPropertyName => nameof(PhaseRotation);
 }

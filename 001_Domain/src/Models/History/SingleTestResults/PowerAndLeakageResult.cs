@@ -22,7 +22,7 @@ public record PowerAndLeakageResult(
   Maybe<double> PowerFactor,
   Maybe<double> FrequencyInHertz,
   Maybe<TimeSpan> ElapsedTime)
-  : SingleTestResult(Description, Status, ExecutedAt)
+  : SingleTestResult(nameof(SingleTestType.PowerAndLeakage), Description, SingleTestType.PowerAndLeakage, Status, ExecutedAt)
 {
   /// <summary>
   /// Named via nameof so that renaming the differential current property cannot leave a stale name.

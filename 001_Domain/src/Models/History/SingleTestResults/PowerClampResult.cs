@@ -23,7 +23,7 @@ public record PowerClampResult(
     Maybe<double> CosineOfPhaseShift,
     Maybe<double> TotalHarmonicDistortionVoltage,
     Maybe<double> TotalHarmonicDistortionCurrent,
-    Maybe<TimeSpan> ElapsedTime) : SingleTestResult(Description, Status, ExecutedAt)
+    Maybe<TimeSpan> ElapsedTime) : SingleTestResult(nameof(SingleTestType.PowerClamp), Description, SingleTestType.PowerClamp, Status, ExecutedAt)
 {
     /// <summary>
     /// Uses nameof so renaming the apparent-power parameter keeps this key in step; apparent power

@@ -23,7 +23,7 @@ public record PowerSocketResult(
     Maybe<double> CosineOfPhaseShift,
     Maybe<double> TotalHarmonicDistortionVoltage,
     Maybe<double> TotalHarmonicDistortionCurrent,
-    Maybe<TimeSpan> ElapsedTime) : SingleTestResult(Description, Status, ExecutedAt)
+    Maybe<TimeSpan> ElapsedTime) : SingleTestResult(nameof(SingleTestType.PowerSocket), Description, SingleTestType.PowerSocket, Status, ExecutedAt)
 {
     /// <summary>
     /// Apparent power is shown first; nameof keeps the key valid if the parameter is renamed.

@@ -16,7 +16,7 @@ public record RCDNoTripResult(
     Maybe<double> VoltageBetweenLineAndEarthInVolts,
     Maybe<double> VoltageBetweenNeutralAndEarthInVolts,
     Maybe<double> FrequenceInHertz,
-    Maybe<double> FaultVoltageInVolt) : SingleTestResult(Description, Status, ExecutedAt)
+    Maybe<double> FaultVoltageInVolt) : SingleTestResult(nameof(SingleTestType.RCDNoTrip), Description, SingleTestType.RCDNoTrip, Status, ExecutedAt)
 {
     /// <summary>
     /// An empty name means no property is singled out for display.

@@ -17,7 +17,7 @@ public record RCDPulseResult(
     Maybe<double> VoltageBetweenNeutralAndEarthInVolt,
     Maybe<double> FrequenceInHertz,
     Maybe<double> FaultVoltageInVolt,
-    Maybe<TimeSpan> TripDuration) : SingleTestResult(Description, Status, ExecutedAt)
+    Maybe<TimeSpan> TripDuration) : SingleTestResult(nameof(SingleTestType.RCDPulse), Description, SingleTestType.RCDPulse, Status, ExecutedAt)
 {
     /// <summary>
     /// nameof keeps the highlighted name in step if TripDuration is renamed.

@@ -18,7 +18,7 @@ public record RCDRampResult(
     Maybe<double> VoltageBetweenNeutralAndEarthInVolt,
     Maybe<double> FrequencyInHertz,
     Maybe<double> FaultVoltageInVolt,
-    Maybe<TimeSpan> TripDuration) : SingleTestResult(Description, Status, ExecutedAt)
+    Maybe<TimeSpan> TripDuration) : SingleTestResult(nameof(SingleTestType.RCDRamp), Description, SingleTestType.RCDRamp, Status, ExecutedAt)
 {
     /// <summary>
     /// nameof ties this string to the property, so a rename cannot leave it stale.

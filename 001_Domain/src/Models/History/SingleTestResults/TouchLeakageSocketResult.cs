@@ -4,7 +4,7 @@ using Domain.Models.SingleTests;
 namespace Domain.Models.History.SingleTestResults;
 
 /// <summary>
-/// Name and SingleTestType reach the base as default; InputVoltageFrequencyInHertz precedes
+/// Passes its own name and SingleTestType to the base; InputVoltageFrequencyInHertz precedes
 /// InputVoltageInVolt here, the reverse of the tripod record, so positional calls differ.
 /// </summary>
 public record TouchLeakageSocketResult(
@@ -18,7 +18,7 @@ public record TouchLeakageSocketResult(
     Maybe<double> CurrentPeakInAmpere,
     Maybe<double> InputVoltageFrequencyInHertz,
     Maybe<double> InputVoltageInVolt
-) : SingleTestResult(default, Description, default, Status, ExecutedAt)
+) : SingleTestResult(nameof(SingleTestType.TouchLeakageSocket), Description, SingleTestType.TouchLeakageSocket, Status, ExecutedAt)
 {
     public override string HighlightedPropertyName => nameof(MaximumCurrentInAmpere);
 }

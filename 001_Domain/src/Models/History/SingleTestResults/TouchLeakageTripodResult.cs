@@ -4,7 +4,7 @@ using Domain.Models.SingleTests;
 namespace Domain.Models.History.SingleTestResults;
 
 /// <summary>
-/// Name and SingleTestType reach the base as default; InputVoltageInVolt precedes
+/// Passes its own name and SingleTestType to the base; InputVoltageInVolt precedes
 /// InputVoltageFrequencyInHertz here, the reverse of the socket record.
 /// </summary>
 public record TouchLeakageTripodResult(
@@ -18,7 +18,7 @@ public record TouchLeakageTripodResult(
     Maybe<double> CurrentPeakInAmpere,
     Maybe<double> InputVoltageInVolt,
     Maybe<double> InputVoltageFrequencyInHertz
-) : SingleTestResult(default, Description, default, Status, ExecutedAt)
+) : SingleTestResult(nameof(SingleTestType.TouchLeakageTripod), Description, SingleTestType.TouchLeakageTripod, Status, ExecutedAt)
 {
     public override string HighlightedPropertyName => nameof(MaximumCurrentInAmpere);
 }

@@ -1,5 +1,3 @@
-using Domain.Models.Design.Instructions;
-using Domain.Models.Design.Instructions.VisualInspections;
 using System.Text;
 
 namespace Domain.Models.History.VisualInspections;

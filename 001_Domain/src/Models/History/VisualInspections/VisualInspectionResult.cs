@@ -1,4 +1,3 @@
-using Domain.Models.Design.VisualInspections;
 using System.Text;
 
 namespace Domain.Models.History.VisualInspections;

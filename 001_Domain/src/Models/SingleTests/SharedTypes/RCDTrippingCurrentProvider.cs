@@ -1,4 +1,3 @@
-using Domain.Models.SingleTests.RcdTests;
 
 namespace Domain.Models.SingleTests.SharedTypes
 {
