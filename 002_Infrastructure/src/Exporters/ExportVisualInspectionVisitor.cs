@@ -44,7 +44,7 @@ internal class ExportVisualInspectionVisitor(VisualInspection visualInspection) 
 
     private string GetDestinationFilePath()
     {
-        return Path.Combine(GetDestinationFolderPath(), visualInspection.LowLevelFileName);
+        return Path.Combine(GetDestinationFolderPath(), Path.GetFileName(visualInspection.LowLevelFileName));
     }
 
     private static string GetDestinationFolderPath()

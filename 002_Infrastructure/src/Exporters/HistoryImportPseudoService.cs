@@ -1,7 +1,6 @@
 using Domain.Application.Services;
 using Domain.Exceptions;
 using Common.Archivers;
-using Domain.Application.Models;
 using Domain.Application.Mappers;
 using Common.Helpers;
 using Common.Logging;

@@ -85,13 +85,13 @@ public static class MachineFormattingContractExtensions
 
     public static string ToNormalized(this WiresSection wiresSection) => wiresSection switch
     {
-        WiresSection.WiresSection0_5 => "0.5",
-        WiresSection.WiresSection0_75 => "0.75",
-        WiresSection.WiresSection1 => "1",
-        WiresSection.WiresSection1_5 => "1.5",
-        WiresSection.WiresSection2_5 => "2.5",
-        WiresSection.WiresSection4 => "4",
-        WiresSection.WiresSectionOver6 => ">=6",
+        WiresSection._0_5mm => "0.5",
+        WiresSection._0_75mm => "0.75",
+        WiresSection._1mm => "1",
+        WiresSection._1_5mm => "1.5",
+        WiresSection._2_5mm => "2.5",
+        WiresSection._4mm => "4",
+        WiresSection._6mmAndUp => ">=6",
         _ => throw new ArgumentException(nameof(wiresSection)),
     };
 
@@ -108,13 +108,13 @@ public static class MachineFormattingContractExtensions
 
     private static WiresSection ParseWiresSection(this string value) => value switch
     {
-        "0.5" => WiresSection.WiresSection0_5,
-        "0.75" => WiresSection.WiresSection0_75,
-        "1" => WiresSection.WiresSection1,
-        "1.5" => WiresSection.WiresSection1_5,
-        "2.5" => WiresSection.WiresSection2_5,
-        "4" => WiresSection.WiresSection4,
-        ">=6" => WiresSection.WiresSectionOver6,
+        "0.5" => WiresSection._0_5mm,
+        "0.75" => WiresSection._0_75mm,
+        "1" => WiresSection._1mm,
+        "1.5" => WiresSection._1_5mm,
+        "2.5" => WiresSection._2_5mm,
+        "4" => WiresSection._4mm,
+        ">=6" => WiresSection._6mmAndUp,
         _ => throw new ArgumentException($"Value '{value}' is not a valid wire section."),
     };
 
@@ -124,15 +124,15 @@ public static class MachineFormattingContractExtensions
 
     public static string ToNormalized(this WireType wireType) => wireType switch
     {
-        WireType.Wire2 => "2 Wires",
-        WireType.Wire4 => "4 Wires",
+        WireType.TwoWires => "2 Wires",
+        WireType.FourWires => "4 Wires",
         _ => throw new ArgumentException(nameof(wireType)),
     };
 
     public static WireType ParseWireType(this string value) => value switch
     {
-        "2 Wires" => WireType.Wire2,
-        "4 Wires" => WireType.Wire4,
+        "2 Wires" => WireType.TwoWires,
+        "4 Wires" => WireType.FourWires,
         _ => throw new ArgumentException($"Value '{value}' is not a valid wire type."),
     };
 
@@ -142,10 +142,10 @@ public static class MachineFormattingContractExtensions
 
     public static string ToNormalized(this NominalCurrent nominalCurrent) => nominalCurrent switch
     {
-        NominalCurrent.Current100mA => "100 mA",
-        NominalCurrent.Current200mA => "200 mA",
-        NominalCurrent.Current10A => "10 A",
-        NominalCurrent.Current25A => "25 A",
+        NominalCurrent._100mA => "100 mA",
+        NominalCurrent._200mA => "200 mA",
+        NominalCurrent._10A => "10 A",
+        NominalCurrent._25A => "25 A",
         _ => throw new ArgumentException(nameof(nominalCurrent)),
     };
 
@@ -155,10 +155,10 @@ public static class MachineFormattingContractExtensions
     /// </summary>
     public static NominalCurrent ParseNominalCurrent(this string value) => value switch
     {
-        "100 mA" => NominalCurrent.Current100mA,
-        "200 mA" => NominalCurrent.Current200mA,
-        "10 A" => NominalCurrent.Current10A,
-        "25 A" => NominalCurrent.Current25A,
+        "100 mA" => NominalCurrent._100mA,
+        "200 mA" => NominalCurrent._200mA,
+        "10 A" => NominalCurrent._10A,
+        "25 A" => NominalCurrent._25A,
         _ => throw new ArgumentException($"Value '{value}' is not a valid resistance threashold (Iout)."),
     };
 
@@ -168,23 +168,23 @@ public static class MachineFormattingContractExtensions
 
     public static string ToNormalized(this SignalForm signalForm) => signalForm switch
     {
-        SignalForm.AcPlusMinus => "AC+/-",
-        SignalForm.AcMinusPlus => "AC-/+",
-        SignalForm.HwPlus => "HW+",
-        SignalForm.HwMinus => "HW-",
-        SignalForm.DcPlus => "DC+",
-        SignalForm.DcMinus => "DC-",
+        SignalForm.ACPlusMinus => "AC+/-",
+        SignalForm.ACMinusPlus => "AC-/+",
+        SignalForm.HalfwavePlus => "HW+",
+        SignalForm.HalfwaveMinus => "HW-",
+        SignalForm.DCPlus => "DC+",
+        SignalForm.DCMinus => "DC-",
         _ => throw new ArgumentException(nameof(signalForm)),
     };
 
     public static SignalForm ParseSignalForm(this string value) => value switch
     {
-        "AC+/-" => SignalForm.AcPlusMinus,
-        "AC-/+" => SignalForm.AcMinusPlus,
-        "HW+" => SignalForm.HwPlus,
-        "HW-" => SignalForm.HwMinus,
-        "DC+" => SignalForm.DcPlus,
-        "DC-" => SignalForm.DcMinus,
+        "AC+/-" => SignalForm.ACPlusMinus,
+        "AC-/+" => SignalForm.ACMinusPlus,
+        "HW+" => SignalForm.HalfwavePlus,
+        "HW-" => SignalForm.HalfwaveMinus,
+        "DC+" => SignalForm.DCPlus,
+        "DC-" => SignalForm.DCMinus,
         _ => throw new ArgumentException($"Value '{value}' is not a valid signal form (I Form)."),
     };
 
@@ -194,13 +194,13 @@ public static class MachineFormattingContractExtensions
 
     public static string ToNormalized(this RCDTrippingCurrent rcdTrippingCurrent) => rcdTrippingCurrent switch
     {
-        RCDTrippingCurrent.Ivar => "Ivar",
-        RCDTrippingCurrent.Current10mA => "10 mA",
-        RCDTrippingCurrent.Current30mA => "30 mA",
-        RCDTrippingCurrent.Current100mA => "100 mA",
-        RCDTrippingCurrent.Current300mA => "300 mA",
-        RCDTrippingCurrent.Current500mA => "500 mA",
-        RCDTrippingCurrent.Current1000mA => "1000 mA",
+        RCDTrippingCurrent.UserDefined => "Ivar",
+        RCDTrippingCurrent._10mA => "10 mA",
+        RCDTrippingCurrent._30mA => "30 mA",
+        RCDTrippingCurrent._100mA => "100 mA",
+        RCDTrippingCurrent._300mA => "300 mA",
+        RCDTrippingCurrent._500mA => "500 mA",
+        RCDTrippingCurrent._1000mA => "1000 mA",
         _ => throw new ArgumentException(nameof(rcdTrippingCurrent)),
     };
 
@@ -210,13 +210,13 @@ public static class MachineFormattingContractExtensions
     /// </summary>
     public static RCDTrippingCurrent ParseRCDTrippingCurrent(this string value) => value switch
     {
-        "Ivar" => RCDTrippingCurrent.Ivar,
-        "10 mA" => RCDTrippingCurrent.Current10mA,
-        "30 mA" => RCDTrippingCurrent.Current30mA,
-        "100 mA" => RCDTrippingCurrent.Current100mA,
-        "300 mA" => RCDTrippingCurrent.Current300mA,
-        "500 mA" => RCDTrippingCurrent.Current500mA,
-        "1000 mA" => RCDTrippingCurrent.Current1000mA,
+        "Ivar" => RCDTrippingCurrent.UserDefined,
+        "10 mA" => RCDTrippingCurrent._10mA,
+        "30 mA" => RCDTrippingCurrent._30mA,
+        "100 mA" => RCDTrippingCurrent._100mA,
+        "300 mA" => RCDTrippingCurrent._300mA,
+        "500 mA" => RCDTrippingCurrent._500mA,
+        "1000 mA" => RCDTrippingCurrent._1000mA,
         _ => throw new ArgumentException($"Value '{value}' is not a valid RCD tripping current (Idn Selection)."),
     };
 
@@ -246,8 +246,8 @@ public static class MachineFormattingContractExtensions
 
     public static string ToNormalized(this RcdTimeDelay rcdTimeDelay) => rcdTimeDelay switch
     {
-        RcdTimeDelay.Selective => "S",
-        RcdTimeDelay.General => "G",
+        RcdTimeDelay.S => "S",
+        RcdTimeDelay.G => "G",
         _ => throw new ArgumentException(nameof(rcdTimeDelay)),
     };
 
@@ -256,8 +256,8 @@ public static class MachineFormattingContractExtensions
     /// </summary>
     public static RcdTimeDelay ParseRcdTimeDelay(this string value) => value switch
     {
-        "G" => RcdTimeDelay.General,
-        "S" => RcdTimeDelay.Selective,
+        "G" => RcdTimeDelay.G,
+        "S" => RcdTimeDelay.S,
         _ => throw new ArgumentException($"Value '{value}' is not a valid RCD time delay."),
     };
 
@@ -267,17 +267,17 @@ public static class MachineFormattingContractExtensions
 
     public static string ToNormalized(this FaultVoltageLimit faultVoltageLimit) => faultVoltageLimit switch
     {
-        FaultVoltageLimit.Limit25V => "25 V",
-        FaultVoltageLimit.Limit50V => "50 V",
-        FaultVoltageLimit.Limit65V => "65 V",
+        FaultVoltageLimit._25V => "25 V",
+        FaultVoltageLimit._50V => "50 V",
+        FaultVoltageLimit._65V => "65 V",
         _ => throw new ArgumentException(nameof(faultVoltageLimit)),
     };
 
     public static FaultVoltageLimit ParseFaultVoltageLimit(this string value) => value switch
     {
-        "25 V" => FaultVoltageLimit.Limit25V,
-        "50 V" => FaultVoltageLimit.Limit50V,
-        "65 V" => FaultVoltageLimit.Limit65V,
+        "25 V" => FaultVoltageLimit._25V,
+        "50 V" => FaultVoltageLimit._50V,
+        "65 V" => FaultVoltageLimit._65V,
         _ => throw new ArgumentException($"Value '{value}' is not a valid fault voltage limit."),
     };
 
@@ -287,19 +287,19 @@ public static class MachineFormattingContractExtensions
 
     public static string ToNormalized(this NominalVoltage nominalVoltage) => nominalVoltage switch
     {
-        NominalVoltage.V100 => "100 V",
-        NominalVoltage.V250 => "250 V",
-        NominalVoltage.V500 => "500 V",
-        NominalVoltage.V1000 => "1000 V",
+        NominalVoltage._100V => "100 V",
+        NominalVoltage._250V => "250 V",
+        NominalVoltage._500V => "500 V",
+        NominalVoltage._1000V => "1000 V",
         _ => throw new ArgumentException(nameof(nominalVoltage)),
     };
 
     public static NominalVoltage ParseNominalVoltage(this string value) => value switch
     {
-        "100 V" => NominalVoltage.V100,
-        "250 V" => NominalVoltage.V250,
-        "500 V" => NominalVoltage.V500,
-        "1000 V" => NominalVoltage.V1000,
+        "100 V" => NominalVoltage._100V,
+        "250 V" => NominalVoltage._250V,
+        "500 V" => NominalVoltage._500V,
+        "1000 V" => NominalVoltage._1000V,
         _ => throw new ArgumentException($"Value '{value}' is not a valid nominal voltage."),
     };
 
@@ -309,15 +309,15 @@ public static class MachineFormattingContractExtensions
 
     public static string ToNormalized(this RCDNoTripDuration rCDNoTripDuration) => rCDNoTripDuration switch
     {
-        RCDNoTripDuration.Duration1000 => "1000 ms",
-        RCDNoTripDuration.Duration2000 => "2000 ms",
+        RCDNoTripDuration.OneSecond => "1000 ms",
+        RCDNoTripDuration.TwoSeconds => "2000 ms",
         _ => throw new ArgumentException(nameof(rCDNoTripDuration)),
     };
 
     public static RCDNoTripDuration ParseRCDNoTripDuration(this string value) => value switch
     {
-        "1000 ms" => RCDNoTripDuration.Duration1000,
-        "2000 ms" => RCDNoTripDuration.Duration2000,
+        "1000 ms" => RCDNoTripDuration.OneSecond,
+        "2000 ms" => RCDNoTripDuration.TwoSeconds,
         _ => throw new ArgumentException($"Value '{value}' is not a valid RCD no trip duration."),
     };
 
@@ -377,9 +377,9 @@ public static class MachineFormattingContractExtensions
 
     public static string ToNormalized(this DateFormat dateFormat) => dateFormat switch
     {
-        DateFormat.DDMMYYYY => "dd/MM/yyyy",
-        DateFormat.MMDDYYYY => "MM/dd/yyyy",
-        DateFormat.YYYYMMDD => "yyyy-MM-dd",
+        DateFormat.DayMonthYear => "dd/MM/yyyy",
+        DateFormat.MonthDayYear => "MM/dd/yyyy",
+        DateFormat.YearMonthDay => "yyyy-MM-dd",
         _ => throw new ArgumentException(nameof(dateFormat)),
     };
 
@@ -389,9 +389,9 @@ public static class MachineFormattingContractExtensions
     /// </summary>
     public static DateFormat ParseDateFormat(this string value) => value switch
     {
-        "dd/MM/yyyy" => DateFormat.DDMMYYYY,
-        "MM/dd/yyyy" => DateFormat.MMDDYYYY,
-        "yyyy-MM-dd" => DateFormat.YYYYMMDD,
+        "dd/MM/yyyy" => DateFormat.DayMonthYear,
+        "MM/dd/yyyy" => DateFormat.MonthDayYear,
+        "yyyy-MM-dd" => DateFormat.YearMonthDay,
         _ => throw new ArgumentException($"Value '{value}' is not a valid date format."),
     };
 
@@ -401,15 +401,15 @@ public static class MachineFormattingContractExtensions
 
     public static string ToNormalized(this TimeFormat timeFormat) => timeFormat switch
     {
-        TimeFormat.Hour12 => "12h",
-        TimeFormat.Hour24 => "24h",
+        TimeFormat.AM_PM => "12h",
+        TimeFormat._24h => "24h",
         _ => throw new ArgumentException(nameof(timeFormat)),
     };
 
     public static TimeFormat ParseTimeFormat(this string value) => value switch
     {
-        "12h" => TimeFormat.Hour12,
-        "24h" => TimeFormat.Hour24,
+        "12h" => TimeFormat.AM_PM,
+        "24h" => TimeFormat._24h,
         _ => throw new ArgumentException($"Value '{value}' is not a valid time format."),
     };
 
@@ -461,17 +461,17 @@ public static class MachineFormattingContractExtensions
 
     public static string ToNormalized(this DischargeVoltage dischargeVoltage) => dischargeVoltage switch
     {
-        DischargeVoltage.V34 => "34 V",
-        DischargeVoltage.V60 => "60 V",
-        DischargeVoltage.V120 => "120 V",
+        DischargeVoltage._34V => "34 V",
+        DischargeVoltage._60V => "60 V",
+        DischargeVoltage._120V => "120 V",
         _ => throw new ArgumentException(nameof(dischargeVoltage)),
     };
 
     public static DischargeVoltage ParseDischargeVoltage(this string value) => value switch
     {
-        "34 V" => DischargeVoltage.V34,
-        "60 V" => DischargeVoltage.V60,
-        "120 V" => DischargeVoltage.V120,
+        "34 V" => DischargeVoltage._34V,
+        "60 V" => DischargeVoltage._60V,
+        "120 V" => DischargeVoltage._120V,
         _ => throw new ArgumentException($"Value '{value}' is not a valid discharge voltage."),
     };
 
@@ -500,10 +500,10 @@ public static class MachineFormattingContractExtensions
     public static string ToNormalized(this TouchLeakageStandard touchLeakageStandard) => touchLeakageStandard switch
     {
         TouchLeakageStandard.Unweighted => "Unweighted",
-        TouchLeakageStandard.Weightedperception => "Weighted perception",
-        TouchLeakageStandard.Weightedlet_go => "Weighted let-go",
-        TouchLeakageStandard.WeightedHighfrequency => "Weighted for high frequency",
-        TouchLeakageStandard.Weldingcircuit => "Welding circuit",
+        TouchLeakageStandard.WeightedPerception => "Weighted perception",
+        TouchLeakageStandard.WeightedLetGo => "Weighted let-go",
+        TouchLeakageStandard.WeightedForHighFrequency => "Weighted for high frequency",
+        TouchLeakageStandard.WeldingCircuit => "Welding circuit",
         _ => throw new ArgumentException(nameof(touchLeakageStandard)),
     };
 
@@ -518,10 +518,10 @@ public static class MachineFormattingContractExtensions
         return value.ToLowerInvariant() switch
         {
             "unweighted" => TouchLeakageStandard.Unweighted,
-            "weighted perception" => TouchLeakageStandard.Weightedperception,
-            "weighted let-go" => TouchLeakageStandard.Weightedlet_go,
-            "weighted for high frequency" => TouchLeakageStandard.WeightedHighfrequency,
-            "welding circuit" => TouchLeakageStandard.Weldingcircuit,
+            "weighted perception" => TouchLeakageStandard.WeightedPerception,
+            "weighted let-go" => TouchLeakageStandard.WeightedLetGo,
+            "weighted for high frequency" => TouchLeakageStandard.WeightedForHighFrequency,
+            "welding circuit" => TouchLeakageStandard.WeldingCircuit,
             _ => throw new ArgumentException($"Value '{value}' is not a valid touch leakage standard."),
         };
     }
@@ -651,9 +651,9 @@ public static class MachineFormattingContractExtensions
     // into a MeasureType enum.
     public static MeasureType ParseMeasureType(this string value) => value switch
     {
-        "Test" => MeasureType.Test,
+        "Test" => MeasureType.SingleTest,
         "Visual Inspection" => MeasureType.VisualInspection,
-        "Sequence" => MeasureType.Sequence,
+        "Sequence" => MeasureType.AutomaticScript,
         _ => throw new ArgumentException($"Value '{value}' is not a valid measure type.")
     };
 
@@ -672,48 +672,48 @@ public static class MachineFormattingContractExtensions
         {
             "Continuity" => sense switch
             {
-                "Socket" => SingleTestType.ContinuityInSocketSense,
-                "External" => SingleTestType.ContinuityInExternalSense,
+                "Socket" => SingleTestType.ContinuitySocket,
+                "External" => SingleTestType.ContinuityExternal,
                 _ => throw InvalidSingleTestType(testType, sense)
             },
             "Insulation" => sense switch
             {
-                "Socket" => SingleTestType.InsulationInSocketSense,
-                "External" => SingleTestType.InsulationInExternalSense,
+                "Socket" => SingleTestType.InsulationSocket,
+                "External" => SingleTestType.InsulationExternal,
                 _ => throw InvalidSingleTestType(testType, sense)
             },
             "Power" => sense switch
             {
-                "Socket" => SingleTestType.PowerInSocketSense,
-                "Clamp" => SingleTestType.PowerInClampSense,
+                "Socket" => SingleTestType.PowerSocket,
+                "Clamp" => SingleTestType.PowerClamp,
                 _ => throw InvalidSingleTestType(testType, sense)
             },
             "Leakage" => sense switch
             {
-                "Socket Direct" => SingleTestType.LeakageInSocketDirect,
-                "Clamp Direct" => SingleTestType.LeakageInClampDirect,
-                "Socket Differential" => SingleTestType.LeakageInSocketDifferential,
-                "Clamp Differential" => SingleTestType.LeakageInClampDifferential,
-                "Substitution" => SingleTestType.LeakageInSubstitution,
+                "Socket Direct" => SingleTestType.LeakageDirectSocket,
+                "Clamp Direct" => SingleTestType.LeakageDirectClamp,
+                "Socket Differential" => SingleTestType.LeakageDifferentialSocket,
+                "Clamp Differential" => SingleTestType.LeakageDifferentialClamp,
+                "Substitution" => SingleTestType.LeakageSubstitution,
                 _ => throw InvalidSingleTestType(testType, sense)
             },
             "Touch Leakage" => sense switch
             {
-                "Socket" => SingleTestType.TouchLeakageInSocketSense,
-                "Tripod" => SingleTestType.TouchLeakageInTripodSense,
+                "Socket" => SingleTestType.TouchLeakageSocket,
+                "Tripod" => SingleTestType.TouchLeakageTripod,
                 _ => throw InvalidSingleTestType(testType, sense)
             },
             "Discharge" => sense switch
             {
-                "Socket" => SingleTestType.DischargeInSocketSense,
-                "Tripod" => SingleTestType.DischargeInTripodSense,
+                "Socket" => SingleTestType.DischargeSocket,
+                "Tripod" => SingleTestType.DischargeTripod,
                 _ => throw InvalidSingleTestType(testType, sense)
             },
-            "Dielectric Single Voltage" => SingleTestType.DielectricInSingleVoltage,
-            "Dielectric Ramp" => SingleTestType.DielectricInRamp,
-            "RCD No Trip" => SingleTestType.RcdInNoTrip,
-            "RCD Pulse" => SingleTestType.RcdInPulse,
-            "RCD Ramp" => SingleTestType.RcdInRamp,
+            "Dielectric Single Voltage" => SingleTestType.DielectricSingleVoltage,
+            "Dielectric Ramp" => SingleTestType.DielectricRamp,
+            "RCD No Trip" => SingleTestType.RCDNoTrip,
+            "RCD Pulse" => SingleTestType.RCDPulse,
+            "RCD Ramp" => SingleTestType.RCDRamp,
             "Loop Impedance" => SingleTestType.LoopImpedance,
             "Line Impedance" => SingleTestType.LineImpedance,
             "Power and Leakage" => SingleTestType.PowerAndLeakage,
@@ -728,42 +728,42 @@ public static class MachineFormattingContractExtensions
     /// </summary>
     public static string ToNormalized(this SingleTestType singleTestType) => singleTestType switch
     {
-        SingleTestType.ContinuityInExternalSense
-        or SingleTestType.ContinuityInSocketSense => "Continuity",
+        SingleTestType.ContinuityExternal
+        or SingleTestType.ContinuitySocket => "Continuity",
 
-        SingleTestType.InsulationInExternalSense
-        or SingleTestType.InsulationInSocketSense => "Insulation",
+        SingleTestType.InsulationExternal
+        or SingleTestType.InsulationSocket => "Insulation",
 
-        SingleTestType.DielectricInSingleVoltage => "Dielectric Single Voltage",
+        SingleTestType.DielectricSingleVoltage => "Dielectric Single Voltage",
 
-        SingleTestType.DielectricInRamp => "Dielectric Ramp",
+        SingleTestType.DielectricRamp => "Dielectric Ramp",
 
-        SingleTestType.RcdInNoTrip => "RCD No Trip",
+        SingleTestType.RCDNoTrip => "RCD No Trip",
 
-        SingleTestType.RcdInPulse => "RCD Pulse",
+        SingleTestType.RCDPulse => "RCD Pulse",
 
-        SingleTestType.RcdInRamp => "RCD Ramp",
+        SingleTestType.RCDRamp => "RCD Ramp",
 
         SingleTestType.LoopImpedance => "Loop Impedance",
 
         SingleTestType.LineImpedance => "Line Impedance",
 
-        SingleTestType.PowerInSocketSense
-        or SingleTestType.PowerInClampSense => "Power",
+        SingleTestType.PowerSocket
+        or SingleTestType.PowerClamp => "Power",
 
         SingleTestType.PowerAndLeakage => "Power and Leakage",
 
-        SingleTestType.LeakageInSocketDirect
-        or SingleTestType.LeakageInClampDirect
-        or SingleTestType.LeakageInSocketDifferential
-        or SingleTestType.LeakageInClampDifferential
-        or SingleTestType.LeakageInSubstitution => "Leakage",
+        SingleTestType.LeakageDirectSocket
+        or SingleTestType.LeakageDirectClamp
+        or SingleTestType.LeakageDifferentialSocket
+        or SingleTestType.LeakageDifferentialClamp
+        or SingleTestType.LeakageSubstitution => "Leakage",
 
-        SingleTestType.TouchLeakageInSocketSense
-        or SingleTestType.TouchLeakageInTripodSense => "Touch Leakage",
+        SingleTestType.TouchLeakageSocket
+        or SingleTestType.TouchLeakageTripod => "Touch Leakage",
 
-        SingleTestType.DischargeInSocketSense
-        or SingleTestType.DischargeInTripodSense => "Discharge",
+        SingleTestType.DischargeSocket
+        or SingleTestType.DischargeTripod => "Discharge",
 
         SingleTestType.PhaseRotation => "Phase Rotation",
         _ => throw new ArgumentException(nameof(singleTestType)),
@@ -778,7 +778,7 @@ public static class MachineFormattingContractExtensions
         "Aborted" => MeasureStatus.Aborted,
         "Failed" => MeasureStatus.Failed,
         "Performed" => MeasureStatus.Performed,
-        "Passed" or "Pass" => MeasureStatus.Passed, // `Pass` for Phase Rotation.
+        "Passed" or "Pass" => MeasureStatus.Success, // `Pass` for Phase Rotation.
         _ => throw new ArgumentException($"Value '{value}' is not a valid measure status.")
     };
 

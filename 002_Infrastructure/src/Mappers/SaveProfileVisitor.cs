@@ -82,7 +82,7 @@ internal class SaveProfileVisitor : ConnectionGatewayVisitorBase
         Log.Debug("Adding the default profile file");
 
         var newProfileFilePath = GetAProfileFilePath();
-        var defaultProfilePath = @".\Mappers\profile_template.json";
+        var defaultProfilePath = Path.Combine(AppContext.BaseDirectory, "Mappers", "profile_template.json");
         
         Log.Debug($"The profile file will be named '{newProfileFilePath}'");
         Ftp.UploadFile(defaultProfilePath, newProfileFilePath);
@@ -107,11 +107,11 @@ internal class SaveProfileVisitor : ConnectionGatewayVisitorBase
 
     /// <summary>
     /// Takes the highest existing number plus one, e.g. PROF_001 and PROF_004 give 5, so gaps are
-    /// never reused. Max throws on an empty directory.
+    /// never reused; an empty directory gives 1.
     /// </summary>
     private int GetFreeProfileNumber(IEnumerable<string> profileFiles)
     {
-        return profileFiles.Max(ExtractProfileNumber) + 1;
+        return profileFiles.Any() ? profileFiles.Max(ExtractProfileNumber) + 1 : 1;
     }
 
     private int ExtractProfileNumber(string filePath)

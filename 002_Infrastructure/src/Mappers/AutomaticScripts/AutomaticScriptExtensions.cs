@@ -10,6 +10,7 @@ using Infrastructure.Mappers.VisualInspections;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Text.Json.Nodes;
 
 namespace Infrastructure.Mappers.AutomaticScripts;
@@ -206,11 +207,11 @@ public static class AutomaticScriptExtensions
 
     /// <summary>
     /// A missing duration is written as "-1", which GetDuration maps back to Nothing. Durations are
-    /// written as total seconds, e.g. 1.5 for 1500 ms. The number is formatted with the current
-    /// culture and parsed back with double.Parse under the same culture, so both sides must agree.
+    /// written as total seconds, e.g. 1.5 for 1500 ms, in the invariant culture that GetDuration
+    /// reads back.
     /// </summary>
     private static string GetFormattedDisplayDuration(Maybe<TimeSpan> duration) =>
-        (duration.HasValue ? duration.Value.TotalSeconds.ToString() : PermanentDisplay).ToString();
+        (duration.HasValue ? duration.Value.TotalSeconds.ToString(CultureInfo.InvariantCulture) : PermanentDisplay).ToString();
 
     private static JsonObject CreateActionNodeWithSingleTestFrom(AutomaticScriptStep step)
     {
@@ -269,10 +270,10 @@ public static class AutomaticScriptExtensions
 
     private static string GetFileExtension(ImageType imageType) => imageType switch
     {
-        ImageType.PNG => ".png",
-        ImageType.JPEG => ".jpeg",
-        ImageType.JPG => ".jpg",
-        ImageType.BMP => ".bmp",
+        ImageType.Png => ".png",
+        ImageType.Jpeg => ".jpeg",
+        ImageType.Jpg => ".jpg",
+        ImageType.Bmp => ".bmp",
         _ => throw new InvalidOperationException($"Image type '{imageType}' not supported.")
     };
 
@@ -486,7 +487,7 @@ public static class AutomaticScriptExtensions
         // "-1" means the item stays on screen until dismissed. Any other value must be a number,
         // or double.Parse throws.
         return durationInSeconds == PermanentDisplay ? Maybe<TimeSpan>.Nothing :
-            TimeSpan.FromSeconds(double.Parse(durationInSeconds.ToString()));
+            TimeSpan.FromSeconds(double.Parse(durationInSeconds.ToString(), CultureInfo.InvariantCulture));
     }
 
     private static JsonObject GetSingleActionNodeIn(JsonObject stepNode) =>

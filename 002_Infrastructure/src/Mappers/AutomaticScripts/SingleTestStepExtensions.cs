@@ -73,13 +73,13 @@ internal static class SingleTestStepExtensions
 			case SingleTestType.DielectricRamp:
 				settingsNode.FillWith(step.GetStep<DielectricRamp>());
 				break;
-			case SingleTestType.RcdNoTrip:
+			case SingleTestType.RCDNoTrip:
 				settingsNode.FillWith(step.GetStep<RCDNoTrip>());
 				break;
-			case SingleTestType.RcdPulse:
+			case SingleTestType.RCDPulse:
 				settingsNode.FillWith(step.GetStep<RCDPulse>());
 				break;
-			case SingleTestType.RcdRamp:
+			case SingleTestType.RCDRamp:
 				settingsNode.FillWith(step.GetStep<RCDRamp>());
 				break;
 			case SingleTestType.LoopImpedance:
@@ -238,9 +238,9 @@ internal static class SingleTestStepExtensions
 			SingleTestType.InsulationSocket => AutomaticScriptStep<InsulationSocket>.FromSingleTestStep(settingsNode.ParseInsulationSocket(), executionCount, stepNotes),
 			SingleTestType.DielectricSingleVoltage => AutomaticScriptStep<DielectricSingleVoltage>.FromSingleTestStep(settingsNode.ParseDielectricSingleVoltage(), executionCount, stepNotes),
 			SingleTestType.DielectricRamp => AutomaticScriptStep<DielectricRamp>.FromSingleTestStep(settingsNode.ParseDielectricRamp(), executionCount, stepNotes),
-			SingleTestType.RcdNoTrip => AutomaticScriptStep<RCDNoTrip>.FromSingleTestStep(settingsNode.ParseRCDNoTrip(), executionCount, stepNotes),
-			SingleTestType.RcdPulse => AutomaticScriptStep<RCDPulse>.FromSingleTestStep(settingsNode.ParseRCDPulse(), executionCount, stepNotes),
-			SingleTestType.RcdRamp => AutomaticScriptStep<RCDRamp>.FromSingleTestStep(settingsNode.ParseRCDRamp(), executionCount, stepNotes),
+			SingleTestType.RCDNoTrip => AutomaticScriptStep<RCDNoTrip>.FromSingleTestStep(settingsNode.ParseRCDNoTrip(), executionCount, stepNotes),
+			SingleTestType.RCDPulse => AutomaticScriptStep<RCDPulse>.FromSingleTestStep(settingsNode.ParseRCDPulse(), executionCount, stepNotes),
+			SingleTestType.RCDRamp => AutomaticScriptStep<RCDRamp>.FromSingleTestStep(settingsNode.ParseRCDRamp(), executionCount, stepNotes),
 			SingleTestType.LoopImpedance => AutomaticScriptStep<LoopImpedance>.FromSingleTestStep(settingsNode.ParseLoopImpedance(), executionCount, stepNotes),
 			SingleTestType.LineImpedance => AutomaticScriptStep<LineImpedance>.FromSingleTestStep(settingsNode.ParseLineImpedance(), executionCount, stepNotes),
 			SingleTestType.PowerSocket => AutomaticScriptStep<PowerSocket>.FromSingleTestStep(settingsNode.ParsePowerSocket(), executionCount, stepNotes),

@@ -16,8 +16,8 @@ public class FakeAutomaticScriptMapper : IAutomaticScriptMapper
         => automaticScriptsStore ??= new()
         {
             new AutomaticScript(
-                Id: "Script 2",
-                Description: "Lorem ipsum dolor sit amet eiusmod tempor incidlerlorem.",
+                name: "Script 2",
+                description: "Lorem ipsum dolor sit amet eiusmod tempor incidlerlorem.",
                 steps: Array.Empty<AutomaticScriptStep>()),
             anAutomaticScript,
         };
@@ -25,8 +25,8 @@ public class FakeAutomaticScriptMapper : IAutomaticScriptMapper
     public FakeAutomaticScriptMapper()
     {
         anAutomaticScript = new AutomaticScript(
-            Id: "Script 1",
-            Description: "Lorem ipsum dolor sit amet eiusmod tempor incidlerlorem.",
+            name: "Script 1",
+            description: "Lorem ipsum dolor sit amet eiusmod tempor incidlerlorem.",
             steps: Array.Empty<AutomaticScriptStep>());
     }
 

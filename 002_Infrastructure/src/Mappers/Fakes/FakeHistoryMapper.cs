@@ -53,11 +53,11 @@ public class FakeHistoryMapper : IHistoryMapper
         for (int i = 0; i < count; i++)
         {
             yield return new TestedObject(
-                Id: $"Object {i}",
-                Description: Maybe.From("Description"),
-                Rfid: Maybe.From("RFID"),
-                Barcode: Maybe.From("Barcode"),
-                Site: site);
+                name: $"Object {i}",
+                description: Maybe.From("Description"),
+                RFID: Maybe.From("RFID"),
+                barcode: Maybe.From("Barcode"),
+                site: site);
         }
     }
 

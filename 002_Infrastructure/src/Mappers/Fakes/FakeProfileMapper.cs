@@ -46,18 +46,18 @@ public class FakeProfileMapper : IProfileMapper
     {
         double thresholdApartSocketsMin = 000.0;
         double thresholdApartSocketsMax = 120.0;
-        var stopCriterion = StopCriterionType.MaxTime;
+        var stopCriterion = StopCriterionType.Timer;
         var maxMeasurementDurationS = 180;
 
         return new ContinuityExternal(
-          current: NominalCurrent.Hundred,
-          thresholdApartSocketsMin: Maybe.From(thresholdApartSocketsMin),
-          thresholdApartSocketsMax: Maybe.From(thresholdApartSocketsMax),
-          thresholdAtTripodMax: Maybe.Nothing,
-          maxMeasurementDuration: Maybe.From(TimeSpan.FromSeconds(maxMeasurementDurationS)),
-          stopCriterion: stopCriterion,
-          wirePreference: WireType.Neutral,
-          wireSection: Maybe.Nothing);
+          selectedNominalCurrent: NominalCurrent._100mA,
+          lowResistanceInOhm: Maybe.From(thresholdApartSocketsMin),
+          highResistanceInOhm: Maybe.From(thresholdApartSocketsMax),
+          compensationResistanceInOhm: Maybe<double>.Nothing,
+          stopCriterionDuration: Maybe.From(TimeSpan.FromSeconds(maxMeasurementDurationS)),
+          stopCriterionType: stopCriterion,
+          wireType: WireType.TwoWires,
+          wiresSection: Maybe<WiresSection>.Nothing);
     }
 
     public IEnumerable<Profile> FindByDevice(Device device)

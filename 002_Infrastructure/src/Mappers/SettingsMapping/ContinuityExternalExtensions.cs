@@ -56,8 +56,8 @@ public static partial class ContinuityExternalExtensions
         // ignored for them.
         node["Rcomp External"] = settings.WireType switch
         {
-            WireType.Rigid => settings.CompensationResistance.ToOhm(),
-            WireType.Flexible => Maybe<double>.Nothing.ToOhm(),
+            WireType.TwoWires => settings.CompensationResistance.ToOhm(),
+            WireType.FourWires => Maybe<double>.Nothing.ToOhm(),
             _ => throw new InvalidOperationException("Invalid Wire Type")
         };
     }
@@ -68,7 +68,7 @@ public static partial class ContinuityExternalExtensions
 
         // Duration is written only for the ByTime criterion and must then be set, or the Value
         // access throws.
-        if (settings.StopCriterionType == StopCriterionType.ByTime)
+        if (settings.StopCriterionType == StopCriterionType.Timer)
         {
             node["Duration External"] = settings.StopCriterionDuration!.Value.ToDuration();
         }
@@ -91,6 +91,9 @@ public static partial class ContinuityExternalExtensions
         return ($"R{noEmptySpaces} Low External", $"R{noEmptySpaces} High External");
     }
 
+    public static ContinuityExternal ParseContinuityExternal(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.AsObject().TryParseContinuityExternal(), ContinuityExternal.CreateWithDefaults);
+
     /// <summary>
     /// Keys are rebuilt from the parsed current, so reading depends on the same "R{current}
     /// Low/High External" naming used by FillWith.
@@ -105,7 +108,7 @@ public static partial class ContinuityExternalExtensions
 
         Maybe<TimeSpan> stopCriterionDuration = Maybe<TimeSpan>.Nothing;
 
-        if (stopCriterionType == StopCriterionType.ByTime)
+        if (stopCriterionType == StopCriterionType.Timer)
         {
             // The duration is read only for ByTime; otherwise it stays Nothing even if "Duration
             // External" is present.
@@ -128,7 +131,7 @@ public static partial class ContinuityExternalExtensions
     {
         var compensationResistance = Maybe<double>.Nothing;
 
-        if (wireType == WireType.Rigid)
+        if (wireType == WireType.TwoWires)
         {
             compensationResistance = node["Rcomp External"]!.ToString().ParseOhm();
         }
@@ -157,7 +160,7 @@ public static partial class ContinuityExternalExtensions
     {
         // "Wires Section" must exist for flexible wires, though its content may still parse to
         // Nothing.
-        return wireType == WireType.Flexible
+        return wireType == WireType.FourWires
             ? node["Wires Section"]!.ToString().ParseOptionalWiresSection()
             : Maybe<WiresSection>.Nothing;
     }

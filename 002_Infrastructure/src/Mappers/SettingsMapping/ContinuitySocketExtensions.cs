@@ -47,7 +47,7 @@ public static partial class ContinuitySocketExtensions
         node["Stop Criterion Socket"] = settings.StopCriterionType.ToNormalized();
 
         // Duration is written only for ByTime, and StopCriterionDuration must then have a value.
-        if (settings.StopCriterionType == StopCriterionType.ByTime)
+        if (settings.StopCriterionType == StopCriterionType.Timer)
         {
             node["Duration Socket"] = settings.StopCriterionDuration!.Value.ToDuration();
         }
@@ -70,6 +70,9 @@ public static partial class ContinuitySocketExtensions
         return ($"R{noEmptySpaces} Low Socket", $"R{noEmptySpaces} High Socket");
     }
 
+    public static ContinuitySocket ParseContinuitySocket(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.AsObject().TryParseContinuitySocket(), ContinuitySocket.CreateWithDefaults);
+
     /// <summary>
     /// Limit keys depend on the parsed "Iout Socket" value, so that field must be read first.
     /// </summary>
@@ -85,7 +88,7 @@ public static partial class ContinuitySocketExtensions
 
         Maybe<TimeSpan> stopCriterionDuration = Maybe<TimeSpan>.Nothing;
 
-        if (stopCriterionType == StopCriterionType.ByTime)
+        if (stopCriterionType == StopCriterionType.Timer)
         {
             // For any criterion other than ByTime the duration stays Nothing, even if "Duration
             // Socket" is present.

@@ -24,6 +24,9 @@ public static partial class DielectricRampExtensions
         settingsNode["T Ramp Down"] = settings.RampDownDuration.ToDuration();
     }
 
+    public static DielectricRamp ParseDielectricRamp(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParseDielectricRamp(), DielectricRamp.CreateWithDefaults);
+
     /// <summary>
     /// Voltages and durations must parse to a value, or the Value access throws; "Stop Criterion"
     /// is written by FillWith but not read here.

@@ -19,6 +19,10 @@ public static partial class DielectricSingleVoltageExtensions
         settingsNode["Stop Criterion"] = settings.StopCriterionType.ToNormalized();
         settingsNode["Duration"] = settings.StopCriterionDuration.ToDuration();
     }
+
+    public static DielectricSingleVoltage ParseDielectricSingleVoltage(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParseDielectricSingleVoltage(), DielectricSingleVoltage.CreateWithDefaults);
+
     /// <summary>
     /// "Stop Criterion" is not read back, so the parsed object gets it only from its constructor.
     /// </summary>

@@ -30,6 +30,9 @@ public static partial class DischargeExtensions
         settingsNode["Duration"] = settings.Duration.ToDuration();
     }
 
+    public static DischargeSocket ParseDischargeSocket(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParseDischargeSocket(), DischargeSocket.CreateWithDefaults);
+
     private static DischargeSocket TryParseDischargeSocket(this JsonNode node)
     {
         var uHigh = node["U High Socket"].ToString().ParseDischargeVoltage();
@@ -86,6 +89,9 @@ public static partial class DischargeExtensions
         // Tripod-suffixed keys.
         settingsNode["T High Tripod"] = settings.MaximumDischargeTime.ToSeconds();
     }
+
+    public static DischargeTripod ParseDischargeTripod(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParseDischargeTripod(), DischargeTripod.CreateWithDefaults);
 
     private static DischargeTripod TryParseDischargeTripod(this JsonNode node)
     {

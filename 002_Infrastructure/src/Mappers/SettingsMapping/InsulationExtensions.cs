@@ -33,6 +33,9 @@ public static partial class InsulationExtensions
         }
     }
 
+    public static InsulationExternal ParseInsulationExternal(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParseInsulationExternal(), InsulationExternal.CreateWithDefaults);
+
     private static InsulationExternal TryParseInsulationExternal(this JsonNode node)
     {
         var uNom = node["Unom External"].ToString().ParseNominalVoltage();
@@ -102,6 +105,9 @@ public static partial class InsulationExtensions
             insulationNode["Duration Socket"] = settings.StopCriterionDuration.Value.ToDuration();
         }
     }
+
+    public static InsulationSocket ParseInsulationSocket(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.AsObject().TryParseInsulationSocket(), InsulationSocket.CreateWithDefaults);
 
     /// <summary>
     /// Takes a JsonObject while the other settings parsers take a JsonNode; callers already pass

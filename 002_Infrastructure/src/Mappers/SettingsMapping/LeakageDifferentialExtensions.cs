@@ -34,6 +34,9 @@ public static partial class LeakageDifferentialExtensions
         }
     }
 
+    public static LeakageDifferentialSocket ParseLeakageDifferentialSocket(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParseLeakageDifferentialSocket(), LeakageDifferentialSocket.CreateWithDefaults);
+
     private static LeakageDifferentialSocket TryParseLeakageDifferentialSocket(this JsonNode node)
     {
         var low = node["I Socket Diff Low"].ToString().ParseAmpere();
@@ -104,6 +107,9 @@ public static partial class LeakageDifferentialExtensions
             settingsNode["Duration Diff Clamp"] = settings.StopCriterionDuration.Value.ToDuration();
         }
     }
+
+    public static LeakageDifferentialClamp ParseLeakageDifferentialClamp(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParseLeakageDifferentialClamp(), LeakageDifferentialClamp.CreateWithDefaults);
 
     private static LeakageDifferentialClamp TryParseLeakageDifferentialClamp(this JsonNode node)
     {

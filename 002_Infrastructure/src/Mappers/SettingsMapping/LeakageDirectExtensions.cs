@@ -36,6 +36,9 @@ public static partial class LeakageDirectExtensions
         }
     }
 
+    public static LeakageDirectSocket ParseLeakageDirectSocket(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParseLeakageDirectSocket(), LeakageDirectSocket.CreateWithDefaults);
+
     private static LeakageDirectSocket TryParseLeakageDirectSocket(this JsonNode node)
     {
         var low = node["I Socket Dir Low"].ToString().ParseAmpere();
@@ -103,6 +106,9 @@ public static partial class LeakageDirectExtensions
             settingsNode["Duration Direct Clamp"] = settings.StopCriterionDuration.Value.ToDuration();
         }
     }
+
+    public static LeakageDirectClamp ParseLeakageDirectClamp(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParseLeakageDirectClamp(), LeakageDirectClamp.CreateWithDefaults);
 
     private static LeakageDirectClamp TryParseLeakageDirectClamp(this JsonNode node)
     {

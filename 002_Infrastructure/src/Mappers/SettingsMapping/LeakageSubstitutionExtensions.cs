@@ -21,11 +21,14 @@ public static partial class LeakageSubstitutionExtensions
         settingsNode["Stop Criterion Substitution"] = settings.StopCriterionType.ToNormalized();
         // The duration key is written only for a time-based stop criterion, and
         // StopCriterionDuration must then hold a value or the forced Value access fails.
-        if (settings.StopCriterionType == StopCriterionType.Time)
+        if (settings.StopCriterionType == StopCriterionType.Timer)
         {
             settingsNode["Duration Substitution"] = settings.StopCriterionDuration!.Value.ToDuration();
         }
     }
+
+    public static LeakageSubstitution ParseLeakageSubstitution(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParseLeakageSubstitution(), LeakageSubstitution.CreateWithDefaults);
 
     /// <summary>
     /// Reads back the keys written by FillWith; the duration is read only when the stop criterion
@@ -37,7 +40,7 @@ public static partial class LeakageSubstitutionExtensions
         Maybe<double> HighThresholdCurrent = node["I Subs High"].ToString().ParseAmpere();
         StopCriterionType StopCriterionType = node["Stop Criterion Substitution"].ToString().ParseStopCriterion();
         Maybe<TimeSpan> StopCriterionDuration = Maybe<TimeSpan>.Nothing;
-        if (StopCriterionType == StopCriterionType.Time)
+        if (StopCriterionType == StopCriterionType.Timer)
         {
             // Here the duration is required: ParseDuration's result is unwrapped with Value, so a
             // missing or unparsable "Duration Substitution" fails instead of yielding Nothing.

@@ -63,7 +63,7 @@ public static partial class LineImpedanceExtensions
     {
         // The short-circuit current threshold is written with precision 3, unlike the other unit
         // conversions here.
-        settingsNode["Ik High"] = settings.IkThresholdInA.ToAmpere(precision: 3);
+        settingsNode["Ik High"] = settings.IkThresholdInA.ToAmpere(maxPrecision: 3);
     }
 
     private static void FillIsc(this JsonNode settingsNode, LineImpedance settings)
@@ -84,6 +84,9 @@ public static partial class LineImpedanceExtensions
         settingsNode["Rl-lead"] = settings.L_LeadInOhm.ToOhm();
         settingsNode["Rn-lead"] = settings.N_LeadInOhm.ToOhm();
     }
+
+    public static LineImpedance ParseLineImpedance(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParseLineImpedance(), LineImpedance.CreateWithDefaults);
 
     /// <summary>
     /// Mirrors FillWith: each threshold is read only for its own limit selection and becomes
@@ -138,7 +141,7 @@ public static partial class LineImpedanceExtensions
     private static (LeadCompensationUsage, Maybe<double>, Maybe<double>) GetLeadCompensationUsage(this JsonNode node) {
         LeadCompensationUsage L_PE_UsageSelection = node["Lead Compensation"].ToString().ParseLeadCompensationUsage();
         
-        if (L_PE_UsageSelection == LeadCompensationUsage.Disabled)
+        if (L_PE_UsageSelection == LeadCompensationUsage.Default)
         {
             return (L_PE_UsageSelection, Maybe<double>.Nothing, Maybe<double>.Nothing);
         }
@@ -147,7 +150,7 @@ public static partial class LineImpedanceExtensions
         Maybe<double> N_LeadInOhm = node["Rn-lead"].ToString().ParseOhm();
 
         // Any usage other than Disabled is reported as Enabled.
-        return (LeadCompensationUsage.Enabled, L_LeadInOhm, N_LeadInOhm);
+        return (LeadCompensationUsage.UserDefined, L_LeadInOhm, N_LeadInOhm);
     }
 
     /// <summary>
@@ -156,7 +159,7 @@ public static partial class LineImpedanceExtensions
     /// </summary>
     private static LineImpedance CreateLineImpedance(FaultVoltageLimit faultVoltageLimit, Maybe<LineImpedanceLimitSelection> limitSelection, Maybe<double> ZiThresholdInOhm, Maybe<double> IkThresholdInA, Maybe<FuseSelection> fuseSelection, (LeadCompensationUsage, Maybe<double>, Maybe<double>) leadCompensation)
     {
-        if (leadCompensation.Item1 == LeadCompensationUsage.Disabled) {
+        if (leadCompensation.Item1 == LeadCompensationUsage.Default) {
             return new LineImpedance(limitSelection, ZiThresholdInOhm, IkThresholdInA, fuseSelection, faultVoltageLimit);
         }
         return new LineImpedance(limitSelection, ZiThresholdInOhm, IkThresholdInA, fuseSelection, faultVoltageLimit, leadCompensation.Item2, leadCompensation.Item3);

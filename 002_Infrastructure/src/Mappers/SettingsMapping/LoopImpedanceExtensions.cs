@@ -86,7 +86,7 @@ public static partial class LoopImpedanceExtensions
     {
         string IkKey = GetThresholdKeyFor("Ik", settings);
         // The Ik threshold is written with precision 3, as in the line impedance mapping.
-        settingsNode[IkKey] = settings.IkThresholdInA.ToAmpere(precision: 3);
+        settingsNode[IkKey] = settings.IkThresholdInA.ToAmpere(maxPrecision: 3);
     }
 
     private static void FillIsc(this JsonNode settingsNode, LoopImpedance settings)
@@ -108,6 +108,9 @@ public static partial class LoopImpedanceExtensions
         settingsNode["Rn-lead"] = settings.N_LeadInOhm.ToOhm();
         settingsNode["Rpe-lead"] = settings.PE_LeadInOhm.ToOhm();
     }
+
+    public static LoopImpedance ParseLoopImpedance(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParseLoopImpedance(), LoopImpedance.CreateWithDefaults);
 
     /// <summary>
     /// Reads the test current first, because the Zs and Ik threshold keys depend on the stored
@@ -164,7 +167,7 @@ public static partial class LoopImpedanceExtensions
     private static (LeadCompensationUsage, Maybe<double>, Maybe<double>, Maybe<double>) GetLeadCompensationUsage(this JsonNode node) {
         LeadCompensationUsage leadCompensationUsage = node["Lead Compensation"].ToString().ParseLeadCompensationUsage();
         
-        if (leadCompensationUsage == LeadCompensationUsage.Disabled)
+        if (leadCompensationUsage == LeadCompensationUsage.Default)
         {
             return (leadCompensationUsage, Maybe<double>.Nothing, Maybe<double>.Nothing, Maybe<double>.Nothing);
         }
@@ -173,7 +176,7 @@ public static partial class LoopImpedanceExtensions
         Maybe<double> N_LeadInOhm = node["Rn-lead"].ToString().ParseOhm();
         Maybe<double> PE_LeadInOhm = node["Rpe-lead"].ToString().ParseOhm();
 
-        return (LeadCompensationUsage.Enabled, L_LeadInOhm, N_LeadInOhm, PE_LeadInOhm);
+        return (LeadCompensationUsage.UserDefined, L_LeadInOhm, N_LeadInOhm, PE_LeadInOhm);
     }
 
     /// <summary>
@@ -182,7 +185,7 @@ public static partial class LoopImpedanceExtensions
     /// </summary>
     private static LoopImpedance CreateLoopImpedance(TestCurrent testCurrent, FaultVoltageLimit faultVoltageLimit, Maybe<LoopImpedanceLimitSelection> limitSelection, Maybe<double> ZsThresholdInOhm, Maybe<double> IkThresholdInA, Maybe<FuseSelection> fuseSelection, (LeadCompensationUsage, Maybe<double>, Maybe<double>, Maybe<double>) leadCompensation)
     {
-        if (leadCompensation.Item1 == LeadCompensationUsage.Disabled) {
+        if (leadCompensation.Item1 == LeadCompensationUsage.Default) {
             return new LoopImpedance(testCurrent, limitSelection, ZsThresholdInOhm, IkThresholdInA, fuseSelection, faultVoltageLimit);
         }
         return new LoopImpedance(testCurrent, limitSelection, ZsThresholdInOhm, IkThresholdInA, fuseSelection, faultVoltageLimit, leadCompensation.Item2, leadCompensation.Item3, leadCompensation.Item4);

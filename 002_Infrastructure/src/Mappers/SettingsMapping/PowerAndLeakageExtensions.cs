@@ -33,11 +33,14 @@ public static partial class PowerAndLeakageExtensions
         settingsNode["Stop Criterion"] = settings.StopCriterionType.ToString();
         // Duration is written only for the Duration stop criterion; StopCriterionDuration.Value
         // assumes the duration is present in that case.
-        if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Duration)
+        if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer)
         {
             settingsNode["Duration"] = settings.StopCriterionDuration.Value.ToDuration();
         }
     }
+
+    public static Domain.Models.SingleTests.PowerAndLeakage ParsePowerAndLeakage(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParsePowerAndLeakage(), Domain.Models.SingleTests.PowerAndLeakage.CreateWithDefaults);
 
     /// <summary>
     /// Every key is read unconditionally except Delay and Duration, so a missing key fails at
@@ -66,7 +69,7 @@ public static partial class PowerAndLeakageExtensions
 
         var stopCriterion = node["Stop Criterion"].ToString().ParseStopCriterion();
         Maybe<TimeSpan> duration = Maybe<TimeSpan>.Nothing;
-        if (stopCriterion == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Duration)
+        if (stopCriterion == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer)
         {
             // Takes .Value from ParseDuration and rewraps it, so a duration that does not parse
             // fails here instead of becoming Nothing.

@@ -25,11 +25,14 @@ public static partial class PowerExtensions
         // Stop criterion is written with ToNormalized here but with ToString in the
         // power-and-leakage writer; ParseStopCriterion must accept what each writer produces.
         settingsNode["Stop Criterion Socket"] = settings.StopCriterionType.ToNormalized();
-        if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Duration)
+        if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer)
         {
             settingsNode["Duration Socket"] = settings.StopCriterionDuration.Value.ToDuration();
         }
     }
+
+    public static PowerSocket ParsePowerSocket(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParsePowerSocket(), PowerSocket.CreateWithDefaults);
 
     /// <summary>
     /// The local names do not follow the quantities: iLow/iHigh hold apparent power and sLow/sHigh
@@ -45,7 +48,7 @@ public static partial class PowerExtensions
         var sHigh = node["I High Socket"].ToString().ParseAmpere();
         var stopCriterion = node["Stop Criterion Socket"].ToString().ParseStopCriterion();
         Common.Maybe<TimeSpan> duration = Common.Maybe<TimeSpan>.Nothing;
-        if (stopCriterion == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Duration)
+        if (stopCriterion == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer)
         {
             // Duration is required when the criterion is Duration; .Value fails if it does not
             // parse.
@@ -99,11 +102,14 @@ public static partial class PowerExtensions
         settingsNode["I High Clamp"] = settings.CurrentLimitHigh.ToAmpere(5);
 
         settingsNode["Stop Criterion Clamp"] = settings.StopCriterionType.ToNormalized();
-        if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Duration)
+        if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer)
         {
             settingsNode["Duration Clamp"] = settings.StopCriterionDuration.Value.ToDuration();
         }
     }
+
+    public static Domain.Models.SingleTests.PowerClamp ParsePowerClamp(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParsePowerClamp(), Domain.Models.SingleTests.PowerClamp.CreateWithDefaults);
 
     /// <summary>
     /// Network is read first because it selects which power keys to read; thresholds stored under
@@ -123,7 +129,7 @@ public static partial class PowerExtensions
 
         var stopCriterion = node["Stop Criterion Clamp"].ToString().ParseStopCriterion();
         Common.Maybe<TimeSpan> duration = Common.Maybe<TimeSpan>.Nothing;
-        if (stopCriterion == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Duration)
+        if (stopCriterion == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer)
         {
             duration = Common.Maybe<TimeSpan>.From(node["Duration Clamp"].ToString().ParseDuration().Value);
         }
@@ -136,7 +142,7 @@ public static partial class PowerExtensions
     /// Only Mono maps to "Single"; every other network value maps to "Three".
     /// </summary>
     static string GetNetworkIdFor(Domain.Models.SingleTests.SharedTypes.ElectricalNetwork network)
-        => network == Domain.Models.SingleTests.SharedTypes.ElectricalNetwork.Mono ? "Single" : "Three";
+        => network == Domain.Models.SingleTests.SharedTypes.ElectricalNetwork.SinglePhase ? "Single" : "Three";
 
     /// <summary>
     /// Reads the same measured keys as the socket result, including voltage "Ul-n" and "Cos Phi".

@@ -29,6 +29,9 @@ public static class ProfilePreferencesExtensions
         preferencesNode["Brightness"] = preferences.Brightness;
     }
 
+    public static ProfilePreferences ParseProfilePreferences(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.AsObject().TryParseProfilePreferences(), ProfilePreferences.CreateWithDefaults);
+
     /// <summary>
     /// Any missing key makes its indexer return null. The following ToString call then throws, so
     /// one absent field fails the whole record.

@@ -27,7 +27,7 @@ public static partial class RCDNoTripExtensions
         // Idn-var holds a real current only for the Variable selection. For any other selection an
         // empty value is written with a different precision (3 instead of 5), and it is never read
         // back.
-        var isCurrentVariable = settings.SelectedTrippingCurrent == RCDTrippingCurrent.Variable;
+        var isCurrentVariable = settings.SelectedTrippingCurrent == RCDTrippingCurrent.UserDefined;
         settingsNode["Idn-var"] = isCurrentVariable
             ? settings.VariableCurrent.ToAmpere(5)
             : Maybe<double>.Nothing.ToAmpere(3);
@@ -36,6 +36,9 @@ public static partial class RCDNoTripExtensions
         settingsNode["Time Delay"] = settings.RcdTimeDelay.ToNormalized();
         settingsNode["Ul"] = settings.FaultVoltageLimit.ToNormalized();
     }
+
+    public static RCDNoTrip ParseRCDNoTrip(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParseRCDNoTrip(), RCDNoTrip.CreateWithDefaults);
 
     /// <summary>
     /// Reads the same keys that FillWith writes. The null-forgiving indexers make any absent key
@@ -50,7 +53,7 @@ public static partial class RCDNoTripExtensions
 
         // Idn-var is read only when the selection is Variable. For other selections its stored
         // content is ignored, so it may be empty or stale.
-        var isVariableCurrent = selectedTrippingCurrent == RCDTrippingCurrent.Variable;
+        var isVariableCurrent = selectedTrippingCurrent == RCDTrippingCurrent.UserDefined;
         var variableCurrent = isVariableCurrent
             ? node["Idn-var"]!.ToString().ParseAmpere()
             : Maybe<double>.Nothing;

@@ -26,7 +26,7 @@ public static partial class RCDPulseExtensions
 
         // Only the Variable selection stores a real current. Otherwise an empty value with 3-digit
         // precision is written and never read back.
-        var isCurrentVariable = settings.SelectedTrippingCurrent == RCDTrippingCurrent.Variable;
+        var isCurrentVariable = settings.SelectedTrippingCurrent == RCDTrippingCurrent.UserDefined;
         settingsNode["Idn-var"] = isCurrentVariable
             ? settings.VariableCurrent.ToAmpere(5)
             : Maybe<double>.Nothing.ToAmpere(3);
@@ -35,6 +35,9 @@ public static partial class RCDPulseExtensions
         settingsNode["Time Delay"] = settings.RcdTimeDelay.ToNormalized();
         settingsNode["Ul"] = settings.FaultVoltageLimit.ToNormalized();
     }
+
+    public static RCDPulse ParseRCDPulse(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParseRCDPulse(), RCDPulse.CreateWithDefaults);
 
     /// <summary>
     /// Mirror of FillWith. Any missing key throws through the null-forgiving indexer, so the caller
@@ -48,7 +51,7 @@ public static partial class RCDPulseExtensions
         var selectedTrippingCurrent = node["Idn Selection"]!.ToString().ParseRCDTrippingCurrent();
 
         // Idn-var is consulted only for the Variable selection, matching how FillWith fills it.
-        var isVariableCurrent = selectedTrippingCurrent == RCDTrippingCurrent.Variable;
+        var isVariableCurrent = selectedTrippingCurrent == RCDTrippingCurrent.UserDefined;
         var variableCurrent = isVariableCurrent
             ? node["Idn-var"]!.ToString().ParseAmpere()
             : Maybe<double>.Nothing;

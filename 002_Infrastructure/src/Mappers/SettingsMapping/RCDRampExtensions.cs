@@ -25,7 +25,7 @@ public static partial class RCDRampExtensions
 
         // The variable current is stored only when the Variable selection is active. Other
         // selections write an empty value at 3-digit precision.
-        var isCurrentVariable = settings.SelectedTrippingCurrent == RCDTrippingCurrent.Variable;
+        var isCurrentVariable = settings.SelectedTrippingCurrent == RCDTrippingCurrent.UserDefined;
         settingsNode["Idn-var"] = isCurrentVariable
             ? settings.VariableCurrent.ToAmpere(5)
             : Maybe<double>.Nothing.ToAmpere(3);
@@ -34,6 +34,9 @@ public static partial class RCDRampExtensions
         settingsNode["Time Delay"] = settings.RcdTimeDelay.ToNormalized();
         settingsNode["Ul"] = settings.FaultVoltageLimit.ToNormalized();
     }
+
+    public static RCDRamp ParseRCDRamp(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParseRCDRamp(), RCDRamp.CreateWithDefaults);
 
     /// <summary>
     /// Parses exactly the keys FillWith writes. Any absent key throws.
@@ -46,7 +49,7 @@ public static partial class RCDRampExtensions
 
         // Idn-var is read only for the Variable selection, so its content is ignored for other
         // selections.
-        var isVariableCurrent = selectedTrippingCurrent == RCDTrippingCurrent.Variable;
+        var isVariableCurrent = selectedTrippingCurrent == RCDTrippingCurrent.UserDefined;
         var variableCurrent = isVariableCurrent
             ? node["Idn-var"]!.ToString().ParseAmpere()
             : Maybe<double>.Nothing;

@@ -35,11 +35,14 @@ public static partial class TouchLeakageExtensions
         settingsNode["Stop Criterion Socket"] = settings.StopCriterionType.ToNormalized();
         // StopCriterionDuration is unwrapped only when the criterion is Time. For other criteria
         // no duration key is added, and any earlier one is left in place.
-        if (settings.StopCriterionType == StopCriterionType.Time)
+        if (settings.StopCriterionType == StopCriterionType.Timer)
         {
             settingsNode["Duration Socket"] = settings.StopCriterionDuration.Value.ToDuration();
         }
     }
+
+    public static TouchLeakageSocket ParseTouchLeakageSocket(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParseTouchLeakageSocket(), TouchLeakageSocket.CreateWithDefaults);
 
     /// <summary>
     /// Mirror of the socket FillWith. Conditional keys are read only under the same conditions that
@@ -69,7 +72,7 @@ public static partial class TouchLeakageExtensions
         var durationSocket = Maybe<TimeSpan>.Nothing;
         // The duration key is required only for the Time criterion. For other criteria it may be
         // missing without failing the parse.
-        if (stopCriterion == StopCriterionType.Time)
+        if (stopCriterion == StopCriterionType.Timer)
         {
             // A duration that parses to null throws at ".Value", so a Time criterion always
             // carries a concrete duration.
@@ -114,11 +117,14 @@ public static partial class TouchLeakageExtensions
         settingsNode["Standard Tripod"] = settings.Standard.ToNormalized();
         settingsNode["Stop Criterion Tripod"] = settings.StopCriterionType.ToNormalized();
         // The duration is written only for the Time criterion, mirroring the read side.
-        if (settings.StopCriterionType == StopCriterionType.Time)
+        if (settings.StopCriterionType == StopCriterionType.Timer)
         {
             settingsNode["Duration Tripod"] = settings.StopCriterionDuration.Value.ToDuration();
         }
     }
+
+    public static TouchLeakageTripod ParseTouchLeakageTripod(this JsonNode node)
+        => SettingsExtensions.ParseOrDefault(() => node.TryParseTouchLeakageTripod(), TouchLeakageTripod.CreateWithDefaults);
 
     /// <summary>
     /// Reads the same tripod keys as FillWith. The duration is required only when the criterion is
@@ -134,7 +140,7 @@ public static partial class TouchLeakageExtensions
 
         var stopCriterion = node["Stop Criterion Tripod"]!.ToString().ParseStopCriterion();
         var durationSocket = Maybe<TimeSpan>.Nothing;
-        if (stopCriterion == StopCriterionType.Time)
+        if (stopCriterion == StopCriterionType.Timer)
         {
             // A null parsed duration throws here, so a Time criterion never yields an empty
             // duration.
