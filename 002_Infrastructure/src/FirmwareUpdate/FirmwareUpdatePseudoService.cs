@@ -12,10 +12,11 @@ namespace Infrastructure.FirmwareUpdate;
 /// Provides functionality to check for and install firmware updates on devices.
 /// </summary>
 /// <param name="connectionGateway">The connection gateway used to communicate with devices during the update process.</param>
-public class FirmwareUpdatePseudoService(ConnectionGateway connectionGateway) : IFirmwareUpdateService
+/// <param name="firmwareUpdateServerContext">Supplies the base address of the update server.</param>
+public class FirmwareUpdatePseudoService(ConnectionGateway connectionGateway, IFirmwareUpdateServerContext firmwareUpdateServerContext) : IFirmwareUpdateService
 {
-    private const string UpdateInfoUrl = "https://updates.example/device/firmware/firmware-version";
-    private const string UpdateZipUrl = "https://updates.example/device/firmware/firmware.zip";
+    private readonly string UpdateInfoUrl = firmwareUpdateServerContext.FirmwareUpdateServerAddress.TrimEnd('/') + "/firmware-version";
+    private readonly string UpdateZipUrl = firmwareUpdateServerContext.FirmwareUpdateServerAddress.TrimEnd('/') + "/firmware.zip";
 
     private readonly ConnectionGateway connectionGateway = connectionGateway ?? throw new ArgumentNullException(nameof(connectionGateway));
 
@@ -37,7 +38,7 @@ public class FirmwareUpdatePseudoService(ConnectionGateway connectionGateway) : 
         };
     }
 
-    private static string GetLatestVersionNumber()
+    private string GetLatestVersionNumber()
     {
         Log.Debug("Getting latest firmware version number");
         using var httpClient = new HttpClient();
@@ -112,7 +113,7 @@ public class FirmwareUpdatePseudoService(ConnectionGateway connectionGateway) : 
         Directory.Delete(unzippedDirectoryPath, true);
     }
 
-    private static string DownloadUpdateZipFile()
+    private string DownloadUpdateZipFile()
     {
         Log.Debug("Downloading firmware update zip file");
         var zipPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
