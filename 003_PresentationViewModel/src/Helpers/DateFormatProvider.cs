@@ -22,9 +22,9 @@ public static class DateFormatProvider
     {
         return dateFormat switch
         {
-            DateFormat.DDMMYYYY => Languages.Resources.DDMMYYYY,
-            DateFormat.MMDDYYYY => Languages.Resources.MMDDYYYY,
-            DateFormat.YYYYMMDD => Languages.Resources.YYYYMMDD,
+            DateFormat.DayMonthYear => Languages.Resources.DDMMYYYY,
+            DateFormat.MonthDayYear => Languages.Resources.MMDDYYYY,
+            DateFormat.YearMonthDay => Languages.Resources.YYYYMMDD,
             _ => throw new ArgumentOutOfRangeException(nameof(dateFormat), dateFormat, null)
         };
     }
@@ -36,17 +36,17 @@ public static class DateFormatProvider
     {
         if (dateFormat == Languages.Resources.DDMMYYYY)
         {
-            return DateFormat.DDMMYYYY;
+            return DateFormat.DayMonthYear;
         }
 
         if (dateFormat == Languages.Resources.MMDDYYYY)
         {
-            return DateFormat.MMDDYYYY;
+            return DateFormat.MonthDayYear;
         }
 
         if (dateFormat == Languages.Resources.YYYYMMDD)
         {
-            return DateFormat.YYYYMMDD;
+            return DateFormat.YearMonthDay;
         }
 
         throw new ArgumentException($"Invalid date format resource: {dateFormat}", nameof(dateFormat));

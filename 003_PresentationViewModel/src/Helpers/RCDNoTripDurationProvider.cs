@@ -19,8 +19,8 @@ public static class RCDNoTripDurationProvider
     {
         return duration switch
         {
-            RCDNoTripDuration.Duration_1s => OneSecond,
-            RCDNoTripDuration.Duration_2s => TwoSeconds,
+            RCDNoTripDuration.OneSecond => OneSecond,
+            RCDNoTripDuration.TwoSeconds => TwoSeconds,
             _ => throw new ArgumentOutOfRangeException(nameof(duration), duration, null)
         };
     }

@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Resources;
+using Presentation.ViewModel.ViewModels;
 
 namespace Presentation.ViewModel.Languages;
 

@@ -20,7 +20,6 @@ using Presentation.ViewModel.ViewModels;
 using Presentation.ViewModel.ViewModels.Common;
 using Presentation.ViewModel.ViewModels.MainWindow;
 using Presentation.ViewModel.ViewModels.Update;
-using Presentation.ViewModel.ViewModelProvider.Interfaces;
 
 namespace Presentation.ViewModel.ViewModelProvider
 {

@@ -310,7 +310,7 @@ namespace Presentation.ViewModel.ViewModels
 
         private Maybe<string> GetImportAutomaticScriptFile()
         {
-            return openFileDialog.OpenFileDialog(Resources.SelectAutomaticScriptImportFile, Resources.AutomaticScriptFile, importExportAutomaticScriptContext.DefaultFileLocation, importExportAutomaticScriptContext.FileExtension);
+            return openFileDialog.OpenFileDialog(Resources.SelectAutomaticScriptImportFile, Resources.AutomaticScriptFile, importExportAutomaticScriptContext.DefaultFileLocation, [importExportAutomaticScriptContext.FileExtension]);
         }
 
         private void ImportAutomaticScriptAsync(string folderPath)

@@ -16,6 +16,7 @@ using Presentation.ViewModel.Helpers;
 using Presentation.ViewModel.Languages;
 using Presentation.ViewModel.ViewModels.Common;
 using Domain.Application.Providers;
+using Resources = Presentation.ViewModel.Languages.Resources;
 
 namespace Presentation.ViewModel.ViewModels
 {
@@ -589,7 +590,7 @@ namespace Presentation.ViewModel.ViewModels
                 Resources.SelectProfileImportFile,
                 Resources.ProfileFile,
                 importExportProfileContext.DefaultFileLocation,
-                importExportProfileContext.FileExtension);
+                [importExportProfileContext.FileExtension]);
         }
 
         private void ImportProfileAsync(string filePath)

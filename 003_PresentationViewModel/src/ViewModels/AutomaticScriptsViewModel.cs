@@ -1,4 +1,3 @@
-using Common.Configuration;
 using Common.Logging;
 using Domain.Application.Services;
 using Domain.Exceptions;

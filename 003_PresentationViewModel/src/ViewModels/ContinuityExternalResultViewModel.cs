@@ -57,12 +57,12 @@ namespace Presentation.ViewModel.ViewModels
                     GetMeasurementMode(),
                 };
 
-                if (settings.WireType == WireType.TwoWire)
+                if (settings.WireType == WireType.TwoWires)
                 {
                     thresholdList.Add(GetCompensationResistance());
                 }
 
-                if (settings.WireType == WireType.FourWire)
+                if (settings.WireType == WireType.FourWires)
                 {
                     thresholdList.Add(GetDeltaU());
                     thresholdList.Add(GetWiresSection());
@@ -72,7 +72,7 @@ namespace Presentation.ViewModel.ViewModels
 
                 // Duration is only listed for a timed stop criterion, because it has no meaning
                 // for the other criteria.
-                if (settings.StopCriterionType == StopCriterionType.Timed)
+                if (settings.StopCriterionType == StopCriterionType.Timer)
                 {
                     thresholdList.Add(GetStopCriterionDuration());
                 }

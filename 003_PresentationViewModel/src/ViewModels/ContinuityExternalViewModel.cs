@@ -112,19 +112,19 @@ namespace Presentation.ViewModel.ViewModels
 
         public string FourWiresText => Resources.FourWires;
 
-        public string _0_5mmSquareText => WiresSectionProvider.ToResourceString(WiresSection.SqMm0_5);
+        public string _0_5mmSquareText => WiresSectionProvider.ToResourceString(WiresSection._0_5mm);
 
-        public string _0_75mmSquareText => WiresSectionProvider.ToResourceString(WiresSection.SqMm0_75);
+        public string _0_75mmSquareText => WiresSectionProvider.ToResourceString(WiresSection._0_75mm);
 
-        public string _1mmSquareText => WiresSectionProvider.ToResourceString(WiresSection.SqMm1);
+        public string _1mmSquareText => WiresSectionProvider.ToResourceString(WiresSection._1mm);
 
-        public string _1_5mmSquareText => WiresSectionProvider.ToResourceString(WiresSection.SqMm1_5);
+        public string _1_5mmSquareText => WiresSectionProvider.ToResourceString(WiresSection._1_5mm);
 
-        public string _2_5mmSquareText => WiresSectionProvider.ToResourceString(WiresSection.SqMm2_5);
+        public string _2_5mmSquareText => WiresSectionProvider.ToResourceString(WiresSection._2_5mm);
 
-        public string _4mmSquareText => WiresSectionProvider.ToResourceString(WiresSection.SqMm4);
+        public string _4mmSquareText => WiresSectionProvider.ToResourceString(WiresSection._4mm);
 
-        public string _6mmSquareAndUpText => WiresSectionProvider.ToResourceString(WiresSection.SqMm6AndUp);
+        public string _6mmSquareAndUpText => WiresSectionProvider.ToResourceString(WiresSection._6mmAndUp);
 
         public string DeltaUText => Resources.DeltaU;
 
@@ -888,7 +888,7 @@ namespace Presentation.ViewModel.ViewModels
         {
             if (IsDurationChecked)
             {
-                return StopCriterionType.Duration;
+                return StopCriterionType.Timer;
             }
             else if (IsManualChecked)
             {
@@ -934,31 +934,31 @@ namespace Presentation.ViewModel.ViewModels
         {
             if (IsWiresSection0_5mmSelected)
             {
-                return WiresSection.SqMm0_5;
+                return WiresSection._0_5mm;
             }
             else if (IsWiresSection0_75mmSelected)
             {
-                return WiresSection.SqMm0_75;
+                return WiresSection._0_75mm;
             }
             else if (IsWiresSection1mmSelected)
             {
-                return WiresSection.SqMm1;
+                return WiresSection._1mm;
             }
             else if (IsWiresSection1_5mmSelected)
             {
-                return WiresSection.SqMm1_5;
+                return WiresSection._1_5mm;
             }
             else if (IsWiresSection2_5mmSelected)
             {
-                return WiresSection.SqMm2_5;
+                return WiresSection._2_5mm;
             }
             else if (IsWiresSection4mmSelected)
             {
-                return WiresSection.SqMm4;
+                return WiresSection._4mm;
             }
             else if (IsWiresSection6mmAndUpSelected)
             {
-                return WiresSection.SqMm6AndUp;
+                return WiresSection._6mmAndUp;
             }
 
             throw new InvalidSingleTestTypeInputException(string.Format(Resources.InvalidFieldInSingleTest, Resources.WiresSection, Resources.ContinuityExternal), SingleTestType.ContinuityExternal);
@@ -1131,13 +1131,13 @@ namespace Presentation.ViewModel.ViewModels
                 IsWiresSectionChecked = true;
 
                 WiresSection wiresSection = continuityExternal.WiresSection.Value;
-                IsWiresSection0_5mmSelected = wiresSection == WiresSection.SqMm0_5;
-                IsWiresSection0_75mmSelected = wiresSection == WiresSection.SqMm0_75;
-                IsWiresSection1mmSelected = wiresSection == WiresSection.SqMm1;
-                IsWiresSection1_5mmSelected = wiresSection == WiresSection.SqMm1_5;
-                IsWiresSection2_5mmSelected = wiresSection == WiresSection.SqMm2_5;
-                IsWiresSection4mmSelected = wiresSection == WiresSection.SqMm4;
-                IsWiresSection6mmAndUpSelected = wiresSection == WiresSection.SqMm6AndUp;
+                IsWiresSection0_5mmSelected = wiresSection == WiresSection._0_5mm;
+                IsWiresSection0_75mmSelected = wiresSection == WiresSection._0_75mm;
+                IsWiresSection1mmSelected = wiresSection == WiresSection._1mm;
+                IsWiresSection1_5mmSelected = wiresSection == WiresSection._1_5mm;
+                IsWiresSection2_5mmSelected = wiresSection == WiresSection._2_5mm;
+                IsWiresSection4mmSelected = wiresSection == WiresSection._4mm;
+                IsWiresSection6mmAndUpSelected = wiresSection == WiresSection._6mmAndUp;
             }
             else
             {

@@ -69,7 +69,7 @@ public class ContinuitySocketResultViewModel : SingleTestResultViewModel
 
             // The duration row only means something for a duration stop criterion, so it is added
             // only in that case and the list grows from five rows to six.
-            if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Duration)
+            if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer)
             {
                 result.Add(new KeyValuePair<string, string>(StopCriterionDurationTitle, StopCriterionDuration));
             }

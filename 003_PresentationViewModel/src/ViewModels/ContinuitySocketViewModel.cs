@@ -565,7 +565,7 @@ public class ContinuitySocketViewModel : SingleTestViewModel<ContinuitySocket>
     {
         // Duration takes priority over manual if both are checked. If neither is checked, an
         // exception is thrown.
-        if (IsDurationChecked) return StopCriterionType.Duration;
+        if (IsDurationChecked) return StopCriterionType.Timer;
         if (IsManualChecked) return StopCriterionType.Manual;
 
         throw new InvalidSingleTestTypeInputException(

@@ -57,7 +57,7 @@ namespace Presentation.ViewModel.ViewModels
         public string UpdateSourceText => Resources.UpdateSource;
         public string InternetText => Resources.Internet;
         public string MyComputerText => Resources.MyComputer;
-        public string VersionOnMiriFenServersText => Resources.VersionOnMiriFenServers;
+        public string VersionOnMiriFenServersText => Resources.VersionOnGarlevoQualevelServers;
         public string VerificationInProgressText => Resources.VerificationInProgress;
         public string DownloadAndUpdateText => Resources.DownloadAndUpdate;
         public string YourEmbeddedSoftwareIsAlreadyUpToDateText => Resources.YourEmbeddedSoftwareIsAlreadyUpToDate;

@@ -531,7 +531,7 @@ public class DeviceViewModel : ViewModel
 
     private void ShowUpdateDialog()
     {
-        deviceUpdateDialog.Show(Device, mandatoryUpdate: true);
+        deviceUpdateDialog.Show(Device, forceUpdate: true);
     }
 
     private void ConnectDevice()

@@ -267,7 +267,7 @@ namespace Presentation.ViewModel.ViewModels
             if (MaximumDischargeTimeIsInvalid())
             {
                 throw new InvalidSingleTestTypeInputException(string.Format(Resources.InvalidFieldInSingleTest,
-                    Resources.MaximumDischargeTime, Resources.DischargeTimeSocket), SingleTestType.DischargeTimeSocket);
+                    Resources.MaximumDischargeTime, Resources.DischargeTimeSocket), SingleTestType.DischargeSocket);
             }
         }
 
@@ -297,7 +297,7 @@ namespace Presentation.ViewModel.ViewModels
             if (DurationIsInvalid())
             {
                 throw new InvalidSingleTestTypeInputException(string.Format(Resources.InvalidFieldInSingleTest,
-                    Resources.Duration, Resources.DischargeTimeSocket), SingleTestType.DischargeTimeSocket);
+                    Resources.Duration, Resources.DischargeTimeSocket), SingleTestType.DischargeSocket);
             }
         }
 
@@ -357,7 +357,7 @@ namespace Presentation.ViewModel.ViewModels
 
             throw new InvalidSingleTestTypeInputException(string.Format(Resources.InvalidFieldInSingleTest,
                 Resources.DischargeVoltageLimit, Resources.DischargeTimeSocket),
-                SingleTestType.DischargeTimeSocket);
+                SingleTestType.DischargeSocket);
         }
 
         /// <summary>
@@ -377,7 +377,7 @@ namespace Presentation.ViewModel.ViewModels
 
             throw new InvalidSingleTestTypeInputException(string.Format(Resources.InvalidFieldInSingleTest,
                 Resources.VoltageMeasurement, Resources.DischargeTimeSocket),
-                SingleTestType.DischargeTimeSocket);
+                SingleTestType.DischargeSocket);
         }
 
         private TimeSpan GetMaximumDischargeTime()

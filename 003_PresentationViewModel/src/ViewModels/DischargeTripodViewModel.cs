@@ -159,7 +159,7 @@ namespace Presentation.ViewModel.ViewModels
             if (MaximumDischargeTimeIsInvalid())
             {
                 throw new InvalidSingleTestTypeInputException(string.Format(Resources.InvalidFieldInSingleTest,
-                    Resources.MaximumDischargeTime, Resources.DischargeTimeTripod), SingleTestType.DischargeTimeTripod);
+                    Resources.MaximumDischargeTime, Resources.DischargeTimeTripod), SingleTestType.DischargeTripod);
             }
         }
 
@@ -214,7 +214,7 @@ namespace Presentation.ViewModel.ViewModels
 
             throw new InvalidSingleTestTypeInputException(string.Format(Resources.InvalidFieldInSingleTest,
                 Resources.DischargeVoltageLimit, Resources.DischargeTimeTripod),
-                SingleTestType.DischargeTimeTripod);
+                SingleTestType.DischargeTripod);
         }
 
         private TimeSpan GetMaximumDischargeTime()

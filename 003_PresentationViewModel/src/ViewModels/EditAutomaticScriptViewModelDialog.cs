@@ -258,7 +258,7 @@ namespace Presentation.ViewModel.ViewModels
                 RestoreInitialValues();
                 CloseWaiting();
                 Log.Critical("Domain error occurred when editing automatic script info", domainException.Message);
-                Log.Critical(domainException, includeStackTrace: true);
+                Log.Critical(domainException, isUserNotified: true);
                 // Domain exceptions are shown as they are; any other exception is replaced by a
                 // generic localized message so internal details are not displayed.
                 ShowExceptionOnDialog(domainException);
@@ -269,7 +269,7 @@ namespace Presentation.ViewModel.ViewModels
                 RestoreInitialValues();
                 CloseWaiting();
                 Log.Critical("Error occurred when editing automatic script info", ex.Message);
-                Log.Critical(ex, includeStackTrace: true);
+                Log.Critical(ex, isUserNotified: true);
                 ShowExceptionOnDialog(GetExceptionWithAdequateMessageToShow(Resources.ErrorOnEditingAutomaticScript));
                 CloseDialogFromNonUIThread();
             }
@@ -314,7 +314,7 @@ namespace Presentation.ViewModel.ViewModels
             userInteraction.Confirm(
                 title: Resources.ConfirmDelete,
                 message: Resources.ConfirmDeleteAutomaticScriptMessage,
-                confirm: DeleteIfRequired
+                onConfirm: DeleteIfRequired
             );
         }
 
@@ -409,11 +409,11 @@ namespace Presentation.ViewModel.ViewModels
             string fileName = GetExportFileName();
 
             SaveFileSettings saveFileSettings = new SaveFileSettings(
-                title: Resources.SelectPathToExportAutomaticScript,
-                initialDirectory: importExportAutomaticScriptContext.DefaultFileLocation,
-                fileName: fileName,
-                filterFiles: Resources.AutomaticScriptFile,
-                supportedExtensions: new string[] { importExportAutomaticScriptContext.FileExtension });
+                Title: Resources.SelectPathToExportAutomaticScript,
+                InitialDirectory: importExportAutomaticScriptContext.DefaultFileLocation,
+                FileName: fileName,
+                FilterDescription: Resources.AutomaticScriptFile,
+                FilterExtensions: new string[] { importExportAutomaticScriptContext.FileExtension });
 
             return saveFileDialog.SaveFileDialog(saveFileSettings);
         }

@@ -394,7 +394,7 @@ namespace Presentation.ViewModel.ViewModels
                 CloseDialogFromNonUIThread();
 
                 Log.Critical("Domain error occurred when saving client info", ex.Message);
-                Log.Critical(ex, showErrorReportDialog: true);
+                Log.Critical(ex, isUserNotified: true);
 
                 ShowExceptionOnDialog(ex);
             }
@@ -404,7 +404,7 @@ namespace Presentation.ViewModel.ViewModels
                 CloseDialogFromNonUIThread();
 
                 Log.Critical("Error occurred when saving client info", ex.Message);
-                Log.Critical(ex, showErrorReportDialog: true);
+                Log.Critical(ex, isUserNotified: true);
 
                 // For non-domain errors, the raw exception is replaced by a localized message. The
                 // original exception is still logged above.

@@ -821,14 +821,14 @@ public class EditMeasuresProfileViewModel : ViewModel, IEditMeasuresProfileViewM
 		{
 			CloseWaiting();
 			Log.Critical("Domain error occurred when saving profile settings", e.Message);
-			Log.Critical(e, reportErrorData: true);
+			Log.Critical(e, isUserNotified: true);
 			ShowExceptionOnDialog(e);
 		}
 		catch (Exception e)
 		{
 			CloseWaiting();
 			Log.Critical("Error occurred when saving profile settings", e.Message);
-			Log.Critical(e, reportErrorData: true);
+			Log.Critical(e, isUserNotified: true);
 			ShowExceptionOnDialog(GetExceptionWithAdequateMessageToShow(Languages.Resources.ErrorOnSavingProfile));
 		}
 	}

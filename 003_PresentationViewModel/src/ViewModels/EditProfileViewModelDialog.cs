@@ -147,7 +147,7 @@ namespace Presentation.ViewModel.ViewModels
                     // The stored value is cut to 24 characters, so a 30-character paste keeps only
                     // its first 24. A null value stays null. The equality check above compares the
                     // untrimmed input.
-                    _name = TrimInputToMaxLength(value, InputMaxLengthConstants.MaxLength24);
+                    _name = TrimInputToMaxLength(value, Profile.NameMaxLength);
                     OnPropertyChanged(nameof(Name));
                     // The name is the only field with its own "changed" flag, which drives the
                     // changed-name mark in the view.
@@ -168,7 +168,7 @@ namespace Presentation.ViewModel.ViewModels
             {
                 if (_description != value)
                 {
-                    _description = TrimInputToMaxLength(value, InputMaxLengthConstants.MaxLength250);
+                    _description = TrimInputToMaxLength(value, Profile.DescriptionMaxLength);
                     OnPropertyChanged(nameof(Description));
                     OnPropertyChanged(nameof(HasAnyChanges));
                     Ok.NotifyCanExecuteChanged();

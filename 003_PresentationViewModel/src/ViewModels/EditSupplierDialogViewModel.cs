@@ -467,9 +467,9 @@ public class EditSupplierDialogViewModel : DialogViewModel, IEditSupplierDialog
         Log.Debug($"Confirming delete for supplier '{currentSupplier.Name}'");
         
         // The delete runs only when the user confirms; DeleteIfRequired gets the answer.
-        userInteraction.Confirm(confirmTitle: Languages.Resources.ConfirmDelete,
-                                confirmMessage: Languages.Resources.ConfirmDeleteSupplierMessage,
-                                confirmedAction: DeleteIfRequired);
+        userInteraction.Confirm(title: Languages.Resources.ConfirmDelete,
+                                message: Languages.Resources.ConfirmDeleteSupplierMessage,
+                                onConfirm: DeleteIfRequired);
     }
 
     private void DeleteIfRequired(bool confirmed)

@@ -1,3 +1,4 @@
+using Common;
 using Common.Helpers;
 using Common.Logging;
 using Presentation.ViewModel.ViewModels.Common;

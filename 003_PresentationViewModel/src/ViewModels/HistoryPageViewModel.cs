@@ -206,9 +206,7 @@ public class HistoryPageViewModel : PageViewModel
                 if (value)
                 {
                     ShowHistory();
-                    // This resets the toggle so the page always opens in history mode. If report
-                    // mode was on, the change to false still calls ShowReport once through the
-                    // setter.
+                    // This resets the toggle so the page always opens in history mode.
                     ReportMode = false;
                 }
             }
@@ -231,7 +229,10 @@ public class HistoryPageViewModel : PageViewModel
                 _reportMode = value;
                 OnPropertyChanged();
 
-                ShowReport();
+                if (value)
+                {
+                    ShowReport();
+                }
             }
         }
     }

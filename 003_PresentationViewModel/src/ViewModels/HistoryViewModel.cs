@@ -930,11 +930,11 @@ namespace Presentation.ViewModel.ViewModels
         {
             return singleTestType switch
             {
-                SingleTestType.ContinuityExternalFuse =>
+                SingleTestType.ContinuityExternal =>
                     new ContinuityExternalResultViewModel(_selectedMeasureResult.MeasureResult, dateTimeHumanizer),
                 SingleTestType.ContinuitySocket =>
                     new ContinuitySocketResultViewModel(_selectedMeasureResult.MeasureResult, dateTimeHumanizer),
-                SingleTestType.InsulationTerrestrialNetwork =>
+                SingleTestType.InsulationExternal =>
                     new InsulationExternalResultViewModel(_selectedMeasureResult.MeasureResult, dateTimeHumanizer),
                 SingleTestType.InsulationSocket =>
                     new InsulationSocketResultViewModel(_selectedMeasureResult.MeasureResult, dateTimeHumanizer),

@@ -15,11 +15,11 @@ public interface IEditMeasuresProfileViewModel
     /// <param name="device"> Used to determin which single tests to show, depending on the device type.</param>
     /// <param name="profile"> The profile shown in the page.</param>
     /// <param name="selectedSingleTest"> If set, this single test will be auto selected.</param>
-    void Show(Device device, ProfileViewModel profile, SingleTestType selectedSingleTest = SingleTestType.Continuity);
+    void Show(Device device, ProfileViewModel profile, SingleTestType selectedSingleTest = SingleTestType.ContinuitySocket);
 
     /// <summary>
     /// Hiding is what stores the selected single test, so read GetSelectedSingleTest after Hide.
-    /// Show's parameter defaults to Continuity, so a reopen that should restore the stored test
+    /// Show's parameter defaults to ContinuitySocket, so a reopen that should restore the stored test
     /// must pass it explicitly.
     /// </summary>
     void Hide();

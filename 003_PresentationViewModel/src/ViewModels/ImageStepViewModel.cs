@@ -4,11 +4,9 @@ using Common.Helpers;
 using Common.Logging;
 using Domain.Models.AutomaticScripts;
 using Presentation.ViewModel.Exceptions;
-using Presentation.ViewModel.Extensions;
 using Presentation.ViewModel.Helpers;
 using Presentation.ViewModel.Languages;
 using Presentation.ViewModel.ViewModels.Common;
-using Presentation.ViewModel.ViewModels.Interfaces;
 using System.IO;
 
 namespace Presentation.ViewModel.ViewModels
@@ -345,10 +343,10 @@ namespace Presentation.ViewModel.ViewModels
             // an extension falls to the throwing branch.
             return extension?.ToLower() switch
             {
-                ".png" => Maybe<ImageType>.From(ImageType.PNG),
-                ".jpg" => Maybe<ImageType>.From(ImageType.JPG),
+                ".png" => Maybe<ImageType>.From(ImageType.Png),
+                ".jpg" => Maybe<ImageType>.From(ImageType.Jpg),
                 ".jpeg" => Maybe<ImageType>.From(ImageType.Jpeg),
-                ".bmp" => Maybe<ImageType>.From(ImageType.BMP),
+                ".bmp" => Maybe<ImageType>.From(ImageType.Bmp),
                 _ => throw new ArgumentException($"Invalid image type extension: {extension}", nameof(extension))
             };
         }

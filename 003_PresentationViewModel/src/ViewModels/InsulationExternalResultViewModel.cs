@@ -54,7 +54,7 @@ namespace Presentation.ViewModel.ViewModels
 
                 // The duration only means something when the test stops on time, so it is listed
                 // only for the Duration stop criterion.
-                if (settings.StopCriterionType is Domain.Models.SingleTests.SharedTypes.StopCriterionType.Duration)
+                if (settings.StopCriterionType is Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer)
                 {
                     resource.Add(new(StopCriterionDurationTitle, StopCriterionDuration));
                 }

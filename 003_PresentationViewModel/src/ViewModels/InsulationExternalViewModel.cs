@@ -555,7 +555,7 @@ namespace Presentation.ViewModel.ViewModels
             }
             if (IsDurationChecked)
             {
-                return StopCriterionType.Duration;
+                return StopCriterionType.Timer;
             }
             if (IsManualChecked)
             {
@@ -674,7 +674,7 @@ namespace Presentation.ViewModel.ViewModels
         {
             // Duration is set first, so that when Automatic or Manual is set afterwards, its
             // handler clears the duration box. The stored duration is then filled in below.
-            IsDurationChecked = insulationExternal.StopCriterionType == StopCriterionType.Duration;
+            IsDurationChecked = insulationExternal.StopCriterionType == StopCriterionType.Timer;
             IsManualChecked = insulationExternal.StopCriterionType == StopCriterionType.Manual;
             IsAutomaticChecked = insulationExternal.StopCriterionType == StopCriterionType.Automatic;
 

@@ -53,7 +53,7 @@ namespace Presentation.ViewModel.ViewModels
 
                 // Duration is added only when the stop criterion is Duration, since other criteria
                 // have no duration to show.
-                if (settings.StopCriterionType is Domain.Models.SingleTests.SharedTypes.StopCriterionType.Duration)
+                if (settings.StopCriterionType is Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer)
                 {
                     resource.Add(new(StopCriterionDurationTitle, StopCriterionDuration));
                 }

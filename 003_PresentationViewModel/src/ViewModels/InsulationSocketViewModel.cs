@@ -61,10 +61,10 @@ namespace Presentation.ViewModel.ViewModels
         public string NominalTestVoltageText { get => Resources.NominalVoltage; }
         public string VoltageSymbolUpperCaseText { get => Resources.VoltageSymbolUpperCase; }
         public string NominalAbbrevationUpperCaseText { get => Resources.NominalAbbrevation.ToUpper(); }
-        public string U100VText { get => NominalVoltageStringProvider.ToResourceString(NominalVoltage.U100V); }
-        public string U250VText { get => NominalVoltageStringProvider.ToResourceString(NominalVoltage.U250V); }
-        public string U500VText { get => NominalVoltageStringProvider.ToResourceString(NominalVoltage.U500V); }
-        public string U1000VText { get => NominalVoltageStringProvider.ToResourceString(NominalVoltage.U1000V); }
+        public string U100VText { get => NominalVoltageStringProvider.ToResourceString(NominalVoltage._100V); }
+        public string U250VText { get => NominalVoltageStringProvider.ToResourceString(NominalVoltage._250V); }
+        public string U500VText { get => NominalVoltageStringProvider.ToResourceString(NominalVoltage._500V); }
+        public string U1000VText { get => NominalVoltageStringProvider.ToResourceString(NominalVoltage._1000V); }
         public string StopCriterionText { get => Resources.StopCriterion; }
         public string AutomaticText { get => Resources.Automatic; }
         public string DurationText { get => Resources.Duration; }
@@ -571,10 +571,10 @@ namespace Presentation.ViewModel.ViewModels
         /// </summary>
         private NominalVoltage GetNominalVoltage()
         {
-            if (Is100VSelected) { return NominalVoltage.U100V; }
-            if (Is250VSelected) { return NominalVoltage.U250V; }
-            if (Is500VSelected) { return NominalVoltage.U500V; }
-            if (Is1000VSelected) { return NominalVoltage.U1000V; }
+            if (Is100VSelected) { return NominalVoltage._100V; }
+            if (Is250VSelected) { return NominalVoltage._250V; }
+            if (Is500VSelected) { return NominalVoltage._500V; }
+            if (Is1000VSelected) { return NominalVoltage._1000V; }
             throw new InvalidSingleTestTypeInputException(
                 string.Format(Resources.InvalidFieldInSingleTest, Resources.NominalVoltage, Resources.InsulationSocket),
                 SingleTestType.InsulationSocket
@@ -601,7 +601,7 @@ namespace Presentation.ViewModel.ViewModels
         private StopCriterionType GetStopCriterionType()
         {
             if (IsAutomaticChecked) { return StopCriterionType.Automatic; }
-            if (IsDurationChecked) { return StopCriterionType.Duration; }
+            if (IsDurationChecked) { return StopCriterionType.Timer; }
             if (IsManualChecked) { return StopCriterionType.Manual; }
             throw new InvalidSingleTestTypeInputException(
                 string.Format(Resources.InvalidFieldInSingleTest, Resources.Duration, Resources.InsulationSocket),
@@ -618,10 +618,10 @@ namespace Presentation.ViewModel.ViewModels
             // range text. While they are being set, no flag may be true for a moment. In that case
             // the range lookups return Nothing and the text is left empty until the right flag is
             // set.
-            Is100VSelected = insulationSocket.NominalVoltage == NominalVoltage.U100V;
-            Is250VSelected = insulationSocket.NominalVoltage == NominalVoltage.U250V;
-            Is500VSelected = insulationSocket.NominalVoltage == NominalVoltage.U500V;
-            Is1000VSelected = insulationSocket.NominalVoltage == NominalVoltage.U1000V;
+            Is100VSelected = insulationSocket.NominalVoltage == NominalVoltage._100V;
+            Is250VSelected = insulationSocket.NominalVoltage == NominalVoltage._250V;
+            Is500VSelected = insulationSocket.NominalVoltage == NominalVoltage._500V;
+            Is1000VSelected = insulationSocket.NominalVoltage == NominalVoltage._1000V;
 
             // Voltage comes first so that the resistance range matches the loaded voltage before
             // the limit fields are filled.
@@ -728,7 +728,7 @@ namespace Presentation.ViewModel.ViewModels
         {
             // The stop-mode flags are set before the duration text. Checking Automatic or Manual
             // clears that text, so filling it first would wipe the loaded value.
-            IsDurationChecked = insulationSocket.StopCriterionType == StopCriterionType.Duration;
+            IsDurationChecked = insulationSocket.StopCriterionType == StopCriterionType.Timer;
             IsManualChecked = insulationSocket.StopCriterionType == StopCriterionType.Manual;
             IsAutomaticChecked = insulationSocket.StopCriterionType == StopCriterionType.Automatic;
 

@@ -4,4 +4,4 @@ namespace Presentation.ViewModel.ViewModels;
 /// Warning and action text shown for a chosen language; a record, so two instances compare equal
 /// when both strings match.
 /// </summary>
-public record LanguageSelectionIndecations(string WarningMessage, string ActionMessage);
+public record LanguageSelectionIndecations(string LanguageSelectionWarningMessage, string LanguageSelectionActionMessage);

@@ -47,7 +47,7 @@ namespace Presentation.ViewModel.ViewModels
                 };
 
                 // The duration row appears only when the test stops on Duration.
-                if (settings.StopCriterionType is Domain.Models.SingleTests.SharedTypes.StopCriterionType.Duration)
+                if (settings.StopCriterionType is Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer)
                 {
                     resource.Add(GetDuration());
                 }

@@ -463,8 +463,8 @@ namespace Presentation.ViewModel.ViewModels
         /// </summary>
         private StopCriterionType GetStopCriterionType()
         {
-            if (IsAutomaticChecked) return StopCriterionType.BothElectrodesImpedanceOK;
-            if (IsDurationChecked) return StopCriterionType.Duration;
+            if (IsAutomaticChecked) return StopCriterionType.Automatic;
+            if (IsDurationChecked) return StopCriterionType.Timer;
             if (IsManualChecked) return StopCriterionType.Manual;
 
             // This throws when no stop option is selected. The message uses the Duration label.
@@ -539,9 +539,9 @@ namespace Presentation.ViewModel.ViewModels
             // Each flag is compared to the stored type, so at most one ends up true. Each setter
             // runs SetStopCriterionDuration, which may clear the duration text, so the duration is
             // loaded only after all three flags are set.
-            IsDurationChecked = leakageDifferentialClamp.StopCriterionType == StopCriterionType.Duration;
+            IsDurationChecked = leakageDifferentialClamp.StopCriterionType == StopCriterionType.Timer;
             IsManualChecked = leakageDifferentialClamp.StopCriterionType == StopCriterionType.Manual;
-            IsAutomaticChecked = leakageDifferentialClamp.StopCriterionType == StopCriterionType.BothElectrodesImpedanceOK;
+            IsAutomaticChecked = leakageDifferentialClamp.StopCriterionType == StopCriterionType.Automatic;
 
             if (leakageDifferentialClamp.StopCriterionDuration.HasValue)
             {

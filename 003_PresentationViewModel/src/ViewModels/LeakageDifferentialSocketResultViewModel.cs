@@ -55,7 +55,7 @@ namespace Presentation.ViewModel.ViewModels
                 resource.Add(GetStopCriterion());
 
                 // Duration is listed only for the Duration stop criterion.
-                if (settings.StopCriterionType is Domain.Models.SingleTests.SharedTypes.StopCriterionType.Duration)
+                if (settings.StopCriterionType is Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer)
                 {
                     resource.Add(GetDuration());
                 }

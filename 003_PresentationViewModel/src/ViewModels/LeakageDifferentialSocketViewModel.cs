@@ -600,7 +600,7 @@ public class LeakageDifferentialSocketViewModel : SingleTestViewModel<LeakageDif
 			return StopCriterionType.Automatic;
 		
 		if (IsDurationChecked)
-			return StopCriterionType.Duration;
+			return StopCriterionType.Timer;
 		
 		if (IsManualChecked)
 			return StopCriterionType.Manual;
@@ -690,7 +690,7 @@ public class LeakageDifferentialSocketViewModel : SingleTestViewModel<LeakageDif
 		// The three stop criterion flags mirror one model value, so at most one is true; their
 		// setters each run SetStopCriterionDuration, which may clear the duration before it is
 		// filled just below.
-		IsDurationChecked = leakageDifferentialSocket.StopCriterionType == StopCriterionType.Duration;
+		IsDurationChecked = leakageDifferentialSocket.StopCriterionType == StopCriterionType.Timer;
 		IsManualChecked = leakageDifferentialSocket.StopCriterionType == StopCriterionType.Manual;
 		IsAutomaticChecked = leakageDifferentialSocket.StopCriterionType == StopCriterionType.Automatic;
 

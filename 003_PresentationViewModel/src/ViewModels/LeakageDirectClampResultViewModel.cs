@@ -43,7 +43,7 @@ namespace Presentation.ViewModel.ViewModels
                 };
 
                 // The duration row is added only when the stop criterion is Duration.
-                if (settings.StopCriterionType is Domain.Models.SingleTests.SharedTypes.StopCriterionType.Duration)
+                if (settings.StopCriterionType is Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer)
                 {
                     resource.Add(GetDuration());
                 }

@@ -451,8 +451,8 @@ namespace Presentation.ViewModel.ViewModels
         private LeakageDirectClamp GetModelFromProperties()
         {
             return new LeakageDirectClamp(
-                lowThresholdCurrent: GetLowThresholdCurrentValueInA(),
-                highThresholdCurrent: GetHighThresholdCurrentValueInA(),
+                lowThresholdCurrentInA: GetLowThresholdCurrentValueInA(),
+                highThresholdCurrentInA: GetHighThresholdCurrentValueInA(),
                 stopCriterionType: GetStopCriterionType(),
                 stopCriterionDuration: GetStopCriterionDuration()
             );
@@ -512,7 +512,7 @@ namespace Presentation.ViewModel.ViewModels
             }
             else if (IsDurationChecked)
             {
-                return StopCriterionType.Duration;
+                return StopCriterionType.Timer;
             }
             else if (IsManualChecked)
             {
@@ -596,7 +596,7 @@ namespace Presentation.ViewModel.ViewModels
             // The three flags are set before the duration text on purpose. Each setter calls
             // SetStopCriterionDuration, which clears StopCriterionDuration when Automatic or
             // Manual is checked. If the text were filled first, it could be wiped again.
-            IsDurationChecked = leakageDirectClamp.StopCriterionType == StopCriterionType.Duration;
+            IsDurationChecked = leakageDirectClamp.StopCriterionType == StopCriterionType.Timer;
             IsManualChecked = leakageDirectClamp.StopCriterionType == StopCriterionType.Manual;
             IsAutomaticChecked = leakageDirectClamp.StopCriterionType == StopCriterionType.Automatic;
             if (leakageDirectClamp.StopCriterionDuration.HasValue)

@@ -671,8 +671,8 @@ namespace Presentation.ViewModel.ViewModels
         private LeakageDirectSocket GetModelFromProperties()
         {
             return new LeakageDirectSocket(
-                lowThresholdCurrent: GetLowThresholdCurrentValueInA(),
-                highThresholdCurrent: GetHighThresholdCurrentValueInA(),
+                lowThresholdCurrentInA: GetLowThresholdCurrentValueInA(),
+                highThresholdCurrentInA: GetHighThresholdCurrentValueInA(),
                 stopCriterionType: GetStopCriterionType(),
                 stopCriterionDuration: GetStopCriterionDuration(),
                 delay: GetDelay(),
@@ -729,7 +729,7 @@ namespace Presentation.ViewModel.ViewModels
 
             if (IsDurationChecked)
             {
-                return StopCriterionType.Duration;
+                return StopCriterionType.Timer;
             }
 
             if (IsManualChecked)
@@ -757,19 +757,19 @@ namespace Presentation.ViewModel.ViewModels
         {
             if (IsUnweightedSelected)
             {
-                return TouchLeakageStandard.GeneralStandard_Unweighted;
+                return TouchLeakageStandard.Unweighted;
             }
             if (IsWeightedPerceptionSelected)
             {
-                return TouchLeakageStandard.GeneralStandard_WeightedPerception;
+                return TouchLeakageStandard.WeightedPerception;
             }
             if (IsWeightedLetGoSelected)
             {
-                return TouchLeakageStandard.GeneralStandard_WeightedLetGo;
+                return TouchLeakageStandard.WeightedLetGo;
             }
             if (IsWeightedForHighFrequencySelected)
             {
-                return TouchLeakageStandard.HighFrequency_Limits_One_WeightedForHighFrequency;
+                return TouchLeakageStandard.WeightedForHighFrequency;
             }
 
             // Reached only when no weighting option is selected.
@@ -856,7 +856,7 @@ namespace Presentation.ViewModel.ViewModels
         {
             // These flags are set before the duration text. Their setters clear that text for
             // Automatic and Manual, so the loaded duration would be lost if they ran afterwards.
-            IsDurationChecked = leakageDirectSocket.StopCriterionType == StopCriterionType.Duration;
+            IsDurationChecked = leakageDirectSocket.StopCriterionType == StopCriterionType.Timer;
             IsManualChecked = leakageDirectSocket.StopCriterionType == StopCriterionType.Manual;
             IsAutomaticChecked = leakageDirectSocket.StopCriterionType == StopCriterionType.Automatic;
             if (leakageDirectSocket.StopCriterionDuration.HasValue)
@@ -902,10 +902,10 @@ namespace Presentation.ViewModel.ViewModels
         }
         private void FillStandard()
         {
-            IsUnweightedSelected = leakageDirectSocket.Standard == TouchLeakageStandard.GeneralStandard_Unweighted;
-            IsWeightedPerceptionSelected = leakageDirectSocket.Standard == TouchLeakageStandard.GeneralStandard_WeightedPerception;
-            IsWeightedLetGoSelected = leakageDirectSocket.Standard == TouchLeakageStandard.GeneralStandard_WeightedLetGo;
-            IsWeightedForHighFrequencySelected = leakageDirectSocket.Standard == TouchLeakageStandard.HighFrequency_Limits_One_WeightedForHighFrequency;
+            IsUnweightedSelected = leakageDirectSocket.Standard == TouchLeakageStandard.Unweighted;
+            IsWeightedPerceptionSelected = leakageDirectSocket.Standard == TouchLeakageStandard.WeightedPerception;
+            IsWeightedLetGoSelected = leakageDirectSocket.Standard == TouchLeakageStandard.WeightedLetGo;
+            IsWeightedForHighFrequencySelected = leakageDirectSocket.Standard == TouchLeakageStandard.WeightedForHighFrequency;
         }
 
         private void FillLN_Inversion()

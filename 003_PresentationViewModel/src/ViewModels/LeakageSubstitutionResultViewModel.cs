@@ -58,7 +58,7 @@ namespace Presentation.ViewModel.ViewModels
 					GetHighLimitIntensity(),
 					GetStopCriterion()
 				};
-				if (settings.StopCriterionType == StopCriterionType.Duration)
+				if (settings.StopCriterionType == StopCriterionType.Timer)
 				{
 					ret.Add(GetDuration());
 				}

@@ -477,7 +477,7 @@ public class LeakageSubstitutionViewModel : SingleTestViewModel<LeakageSubstitut
 
 		if (IsDurationChecked)
 		{
-			return StopCriterionType.Duration;
+			return StopCriterionType.Timer;
 		}
 
 		if (IsManualChecked)
@@ -511,13 +511,13 @@ public class LeakageSubstitutionViewModel : SingleTestViewModel<LeakageSubstitut
 
 	private void FillLowThresholdCurrentFields()
 	{
-		IsLowThresholdCurrentChecked = leakageSubstitution.LowThresholdCurrent != null;
+		IsLowThresholdCurrentChecked = leakageSubstitution.LowThresholdCurrent.HasValue;
 
-		if (leakageSubstitution.LowThresholdCurrent != null)
+		if (leakageSubstitution.LowThresholdCurrent.HasValue)
 		{
 			// Converts the stored amperes to mA for display, e.g. 0.0125 A shows as "12.5". The
 			// non-scientific format keeps small values readable and parseable again.
-			var lowThresholdInmA = (double)leakageSubstitution.LowThresholdCurrent * 1000;
+			var lowThresholdInmA = leakageSubstitution.LowThresholdCurrent.Value * 1000;
 			LowThresholdCurrentValueInmA = lowThresholdInmA.ToNonScientificString();
 		}
 		else
@@ -537,11 +537,11 @@ public class LeakageSubstitutionViewModel : SingleTestViewModel<LeakageSubstitut
 
 	private void FillHighThresholdCurrentFields()
 	{
-		IsHighThresholdCurrentChecked = leakageSubstitution.HighThresholdCurrent != null;
+		IsHighThresholdCurrentChecked = leakageSubstitution.HighThresholdCurrent.HasValue;
 
-		if (leakageSubstitution.HighThresholdCurrent != null)
+		if (leakageSubstitution.HighThresholdCurrent.HasValue)
 		{
-			var highThresholdInmA = (double)leakageSubstitution.HighThresholdCurrent * 1000;
+			var highThresholdInmA = leakageSubstitution.HighThresholdCurrent.Value * 1000;
 			HighThresholdCurrentValueInmA = highThresholdInmA.ToNonScientificString();
 		}
 		else
@@ -555,11 +555,11 @@ public class LeakageSubstitutionViewModel : SingleTestViewModel<LeakageSubstitut
 		// The stop criterion flags are set before the duration text on purpose. Each flag setter
 		// calls SetStopCriterionDuration, which can clear the text, so filling the text afterwards
 		// keeps the stored duration.
-		IsDurationChecked = leakageSubstitution.StopCriterionType == StopCriterionType.Duration;
+		IsDurationChecked = leakageSubstitution.StopCriterionType == StopCriterionType.Timer;
 		IsManualChecked = leakageSubstitution.StopCriterionType == StopCriterionType.Manual;
 		IsAutomaticChecked = leakageSubstitution.StopCriterionType == StopCriterionType.Automatic;
 
-		if (leakageSubstitution.StopCriterionDuration != null)
+		if (leakageSubstitution.StopCriterionDuration.HasValue)
 		{
 			var (intValue, baseSymbol) =
 				TimeFormatProvider.GetIntAndUnitFromTimeSpan(leakageSubstitution.StopCriterionDuration.Value);

@@ -63,7 +63,7 @@ namespace Presentation.ViewModel.ViewModels
 				if (settings.LimitSelection.HasValue)
 					AddThresholdSettings(ret);
 				ret.Add(GetLeadCompensationUsage());
-				if (settings.LeadCompensationUsage == LeadCompensationUsage.Other)
+				if (settings.LeadCompensationUsage == LeadCompensationUsage.UserDefined)
 					AddLeadCompensationSettings(ret);
 				return ret;
 			}
@@ -75,7 +75,7 @@ namespace Presentation.ViewModel.ViewModels
 		/// </summary>
 		private void AddFuseSelectionSettings(List<KeyValuePair<string, string>> settingItems)
 		{
-			if (settings.LimitSelection.Value == LineImpedanceLimitSelection.FuseSelection)
+			if (settings.LimitSelection.Value == LineImpedanceLimitSelection.Isc)
 			{
 				settingItems.Add(GetFuseSelectionDelay());
 				settingItems.Add(GetFuseSelectionType());
@@ -90,9 +90,9 @@ namespace Presentation.ViewModel.ViewModels
 		/// </summary>
 		private void AddThresholdSettings(List<KeyValuePair<string, string>> settingItems)
 		{
-			if (settings.LimitSelection.Value == LineImpedanceLimitSelection.CurrentThreshold)
+			if (settings.LimitSelection.Value == LineImpedanceLimitSelection.Ik)
 				settingItems.Add(GetIkThresholdInA());
-			if (settings.LimitSelection.Value == LineImpedanceLimitSelection.ImpedanceThreshold)
+			if (settings.LimitSelection.Value == LineImpedanceLimitSelection.Zi)
 				settingItems.Add(GetZiThresholdInOhm());
 		}
 
@@ -199,7 +199,7 @@ namespace Presentation.ViewModel.ViewModels
 		private string Humanize(LeadCompensationUsage leadCompensationUsage) => leadCompensationUsage switch
 		{
 			LeadCompensationUsage.Default => Resources.Default_LeadCompensation,
-			LeadCompensationUsage.Other => Resources.Other,
+			LeadCompensationUsage.UserDefined => Resources.Other,
 			_ => throw new NotImplementedException(),
 		};
 		private KeyValuePair<string, string> GetL_LeadInOhm()
@@ -222,9 +222,9 @@ namespace Presentation.ViewModel.ViewModels
 		/// </summary>
 		private string Humanize(LineImpedanceLimitSelection limitSelection) => limitSelection switch
 		{
-			LineImpedanceLimitSelection.ImpedanceThreshold => Resources.Zi,
-			LineImpedanceLimitSelection.CurrentThreshold => Resources.Ik,
-			LineImpedanceLimitSelection.FuseSelection => Resources.Isc,
+			LineImpedanceLimitSelection.Zi => Resources.Zi,
+			LineImpedanceLimitSelection.Ik => Resources.Ik,
+			LineImpedanceLimitSelection.Isc => Resources.Isc,
 			_ => throw new NotImplementedException(),
 		};
 	}

@@ -67,7 +67,7 @@ namespace Presentation.ViewModel.ViewModels
 				if (settings.LimitSelection.HasValue)
 					AddThresholdSettings(ret);
 				ret.Add(GetLeadCompensationUsage());
-				if (settings.LeadCompensationUsage == LeadCompensationUsage.Other)
+				if (settings.LeadCompensationUsage == LeadCompensationUsage.UserDefined)
 					AddLeadCompensationSettings(ret);
 				return ret;
 			}
@@ -132,7 +132,7 @@ namespace Presentation.ViewModel.ViewModels
 		}
 		private void AddFuseSelectionSettings(List<KeyValuePair<string, string>> settingItems)
 		{
-			if (settings.LimitSelection.Value == LoopImpedanceLimitSelection.FuseSelection)
+			if (settings.LimitSelection.Value == LoopImpedanceLimitSelection.Isc)
 			{
 				settingItems.Add(GetFuseSelectionDelay());
 				settingItems.Add(GetFuseSelectionType());
@@ -146,7 +146,7 @@ namespace Presentation.ViewModel.ViewModels
 		/// </summary>
 		private void AddThresholdSettings(List<KeyValuePair<string, string>> settingItems)
 		{
-			if (settings.LimitSelection.Value == LoopImpedanceLimitSelection.CurrentThreshold)
+			if (settings.LimitSelection.Value == LoopImpedanceLimitSelection.Ik)
 				settingItems.Add(GetIkThresholdInA());
 			if (settings.LimitSelection.Value == LoopImpedanceLimitSelection.Zs)
 				settingItems.Add(GetZsThresholdInOhm());
@@ -216,7 +216,7 @@ namespace Presentation.ViewModel.ViewModels
 		private string Humanize(LeadCompensationUsage leadCompensationUsage) => leadCompensationUsage switch
 		{
 			LeadCompensationUsage.Default => Resources.Default_LeadCompensation,
-			LeadCompensationUsage.Other => Resources.Other,
+			LeadCompensationUsage.UserDefined => Resources.Other,
 			_ => throw new NotImplementedException(),
 		};
 		private KeyValuePair<string, string> GetL_LeadInOhm()
@@ -241,8 +241,8 @@ namespace Presentation.ViewModel.ViewModels
 		private string Humanize(LoopImpedanceLimitSelection limitSelection) => limitSelection switch
 		{
 			LoopImpedanceLimitSelection.Zs => Resources.Zs,
-			LoopImpedanceLimitSelection.CurrentThreshold => Resources.Ik,
-			LoopImpedanceLimitSelection.FuseSelection => Resources.Isc,
+			LoopImpedanceLimitSelection.Ik => Resources.Ik,
+			LoopImpedanceLimitSelection.Isc => Resources.Isc,
 			_ => throw new NotImplementedException(),
 		};
 	}

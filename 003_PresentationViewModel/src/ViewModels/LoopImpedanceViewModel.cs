@@ -159,9 +159,9 @@ namespace Presentation.ViewModel.ViewModels
 
         public string LimitAbbrevationUpperCaseText => Resources.LimitAbbreviation.ToUpper();
 
-        public string U25VText => FaultVoltageLimitProvider.ToResourceString(FaultVoltageLimit.UL25V);
+        public string U25VText => FaultVoltageLimitProvider.ToResourceString(FaultVoltageLimit._25V);
 
-        public string U50VText => FaultVoltageLimitProvider.ToResourceString(FaultVoltageLimit.UL50V);
+        public string U50VText => FaultVoltageLimitProvider.ToResourceString(FaultVoltageLimit._50V);
 
         public string LeadCompensationText => Resources.LeadCompensation;
 
@@ -993,7 +993,7 @@ namespace Presentation.ViewModel.ViewModels
         private TestCurrent GetTestCurrent()
         {
             if (IsTestCurrentTripSelected)
-                return TestCurrent.TripOn;
+                return TestCurrent.Trip;
             else if (IsTestCurrentNoTripSelected)
                 return TestCurrent.NoTrip;
             else
@@ -1083,9 +1083,9 @@ namespace Presentation.ViewModel.ViewModels
         private FaultVoltageLimit GetFaultVoltageLimit()
         {
             if (Is25VSelected)
-                return FaultVoltageLimit.UL25V;
+                return FaultVoltageLimit._25V;
             else if (Is50VSelected)
-                return FaultVoltageLimit.UL50V;
+                return FaultVoltageLimit._50V;
             else
             {
                 throw new InvalidSingleTestTypeInputException(
@@ -1214,7 +1214,7 @@ namespace Presentation.ViewModel.ViewModels
             // Both flags are assigned even when the model holds some other test current, so
             // neither stays set from a previous model. Each assignment also recomputes the Zs
             // range.
-            IsTestCurrentTripSelected = loopImpedance.TestCurrent == TestCurrent.TripOn;
+            IsTestCurrentTripSelected = loopImpedance.TestCurrent == TestCurrent.Trip;
             IsTestCurrentNoTripSelected = loopImpedance.TestCurrent == TestCurrent.NoTrip;
         }
 
@@ -1439,13 +1439,13 @@ namespace Presentation.ViewModel.ViewModels
 
         private void FillFaultVoltageFields()
         {
-            Is25VSelected = loopImpedance.FaultVoltageLimit == FaultVoltageLimit.UL25V;
-            Is50VSelected = loopImpedance.FaultVoltageLimit == FaultVoltageLimit.UL50V;
+            Is25VSelected = loopImpedance.FaultVoltageLimit == FaultVoltageLimit._25V;
+            Is50VSelected = loopImpedance.FaultVoltageLimit == FaultVoltageLimit._50V;
         }
 
         private void FillLeadCompensationFields()
         {
-            IsLeadCompensationByUserSelected = loopImpedance.LeadCompensationUsage == LeadCompensationUsage.User;
+            IsLeadCompensationByUserSelected = loopImpedance.LeadCompensationUsage == LeadCompensationUsage.UserDefined;
             IsLeadCompensationByDefaultSelected = loopImpedance.LeadCompensationUsage == LeadCompensationUsage.Default;
         }
 

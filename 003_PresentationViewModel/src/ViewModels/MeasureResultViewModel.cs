@@ -36,7 +36,7 @@ namespace Presentation.ViewModel.ViewModels
             // None shares the not-applicable icon, not a separate empty-box icon.
             return measureStatus switch
             {
-                MeasureStatus.None => notApplicableIcon,
+                MeasureStatus.NotApplicable => notApplicableIcon,
                 MeasureStatus.NotPerformed => notPerformedIcon,
                 MeasureStatus.Aborted => abortedIcon,
                 MeasureStatus.Failed => failedIcon,
@@ -164,8 +164,8 @@ namespace Presentation.ViewModel.ViewModels
                 SingleTestType.RCDNoTrip => Languages.Resources.RCDNoTrip,
                 SingleTestType.RCDRamp => Languages.Resources.RCDRamp,
                 SingleTestType.RCDPulse => Languages.Resources.RCDPulse,
-                SingleTestType.DischargeTimeSocket => Languages.Resources.DischargeTimeSocket,
-                SingleTestType.DischargeTimeTripod => Languages.Resources.DischargeTimeTripod,
+                SingleTestType.DischargeSocket => Languages.Resources.DischargeTimeSocket,
+                SingleTestType.DischargeTripod => Languages.Resources.DischargeTimeTripod,
                 SingleTestType.TouchLeakageSocket => Languages.Resources.TouchLeakageSocket,
                 SingleTestType.TouchLeakageTripod => Languages.Resources.TouchLeakageTripod,
                 SingleTestType.LeakageDirectSocket => Languages.Resources.LeakageDirectSocket,

@@ -2,7 +2,6 @@ using Domain.AIAssistants;
 using Domain.Exceptions;
 using Domain.Models.AutomaticScripts;
 using Presentation.ViewModel.Exceptions;
-using Presentation.ViewModel.Extensions;
 using Presentation.ViewModel.Helpers;
 using Presentation.ViewModel.Languages;
 using System.Windows.Input;
@@ -488,11 +487,11 @@ namespace Presentation.ViewModel.ViewModels
         {
             switch (result.Status)
             {
-                case StatusType.Success:
+                case StatusType.Available:
                     FillMessageSuggestions(result.Suggestions);
                     break;
                 // An empty result makes FillMessageSuggestions show the "no suggestions" notice.
-                case StatusType.NoSuggestions:
+                case StatusType.Empty:
                     FillMessageSuggestions(Enumerable.Empty<string>());
                     break;
                 case StatusType.Error:

@@ -330,7 +330,7 @@ namespace Presentation.ViewModel.ViewModels
             catch (DomainException ex)
             {
                 Log.Critical("Domain error occurred when saving client info", ex.Message);
-                Log.Critical(ex, showErrorReportDialog: true);
+                Log.Critical(ex, isUserNotified: true);
 
                 CloseWaiting();
                 ShowExceptionOnDialog(ex);
@@ -341,7 +341,7 @@ namespace Presentation.ViewModel.ViewModels
             catch (Exception ex)
             {
                 Log.Critical("Error occurred when saving client info", ex.Message);
-                Log.Critical(ex, showErrorReportDialog: true);
+                Log.Critical(ex, isUserNotified: true);
 
                 CloseWaiting();
                 // Shows a localized message in place of the unexpected exception. The exception

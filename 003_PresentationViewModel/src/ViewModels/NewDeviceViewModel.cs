@@ -1,4 +1,3 @@
-using Common.Extensions;
 using Common.Logging;
 using CommunityToolkit.Mvvm.Input;
 using Domain.Application.Services;
@@ -63,7 +62,7 @@ namespace Presentation.ViewModel.ViewModels
         /// Switches with the connection mode, so the ConnectionMode setter raises a change for it
         /// too.
         /// </summary>
-        public string IpAddressDescription => ConnectionMode == Domain.Models.ConnectionMode.Ethernet
+        public string IpAddressDescription => ConnectionMode == Domain.Models.ConnectionMode.Usb
             ? Resources.DeviceDefaultIpAddressDescription
             : Resources.DeviceIpAddressDescription;
 
@@ -88,7 +87,7 @@ namespace Presentation.ViewModel.ViewModels
                     // Assigning through the property, not the field, raises IpAddress change
                     // notification and re-evaluates Save. Because the setter returns early when
                     // the mode is unchanged, the address is only reset on an actual mode switch.
-                    IpAddress = _connectionMode == Domain.Models.ConnectionMode.Ethernet
+                    IpAddress = _connectionMode == Domain.Models.ConnectionMode.Usb
                         ? DefaultIpAddress
                         : string.Empty;
                 }
@@ -294,7 +293,7 @@ namespace Presentation.ViewModel.ViewModels
         {
             // Setting Ethernet also restores the default IP address through the ConnectionMode
             // setter, unless the mode was already Ethernet.
-            ConnectionMode = Domain.Models.ConnectionMode.Ethernet;
+            ConnectionMode = Domain.Models.ConnectionMode.Usb;
             DeviceAlias = string.Empty;
         }
 

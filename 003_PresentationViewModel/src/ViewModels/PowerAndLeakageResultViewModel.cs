@@ -75,7 +75,7 @@ public class PowerAndLeakageResultViewModel : SingleTestResultViewModel
 
             // Duration only means something when the test stops on time, so the row is left out
             // for any other stop criterion.
-            if (settings.StopCriterionType == StopCriterionType.Duration)
+            if (settings.StopCriterionType == StopCriterionType.Timer)
                 list.Add(GetDuration());
 
             list.Add(GetLN_Inversion());

@@ -1251,7 +1251,7 @@ public class PowerAndLeakageViewModel : SingleTestViewModel<PowerAndLeakage>
         if (IsAutomaticChecked)
             return StopCriterionType.Automatic;
         if (IsDurationChecked)
-            return StopCriterionType.Duration;
+            return StopCriterionType.Timer;
         if (IsManualChecked)
             return StopCriterionType.Manual;
 
@@ -1493,7 +1493,7 @@ public class PowerAndLeakageViewModel : SingleTestViewModel<PowerAndLeakage>
     {
         // Each flag assignment calls SetStopCriterionDuration, which may empty the duration. The
         // duration is therefore loaded after the flags so the saved value survives.
-        IsDurationChecked = (powerAndLeakage.StopCriterionType == StopCriterionType.Duration);
+        IsDurationChecked = (powerAndLeakage.StopCriterionType == StopCriterionType.Timer);
         IsManualChecked = (powerAndLeakage.StopCriterionType == StopCriterionType.Manual);
         IsAutomaticChecked = (powerAndLeakage.StopCriterionType == StopCriterionType.Automatic);
 

@@ -67,7 +67,7 @@ public class PowerClampResultViewModel : SingleTestResultViewModel
 
             // Duration is added only when the test stops on time, directly after the stop
             // criterion row.
-            if (settings.StopCriterionType == StopCriterionType.Duration)
+            if (settings.StopCriterionType == StopCriterionType.Timer)
                 list.Add(GetDuration());
 
             return list;
@@ -78,31 +78,31 @@ public class PowerClampResultViewModel : SingleTestResultViewModel
     {
         var value = Humanize(powerClampResult.ApparentPowerInVoltAmpere, Resources.VoltAmpereSymbolUpperCase);
         // Apparent power is the only highlighted value for this test, whatever the result holds.
-        return new ResultItem(Resources.ApparentPower, value, highlighted: true);
+        return new ResultItem(Resources.ApparentPower, value, IsHighlighted: true);
     }
 
     private ResultItem GetActivePower()
     {
         var value = Humanize(powerClampResult.ActivePowerInWatt, Resources.PowerSymbolUpperCase);
-        return new ResultItem(Resources.ActivePower, value);
+        return new ResultItem(Resources.ActivePower, value, false);
     }
 
     private ResultItem GetCurrent()
     {
         var value = Humanize(powerClampResult.CurrentInAmpere, Resources.AmpereSymbolUpperCase);
-        return new ResultItem(Resources.Current, value);
+        return new ResultItem(Resources.Current, value, false);
     }
 
     private ResultItem GetVoltageLineNeutral()
     {
         var value = Humanize(powerClampResult.VoltageLineNeutralInVolt, Resources.VoltSymbolUpperCase);
-        return new ResultItem(Resources.VoltageLineNeutral, value);
+        return new ResultItem(Resources.VoltageLineNeutral, value, false);
     }
 
     private ResultItem GetFrequency()
     {
         var value = Humanize(powerClampResult.FrequencyInHertz, Resources.HertzSymbolUpperCase);
-        return new ResultItem(Resources.Frequency, value);
+        return new ResultItem(Resources.Frequency, value, false);
     }
 
     private ResultItem GetPowerFactor()
@@ -110,7 +110,7 @@ public class PowerClampResultViewModel : SingleTestResultViewModel
         // With no value, the localized undefined text is shown; otherwise the double uses its
         // default ToString, with neither the two-decimal rounding of the leakage view nor a unit.
         var value = powerClampResult.PowerFactor.HasValue ? powerClampResult.PowerFactor.Value.ToString() : Resources.UndefinedResult;
-        return new ResultItem(Resources.PowerFactor, value);
+        return new ResultItem(Resources.PowerFactor, value, false);
     }
 
     private ResultItem GetCosineOfPhaseShift()
@@ -118,25 +118,25 @@ public class PowerClampResultViewModel : SingleTestResultViewModel
         // Handled like power factor: undefined text when empty, otherwise unformatted and without
         // a unit.
         var value = powerClampResult.CosineOfPhaseShift.HasValue ? powerClampResult.CosineOfPhaseShift.Value.ToString() : Resources.UndefinedResult;
-        return new ResultItem(Resources.CosineOfPhaseShift, value);
+        return new ResultItem(Resources.CosineOfPhaseShift, value, false);
     }
 
     private ResultItem GetTotalHarmonicDistortionVoltage()
     {
         var value = Humanize(powerClampResult.TotalHarmonicDistortionVoltage, "%");
-        return new ResultItem(Resources.TotalHarmonicDistortionVoltage, value);
+        return new ResultItem(Resources.TotalHarmonicDistortionVoltage, value, false);
     }
 
     private ResultItem GetTotalHarmonicDistortionCurrent()
     {
         var value = Humanize(powerClampResult.TotalHarmonicDistortionCurrent, "%");
-        return new ResultItem(Resources.TotalHarmonicDistortionCurrent, value);
+        return new ResultItem(Resources.TotalHarmonicDistortionCurrent, value, false);
     }
 
     private ResultItem GetElapsedTime()
     {
         var value = Humanize(powerClampResult.ElapsedTime);
-        return new ResultItem(Resources.ElapsedTime, value);
+        return new ResultItem(Resources.ElapsedTime, value, false);
     }
 
     #endregion

@@ -921,7 +921,7 @@ public class PowerClampViewModel : SingleTestViewModel<PowerClamp>
         // The order sets precedence if more than one flag is true: automatic wins over duration,
         // which wins over manual.
         if (IsAutomaticChecked) { return StopCriterionType.Automatic; }
-        if (IsDurationChecked) { return StopCriterionType.Duration; }
+        if (IsDurationChecked) { return StopCriterionType.Timer; }
         if (IsManualChecked) { return StopCriterionType.Manual; }
         // Reached only when no stop criterion is checked, for example when the model holds a type
         // that none of the three flags match.
@@ -1077,7 +1077,7 @@ public class PowerClampViewModel : SingleTestViewModel<PowerClamp>
     {
         // The stop flags are set one by one and each setter calls SetStopCriterionDuration, so the
         // duration text can be cleared here before the stored duration is written back below.
-        IsDurationChecked = powerClamp.StopCriterionType == StopCriterionType.Duration;
+        IsDurationChecked = powerClamp.StopCriterionType == StopCriterionType.Timer;
         IsManualChecked = powerClamp.StopCriterionType == StopCriterionType.Manual;
         IsAutomaticChecked = powerClamp.StopCriterionType == StopCriterionType.Automatic;
         if (powerClamp.StopCriterionDuration.HasValue)

@@ -66,7 +66,7 @@ public class PowerSocketResultViewModel : SingleTestResultViewModel
 
             // Duration is listed only when the stop criterion is a duration, directly after the
             // stop criterion row.
-            if (settings.StopCriterionType == StopCriterionType.Duration)
+            if (settings.StopCriterionType == StopCriterionType.Timer)
                 list.Add(GetDuration());
 
             return list;
@@ -77,31 +77,31 @@ public class PowerSocketResultViewModel : SingleTestResultViewModel
     {
         var value = Humanize(powerSocketResult.ApparentPowerInVoltAmpere, Resources.VoltAmpereSymbolUpperCase);
         // Apparent power is always the highlighted value for this test, whatever the result holds.
-        return new ResultItem(Resources.ApparentPower, value, highlighted: true);
+        return new ResultItem(Resources.ApparentPower, value, IsHighlighted: true);
     }
 
     private ResultItem GetActivePower()
     {
         var value = Humanize(powerSocketResult.ActivePowerInWatt, Resources.PowerSymbolUpperCase);
-        return new ResultItem(Resources.ActivePower, value);
+        return new ResultItem(Resources.ActivePower, value, false);
     }
 
     private ResultItem GetCurrent()
     {
         var value = Humanize(powerSocketResult.CurrentInAmpere, Resources.AmpereSymbolUpperCase);
-        return new ResultItem(Resources.Current, value);
+        return new ResultItem(Resources.Current, value, false);
     }
 
     private ResultItem GetVoltageLineNeutral()
     {
         var value = Humanize(powerSocketResult.VoltageLineNeutralInVolt, Resources.VoltSymbolUpperCase);
-        return new ResultItem(Resources.VoltageLineNeutral, value);
+        return new ResultItem(Resources.VoltageLineNeutral, value, false);
     }
 
     private ResultItem GetFrequency()
     {
         var value = Humanize(powerSocketResult.FrequencyInHertz, Resources.HertzSymbolUpperCase);
-        return new ResultItem(Resources.Frequency, value);
+        return new ResultItem(Resources.Frequency, value, false);
     }
 
     private ResultItem GetPowerFactor()
@@ -109,32 +109,32 @@ public class PowerSocketResultViewModel : SingleTestResultViewModel
         // With no value, the localized undefined text is shown; otherwise the double's default
         // ToString is used, unrounded and without a unit.
         var value = powerSocketResult.PowerFactor.HasValue ? powerSocketResult.PowerFactor.Value.ToString() : Resources.UndefinedResult;
-        return new ResultItem(Resources.PowerFactor, value);
+        return new ResultItem(Resources.PowerFactor, value, false);
     }
 
     private ResultItem GetCosineOfPhaseShift()
     {
         // Same treatment as power factor: undefined text when empty, raw ToString otherwise.
         var value = powerSocketResult.CosineOfPhaseShift.HasValue ? powerSocketResult.CosineOfPhaseShift.Value.ToString() : Resources.UndefinedResult;
-        return new ResultItem(Resources.CosineOfPhaseShift, value);
+        return new ResultItem(Resources.CosineOfPhaseShift, value, false);
     }
 
     private ResultItem GetTotalHarmonicDistortionVoltage()
     {
         var value = Humanize(powerSocketResult.TotalHarmonicDistortionVoltage, "%");
-        return new ResultItem(Resources.TotalHarmonicDistortionVoltage, value);
+        return new ResultItem(Resources.TotalHarmonicDistortionVoltage, value, false);
     }
 
     private ResultItem GetTotalHarmonicDistortionCurrent()
     {
         var value = Humanize(powerSocketResult.TotalHarmonicDistortionCurrent, "%");
-        return new ResultItem(Resources.TotalHarmonicDistortionCurrent, value);
+        return new ResultItem(Resources.TotalHarmonicDistortionCurrent, value, false);
     }
 
     private ResultItem GetElapsedTime()
     {
         var value = Humanize(powerSocketResult.ElapsedTime);
-        return new ResultItem(Resources.ElapsedTime, value);
+        return new ResultItem(Resources.ElapsedTime, value, false);
     }
 
     #endregion

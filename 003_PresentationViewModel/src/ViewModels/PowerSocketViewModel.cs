@@ -1048,7 +1048,7 @@ public class PowerSocketViewModel : SingleTestViewModel<PowerSocket>
             return StopCriterionType.Automatic;
 
         if (IsDurationChecked)
-            return StopCriterionType.Duration;
+            return StopCriterionType.Timer;
 
         if (IsManualChecked)
             return StopCriterionType.Manual;
@@ -1235,7 +1235,7 @@ public class PowerSocketViewModel : SingleTestViewModel<PowerSocket>
         // All three flags are assigned from the single model value, so at most one can be true.
         // Automatic is assigned last, and its setter then clears the duration text when it is
         // true.
-        IsDurationChecked = powerSocket.StopCriterionType == StopCriterionType.Duration;
+        IsDurationChecked = powerSocket.StopCriterionType == StopCriterionType.Timer;
         IsManualChecked = powerSocket.StopCriterionType == StopCriterionType.Manual;
         IsAutomaticChecked = powerSocket.StopCriterionType == StopCriterionType.Automatic;
         // The duration is loaded even when the stop criterion is not Duration. A setter that ran

@@ -432,7 +432,7 @@ namespace Presentation.ViewModel.ViewModels
         {
             if(SelectedProfile is not null)
             {
-                editMeasuresProfileViewModel.Show(currentDevice, SelectedProfile, SingleTestType.ProfileInformation);
+                editMeasuresProfileViewModel.Show(currentDevice, SelectedProfile, SingleTestType.ContinuitySocket);
             }
             else
             {
@@ -500,7 +500,7 @@ namespace Presentation.ViewModel.ViewModels
                     }
                     else
                     {
-                        editMeasuresProfileViewModel.Show(currentDevice, SelectedProfile, SingleTestType.ProfileInformation);
+                        editMeasuresProfileViewModel.Show(currentDevice, SelectedProfile, SingleTestType.ContinuitySocket);
                     }
                 }
             });

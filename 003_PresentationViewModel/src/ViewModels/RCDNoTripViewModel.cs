@@ -71,9 +71,9 @@ namespace Presentation.ViewModel.ViewModels
         public string FaultVoltageText => Resources.FaultVoltage;
         public string VoltageSymbolUpperCaseText => Resources.VoltageSymbolUpperCase;
         public string LimitAbbrevationUpperCaseText => Resources.LimitAbbreviation.ToUpper();
-        public string U25VText => FaultVoltageLimitProvider.ToResourceString(FaultVoltageLimit.U25V);
-        public string U50VText => FaultVoltageLimitProvider.ToResourceString(FaultVoltageLimit.U50V);
-        public string U65VText => FaultVoltageLimitProvider.ToResourceString(FaultVoltageLimit.U65V);
+        public string U25VText => FaultVoltageLimitProvider.ToResourceString(FaultVoltageLimit._25V);
+        public string U50VText => FaultVoltageLimitProvider.ToResourceString(FaultVoltageLimit._50V);
+        public string U65VText => FaultVoltageLimitProvider.ToResourceString(FaultVoltageLimit._65V);
         public string CurrentWaveformText => Resources.CurrentWaveform;
         public string ACPlusText => Resources.ACPlus;
         public string ACMinusText => Resources.ACMinus;
@@ -84,15 +84,15 @@ namespace Presentation.ViewModel.ViewModels
         public string VariableAbbrevationUpperCaseText => Resources.VariableAbbrevation.ToUpper();
         public string MilliAmpereAbbreviationText => Resources.MilliAmpereAbbreviation;
         public string OtherText => Resources.Other;
-        public string I10mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent.I10mA);
-        public string I30mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent.I30mA);
-        public string I100mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent.I100mA);
-        public string I300mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent.I300mA);
-        public string I500mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent.I500mA);
-        public string I1AText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent.I1A);
+        public string I10mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent._10mA);
+        public string I30mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent._30mA);
+        public string I100mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent._100mA);
+        public string I300mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent._300mA);
+        public string I500mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent._500mA);
+        public string I1AText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent._1000mA);
         public string TestDurationText => Resources.TestDuration;
-        public string T1secText => RCDNoTripDurationStringProvider.ToResourceString(RCDNoTripDuration.T1sec);
-        public string T2secText => RCDNoTripDurationStringProvider.ToResourceString(RCDNoTripDuration.T2sec);
+        public string T1secText => RCDNoTripDurationStringProvider.ToResourceString(RCDNoTripDuration.OneSecond);
+        public string T2secText => RCDNoTripDurationStringProvider.ToResourceString(RCDNoTripDuration.TwoSeconds);
 
         public string NominalTrippingCurrentThresholdsText
         {
@@ -668,8 +668,8 @@ namespace Presentation.ViewModel.ViewModels
         /// </summary>
         private RCDNoTripDuration GetTestDuration()
         {
-            if (IsTestDuration_1sec_Selected) return RCDNoTripDuration.T1sec;
-            if (IsTestDuration_2sec_Selected) return RCDNoTripDuration.T2sec;
+            if (IsTestDuration_1sec_Selected) return RCDNoTripDuration.OneSecond;
+            if (IsTestDuration_2sec_Selected) return RCDNoTripDuration.TwoSeconds;
 
             throw new InvalidSingleTestTypeInputException(
                 string.Format(Resources.InvalidFieldInSingleTest, Resources.TestDuration, Resources.RCDNoTrip), 
@@ -678,8 +678,8 @@ namespace Presentation.ViewModel.ViewModels
 
         private SignalForm GetSignalForm()
         {
-            if (IsSignalForm_ACPlus_Selected) return SignalForm.ACPlus;
-            if (IsSignalForm_ACMinus_Selected) return SignalForm.ACMinus;
+            if (IsSignalForm_ACPlus_Selected) return SignalForm.ACPlusMinus;
+            if (IsSignalForm_ACMinus_Selected) return SignalForm.ACMinusPlus;
             if (IsSignalForm_DCPlus_Selected) return SignalForm.DCPlus;
             if (IsSignalForm_DCMinus_Selected) return SignalForm.DCMinus;
 
@@ -690,13 +690,13 @@ namespace Presentation.ViewModel.ViewModels
 
         private RCDTrippingCurrent GetSelectedTrippingCurrent()
         {
-            if (IsTrippingCurrent_Ivar_Selected) return RCDTrippingCurrent.Ivar;
-            if (IsTrippingCurrent_I10mA_Selected) return RCDTrippingCurrent.I10mA;
-            if (IsTrippingCurrent_I30mA_Selected) return RCDTrippingCurrent.I30mA;
-            if (IsTrippingCurrent_I100mA_Selected) return RCDTrippingCurrent.I100mA;
-            if (IsTrippingCurrent_I300mA_Selected) return RCDTrippingCurrent.I300mA;
-            if (IsTrippingCurrent_I500mA_Selected) return RCDTrippingCurrent.I500mA;
-            if (IsTrippingCurrent_I1A_Selected) return RCDTrippingCurrent.I1A;
+            if (IsTrippingCurrent_Ivar_Selected) return RCDTrippingCurrent.UserDefined;
+            if (IsTrippingCurrent_I10mA_Selected) return RCDTrippingCurrent._10mA;
+            if (IsTrippingCurrent_I30mA_Selected) return RCDTrippingCurrent._30mA;
+            if (IsTrippingCurrent_I100mA_Selected) return RCDTrippingCurrent._100mA;
+            if (IsTrippingCurrent_I300mA_Selected) return RCDTrippingCurrent._300mA;
+            if (IsTrippingCurrent_I500mA_Selected) return RCDTrippingCurrent._500mA;
+            if (IsTrippingCurrent_I1A_Selected) return RCDTrippingCurrent._1000mA;
 
             throw new InvalidSingleTestTypeInputException(
                 string.Format(Resources.InvalidFieldInSingleTest, Resources.NominalTrippingCurrent, Resources.RCDNoTrip), 
@@ -739,9 +739,9 @@ namespace Presentation.ViewModel.ViewModels
 
         private FaultVoltageLimit GetFaultVoltageLimit()
         {
-            if (IsFaultVoltageLimit_25V_Selected) return FaultVoltageLimit.U25V;
-            if (IsFaultVoltageLimit_50V_Selected) return FaultVoltageLimit.U50V;
-            if (IsFaultVoltageLimit_65V_Selected) return FaultVoltageLimit.U65V;
+            if (IsFaultVoltageLimit_25V_Selected) return FaultVoltageLimit._25V;
+            if (IsFaultVoltageLimit_50V_Selected) return FaultVoltageLimit._50V;
+            if (IsFaultVoltageLimit_65V_Selected) return FaultVoltageLimit._65V;
 
             throw new InvalidSingleTestTypeInputException(
                 string.Format(Resources.InvalidFieldInSingleTest, Resources.FaultVoltage, Resources.RCDNoTrip), 
@@ -768,15 +768,15 @@ namespace Presentation.ViewModel.ViewModels
             OnPropertyChanged(nameof(IsRCDType_AC_Selected));
             OnPropertyChanged(nameof(IsRCDType_B_Selected));
 
-            IsFaultVoltageLimit_25V_Selected = rCDNoTrip.FaultVoltageLimit == FaultVoltageLimit.U25V;
-            IsFaultVoltageLimit_50V_Selected = rCDNoTrip.FaultVoltageLimit == FaultVoltageLimit.U50V;
-            IsFaultVoltageLimit_65V_Selected = rCDNoTrip.FaultVoltageLimit == FaultVoltageLimit.U65V;
+            IsFaultVoltageLimit_25V_Selected = rCDNoTrip.FaultVoltageLimit == FaultVoltageLimit._25V;
+            IsFaultVoltageLimit_50V_Selected = rCDNoTrip.FaultVoltageLimit == FaultVoltageLimit._50V;
+            IsFaultVoltageLimit_65V_Selected = rCDNoTrip.FaultVoltageLimit == FaultVoltageLimit._65V;
 
             // Signal form flags are also set through the fields so their setters do not filter
             // tripping currents while the tripping current flags still hold values from the
             // previous model; filtering runs once at the end instead.
-            _isSignalForm_ACPlus_Selected = rCDNoTrip.SignalForm == SignalForm.ACPlus;
-            _isSignalForm_ACMinus_Selected = rCDNoTrip.SignalForm == SignalForm.ACMinus;
+            _isSignalForm_ACPlus_Selected = rCDNoTrip.SignalForm == SignalForm.ACPlusMinus;
+            _isSignalForm_ACMinus_Selected = rCDNoTrip.SignalForm == SignalForm.ACMinusPlus;
             _isSignalForm_DCPlus_Selected = rCDNoTrip.SignalForm == SignalForm.DCPlus;
             _isSignalForm_DCMinus_Selected = rCDNoTrip.SignalForm == SignalForm.DCMinus;
             OnPropertyChanged(nameof(IsSignalForm_ACPlus_Selected));
@@ -786,16 +786,16 @@ namespace Presentation.ViewModel.ViewModels
 
             // Ivar is assigned before the fixed currents, and its setter does not clear the text,
             // so a restored custom value survives unless one of the later flags actually changes.
-            IsTrippingCurrent_Ivar_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent.Ivar;
-            IsTrippingCurrent_I10mA_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent.I10mA;
-            IsTrippingCurrent_I30mA_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent.I30mA;
-            IsTrippingCurrent_I100mA_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent.I100mA;
-            IsTrippingCurrent_I300mA_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent.I300mA;
-            IsTrippingCurrent_I500mA_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent.I500mA;
-            IsTrippingCurrent_I1A_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent.I1A;
+            IsTrippingCurrent_Ivar_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent.UserDefined;
+            IsTrippingCurrent_I10mA_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent._10mA;
+            IsTrippingCurrent_I30mA_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent._30mA;
+            IsTrippingCurrent_I100mA_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent._100mA;
+            IsTrippingCurrent_I300mA_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent._300mA;
+            IsTrippingCurrent_I500mA_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent._500mA;
+            IsTrippingCurrent_I1A_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent._1000mA;
 
-            IsTestDuration_1sec_Selected = rCDNoTrip.TestDuration == RCDNoTripDuration.T1sec;
-            IsTestDuration_2sec_Selected = rCDNoTrip.TestDuration == RCDNoTripDuration.T2sec;
+            IsTestDuration_1sec_Selected = rCDNoTrip.TestDuration == RCDNoTripDuration.OneSecond;
+            IsTestDuration_2sec_Selected = rCDNoTrip.TestDuration == RCDNoTripDuration.TwoSeconds;
 
             // Filtering runs last, after every group is restored, so the enabled states and the
             // current range match the restored type and waveform. Filtering may move a stored DC
@@ -896,7 +896,7 @@ namespace Presentation.ViewModel.ViewModels
         /// </summary>
         private void SetTrippingCurrent300mA(IEnumerable<RCDTrippingCurrent> allowedTrippingCurrents)
         {
-            if (allowedTrippingCurrents.Contains(RCDTrippingCurrent.I300mA))
+            if (allowedTrippingCurrents.Contains(RCDTrippingCurrent._300mA))
             {
                 IsTrippingCurrent_I300mA_Enabled = true;
             }
@@ -912,7 +912,7 @@ namespace Presentation.ViewModel.ViewModels
 
         private void SetTrippingCurrent500mA(IEnumerable<RCDTrippingCurrent> allowedTrippingCurrents)
         {
-            if (allowedTrippingCurrents.Contains(RCDTrippingCurrent.I500mA))
+            if (allowedTrippingCurrents.Contains(RCDTrippingCurrent._500mA))
             {
                 IsTrippingCurrent_I500mA_Enabled = true;
             }
@@ -928,7 +928,7 @@ namespace Presentation.ViewModel.ViewModels
 
         private void SetTrippingCurrent1A(IEnumerable<RCDTrippingCurrent> allowedTrippingCurrents)
         {
-            if (allowedTrippingCurrents.Contains(RCDTrippingCurrent.I1A))
+            if (allowedTrippingCurrents.Contains(RCDTrippingCurrent._1000mA))
             {
                 IsTrippingCurrent_I1A_Enabled = true;
             }

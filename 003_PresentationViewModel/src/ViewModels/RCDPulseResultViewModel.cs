@@ -65,7 +65,7 @@ namespace Presentation.ViewModel.ViewModels
 
                 // The variable current value only means something when the variable tripping
                 // current is selected, so its row is added last and only in that case.
-                if (this.settings.SelectedTrippingCurrent == RCDTrippingCurrent.Variable)
+                if (this.settings.SelectedTrippingCurrent == RCDTrippingCurrent.UserDefined)
                 {
                     settings.Add(GetVariableCurrent());
                 }

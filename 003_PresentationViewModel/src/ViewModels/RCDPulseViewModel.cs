@@ -95,9 +95,9 @@ namespace Presentation.ViewModel.ViewModels
     public string FaultVoltageText => Resources.FaultVoltage;
     public string VoltageSymbolUpperCaseText => Resources.VoltageSymbolUpperCase;
     public string LimitAbbrevationUpperCaseText => Resources.LimitAbbreviation.ToUpper();
-    public string U25VText => FaultVoltageLimitProvider.ToResourceString(FaultVoltageLimit.U25V);
-    public string U50VText => FaultVoltageLimitProvider.ToResourceString(FaultVoltageLimit.U50V);
-    public string U65VText => FaultVoltageLimitProvider.ToResourceString(FaultVoltageLimit.U65V);
+    public string U25VText => FaultVoltageLimitProvider.ToResourceString(FaultVoltageLimit._25V);
+    public string U50VText => FaultVoltageLimitProvider.ToResourceString(FaultVoltageLimit._50V);
+    public string U65VText => FaultVoltageLimitProvider.ToResourceString(FaultVoltageLimit._65V);
 
     public string CurrentWaveformText => Resources.CurrentWaveform;
     public string ACPlusText => Resources.ACPlus;
@@ -119,12 +119,12 @@ namespace Presentation.ViewModel.ViewModels
     public string x5Text => Resources.x5;
     public string x10Text => Resources.x10;
 
-    public string I10mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent.I10mA);
-    public string I30mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent.I30mA);
-    public string I100mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent.I100mA);
-    public string I300mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent.I300mA);
-    public string I500mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent.I500mA);
-    public string I1AText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent.I1A);
+    public string I10mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent._10mA);
+    public string I30mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent._30mA);
+    public string I100mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent._100mA);
+    public string I300mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent._300mA);
+    public string I500mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent._500mA);
+    public string I1AText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent._1000mA);
 
     public string NominalTrippingCurrentThresholdsText
     {
@@ -1138,23 +1138,23 @@ namespace Presentation.ViewModel.ViewModels
 
     private CurrentFactor GetCurrentFactor()
     {
-      if (_isCurrentFactor_x1_Selected) return CurrentFactor._x1;
-      if (_isCurrentFactor_x2_Selected) return CurrentFactor._x2;
-      if (_isCurrentFactor_x4_Selected) return CurrentFactor._x4;
-      if (_isCurrentFactor_x5_Selected) return CurrentFactor._x5;
-      if (_isCurrentFactor_x10_Selected) return CurrentFactor._x10;
+      if (_isCurrentFactor_x1_Selected) return CurrentFactor.x1;
+      if (_isCurrentFactor_x2_Selected) return CurrentFactor.x2;
+      if (_isCurrentFactor_x4_Selected) return CurrentFactor.x4;
+      if (_isCurrentFactor_x5_Selected) return CurrentFactor.x5;
+      if (_isCurrentFactor_x10_Selected) return CurrentFactor.x10;
 
       throw new InvalidSingleTestTypeInputException(string.Format(Resources.InvalidFieldInSingleTest, Resources.CurrentFactor, Resources.RCDPulse), SingleTestType.RCDPulse);
     }
 
     private SignalForm GetSignalForm()
     {
-      if (_isSignalForm_ACPlus_Selected) return SignalForm.ACPlus;
-      if (_isSignalForm_ACMinus_Selected) return SignalForm.ACMinus;
+      if (_isSignalForm_ACPlus_Selected) return SignalForm.ACPlusMinus;
+      if (_isSignalForm_ACMinus_Selected) return SignalForm.ACMinusPlus;
       if (_isSignalForm_DCPlus_Selected) return SignalForm.DCPlus;
       if (_isSignalForm_DCMinus_Selected) return SignalForm.DCMinus;
-      if (_isSignalForm_HWPlus_Selected) return SignalForm.HWPlus;
-      if (_isSignalForm_HWMinus_Selected) return SignalForm.HWMinus;
+      if (_isSignalForm_HWPlus_Selected) return SignalForm.HalfwavePlus;
+      if (_isSignalForm_HWMinus_Selected) return SignalForm.HalfwaveMinus;
 
       throw new InvalidSingleTestTypeInputException(string.Format(Resources.InvalidFieldInSingleTest, Resources.CurrentWaveform, Resources.RCDPulse), SingleTestType.RCDPulse);
     }
@@ -1165,13 +1165,13 @@ namespace Presentation.ViewModel.ViewModels
     /// </summary>
     private RCDTrippingCurrent GetSelectedTrippingCurrent()
     {
-      if (IsTrippingCurrent_Ivar_Selected) return RCDTrippingCurrent.Ivar;
-      if (IsTrippingCurrent_I10mA_Selected) return RCDTrippingCurrent.I10mA;
-      if (IsTrippingCurrent_I30mA_Selected) return RCDTrippingCurrent.I30mA;
-      if (IsTrippingCurrent_I100mA_Selected) return RCDTrippingCurrent.I100mA;
-      if (IsTrippingCurrent_I300mA_Selected) return RCDTrippingCurrent.I300mA;
-      if (IsTrippingCurrent_I500mA_Selected) return RCDTrippingCurrent.I500mA;
-      if (IsTrippingCurrent_I1A_Selected) return RCDTrippingCurrent.I1A;
+      if (IsTrippingCurrent_Ivar_Selected) return RCDTrippingCurrent.UserDefined;
+      if (IsTrippingCurrent_I10mA_Selected) return RCDTrippingCurrent._10mA;
+      if (IsTrippingCurrent_I30mA_Selected) return RCDTrippingCurrent._30mA;
+      if (IsTrippingCurrent_I100mA_Selected) return RCDTrippingCurrent._100mA;
+      if (IsTrippingCurrent_I300mA_Selected) return RCDTrippingCurrent._300mA;
+      if (IsTrippingCurrent_I500mA_Selected) return RCDTrippingCurrent._500mA;
+      if (IsTrippingCurrent_I1A_Selected) return RCDTrippingCurrent._1000mA;
 
       throw new InvalidSingleTestTypeInputException(string.Format(Resources.InvalidFieldInSingleTest, Resources.NominalTrippingCurrent, Resources.RCDPulse), SingleTestType.RCDPulse);
     }
@@ -1208,9 +1208,9 @@ namespace Presentation.ViewModel.ViewModels
 
     private FaultVoltageLimit GetFaultVoltageLimit()
     {
-      if (IsFaultVoltageLimit_25V_Selected) return FaultVoltageLimit.U25V;
-      if (IsFaultVoltageLimit_50V_Selected) return FaultVoltageLimit.U50V;
-      if (IsFaultVoltageLimit_65V_Selected) return FaultVoltageLimit.U65V;
+      if (IsFaultVoltageLimit_25V_Selected) return FaultVoltageLimit._25V;
+      if (IsFaultVoltageLimit_50V_Selected) return FaultVoltageLimit._50V;
+      if (IsFaultVoltageLimit_65V_Selected) return FaultVoltageLimit._65V;
 
       throw new InvalidSingleTestTypeInputException(string.Format(Resources.InvalidFieldInSingleTest, Resources.FaultVoltage, Resources.RCDPulse), SingleTestType.RCDPulse);
     }
@@ -1243,16 +1243,16 @@ namespace Presentation.ViewModel.ViewModels
       OnPropertyChanged(nameof(IsRCDType_AC_Selected));
       OnPropertyChanged(nameof(IsRCDType_B_Selected));
 
-      IsFaultVoltageLimit_25V_Selected = rCDPulse.FaultVoltageLimit == FaultVoltageLimit.U25V;
-      IsFaultVoltageLimit_50V_Selected = rCDPulse.FaultVoltageLimit == FaultVoltageLimit.U50V;
-      IsFaultVoltageLimit_65V_Selected = rCDPulse.FaultVoltageLimit == FaultVoltageLimit.U65V;
+      IsFaultVoltageLimit_25V_Selected = rCDPulse.FaultVoltageLimit == FaultVoltageLimit._25V;
+      IsFaultVoltageLimit_50V_Selected = rCDPulse.FaultVoltageLimit == FaultVoltageLimit._50V;
+      IsFaultVoltageLimit_65V_Selected = rCDPulse.FaultVoltageLimit == FaultVoltageLimit._65V;
 
-      _isSignalForm_ACPlus_Selected = rCDPulse.SignalForm == SignalForm.ACPlus;
-      _isSignalForm_ACMinus_Selected = rCDPulse.SignalForm == SignalForm.ACMinus;
+      _isSignalForm_ACPlus_Selected = rCDPulse.SignalForm == SignalForm.ACPlusMinus;
+      _isSignalForm_ACMinus_Selected = rCDPulse.SignalForm == SignalForm.ACMinusPlus;
       _isSignalForm_DCPlus_Selected = rCDPulse.SignalForm == SignalForm.DCPlus;
       _isSignalForm_DCMinus_Selected = rCDPulse.SignalForm == SignalForm.DCMinus;
-      _isSignalForm_HWPlus_Selected = rCDPulse.SignalForm == SignalForm.HWPlus;
-      _isSignalForm_HWMinus_Selected = rCDPulse.SignalForm == SignalForm.HWMinus;
+      _isSignalForm_HWPlus_Selected = rCDPulse.SignalForm == SignalForm.HalfwavePlus;
+      _isSignalForm_HWMinus_Selected = rCDPulse.SignalForm == SignalForm.HalfwaveMinus;
       OnPropertyChanged(nameof(IsSignalForm_ACPlus_Selected));
       OnPropertyChanged(nameof(IsSignalForm_ACMinus_Selected));
       OnPropertyChanged(nameof(IsSignalForm_DCPlus_Selected));
@@ -1263,19 +1263,19 @@ namespace Presentation.ViewModel.ViewModels
       // These go through the setters. A change on any fixed current clears
       // NominalTrippingCurrentValueInmA, so loading a model whose fixed current differs from the
       // current state empties the custom value.
-      IsTrippingCurrent_Ivar_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent.Ivar;
-      IsTrippingCurrent_I10mA_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent.I10mA;
-      IsTrippingCurrent_I30mA_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent.I30mA;
-      IsTrippingCurrent_I100mA_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent.I100mA;
-      IsTrippingCurrent_I300mA_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent.I300mA;
-      IsTrippingCurrent_I500mA_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent.I500mA;
-      IsTrippingCurrent_I1A_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent.I1A;
+      IsTrippingCurrent_Ivar_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent.UserDefined;
+      IsTrippingCurrent_I10mA_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent._10mA;
+      IsTrippingCurrent_I30mA_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent._30mA;
+      IsTrippingCurrent_I100mA_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent._100mA;
+      IsTrippingCurrent_I300mA_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent._300mA;
+      IsTrippingCurrent_I500mA_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent._500mA;
+      IsTrippingCurrent_I1A_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent._1000mA;
 
-      _isCurrentFactor_x1_Selected = rCDPulse.CurrentFactor == CurrentFactor._x1;
-      _isCurrentFactor_x2_Selected = rCDPulse.CurrentFactor == CurrentFactor._x2;
-      _isCurrentFactor_x4_Selected = rCDPulse.CurrentFactor == CurrentFactor._x4;
-      _isCurrentFactor_x5_Selected = rCDPulse.CurrentFactor == CurrentFactor._x5;
-      _isCurrentFactor_x10_Selected = rCDPulse.CurrentFactor == CurrentFactor._x10;
+      _isCurrentFactor_x1_Selected = rCDPulse.CurrentFactor == CurrentFactor.x1;
+      _isCurrentFactor_x2_Selected = rCDPulse.CurrentFactor == CurrentFactor.x2;
+      _isCurrentFactor_x4_Selected = rCDPulse.CurrentFactor == CurrentFactor.x4;
+      _isCurrentFactor_x5_Selected = rCDPulse.CurrentFactor == CurrentFactor.x5;
+      _isCurrentFactor_x10_Selected = rCDPulse.CurrentFactor == CurrentFactor.x10;
       OnPropertyChanged(nameof(IsCurrentFactor_x1_Selected));
       OnPropertyChanged(nameof(IsCurrentFactor_x2_Selected));
       OnPropertyChanged(nameof(IsCurrentFactor_x4_Selected));
@@ -1328,8 +1328,8 @@ namespace Presentation.ViewModel.ViewModels
 
       IsSignalForm_DCPlus_Enabled = allowedSignalForms.Contains(SignalForm.DCPlus);
       IsSignalForm_DCMinus_Enabled = allowedSignalForms.Contains(SignalForm.DCMinus);
-      IsSignalForm_HWPlus_Enabled = allowedSignalForms.Contains(SignalForm.HWPlus);
-      IsSignalForm_HWMinus_Enabled = allowedSignalForms.Contains(SignalForm.HWMinus);
+      IsSignalForm_HWPlus_Enabled = allowedSignalForms.Contains(SignalForm.HalfwavePlus);
+      IsSignalForm_HWMinus_Enabled = allowedSignalForms.Contains(SignalForm.HalfwaveMinus);
 
       if (!IsSignalForm_DCPlus_Enabled && IsSignalForm_DCPlus_Selected)
       {
@@ -1362,11 +1362,11 @@ namespace Presentation.ViewModel.ViewModels
       SignalForm signalForm = GetSignalForm();
       var allowedCurrentFactors = rCDPulse.GetCurrentFactorsFor(signalForm);
 
-      IsCurrentFactor_x1_Enabled = allowedCurrentFactors.Contains(CurrentFactor._x1);
-      IsCurrentFactor_x2_Enabled = allowedCurrentFactors.Contains(CurrentFactor._x2);
-      IsCurrentFactor_x4_Enabled = allowedCurrentFactors.Contains(CurrentFactor._x4);
-      IsCurrentFactor_x5_Enabled = allowedCurrentFactors.Contains(CurrentFactor._x5);
-      IsCurrentFactor_x10_Enabled = allowedCurrentFactors.Contains(CurrentFactor._x10);
+      IsCurrentFactor_x1_Enabled = allowedCurrentFactors.Contains(CurrentFactor.x1);
+      IsCurrentFactor_x2_Enabled = allowedCurrentFactors.Contains(CurrentFactor.x2);
+      IsCurrentFactor_x4_Enabled = allowedCurrentFactors.Contains(CurrentFactor.x4);
+      IsCurrentFactor_x5_Enabled = allowedCurrentFactors.Contains(CurrentFactor.x5);
+      IsCurrentFactor_x10_Enabled = allowedCurrentFactors.Contains(CurrentFactor.x10);
 
       // Selecting x2 through its setter clears the other factors and then refilters the tripping
       // currents. At most one of these four branches can fire, because the setter has already
@@ -1416,7 +1416,7 @@ namespace Presentation.ViewModel.ViewModels
 
     private void SetTrippingCurrent300mA(System.Collections.Generic.IEnumerable<RCDTrippingCurrent> allowedTrippingCurrents)
     {
-      if (allowedTrippingCurrents.Contains(RCDTrippingCurrent.I300mA))
+      if (allowedTrippingCurrents.Contains(RCDTrippingCurrent._300mA))
       {
         IsTrippingCurrent_I300mA_Enabled = true;
       }
@@ -1433,7 +1433,7 @@ namespace Presentation.ViewModel.ViewModels
 
     private void SetTrippingCurrent500mA(System.Collections.Generic.IEnumerable<RCDTrippingCurrent> allowedTrippingCurrents)
     {
-      if (allowedTrippingCurrents.Contains(RCDTrippingCurrent.I500mA))
+      if (allowedTrippingCurrents.Contains(RCDTrippingCurrent._500mA))
       {
         IsTrippingCurrent_I500mA_Enabled = true;
       }
@@ -1450,7 +1450,7 @@ namespace Presentation.ViewModel.ViewModels
 
     private void SetTrippingCurrent1A(System.Collections.Generic.IEnumerable<RCDTrippingCurrent> allowedTrippingCurrents)
     {
-      if (allowedTrippingCurrents.Contains(RCDTrippingCurrent.I1A))
+      if (allowedTrippingCurrents.Contains(RCDTrippingCurrent._1000mA))
       {
         IsTrippingCurrent_I1A_Enabled = true;
       }

@@ -59,7 +59,7 @@ namespace Presentation.ViewModel.ViewModels
 
                 // The variable current row is appended only when the variable tripping current is
                 // selected, keeping it after the fixed rows.
-                if (this.settings.SelectedTrippingCurrent == RCDTrippingCurrent.Variable)
+                if (this.settings.SelectedTrippingCurrent == RCDTrippingCurrent.UserDefined)
                 {
                     settings.Add(GetVariableCurrent());
                 }

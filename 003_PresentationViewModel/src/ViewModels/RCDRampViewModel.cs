@@ -117,7 +117,7 @@ namespace Presentation.ViewModel.ViewModels
 
         public string I500mAText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent._500mA);
 
-        public string I1AText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent._1A);
+        public string I1AText => RCDTrippingCurrentStringProvider.ToResourceString(RCDTrippingCurrent._1000mA);
 
         public string NominalTrippingCurrentThresholdsText
         {
@@ -720,7 +720,7 @@ namespace Presentation.ViewModel.ViewModels
             if (IsTrippingCurrent_Ivar_Selected && NominalTrippingCurrentValueInmAIsInvalid())
             {
                 throw new InvalidSingleTestTypeInputException(message: string.Format(Resources.InvalidFieldInSingleTest, Resources.NominalTrippingCurrent, Resources.RCDRamp),
-                                                              accessingSingleTestType: SingleTestType.RCDRamp);
+                                                              singleTestType: SingleTestType.RCDRamp);
             }
         }
         #endregion
@@ -753,25 +753,25 @@ namespace Presentation.ViewModel.ViewModels
         private SignalForm GetSignalForm()
         {
             if (IsSignalForm_ACPlus_Selected)
-                return SignalForm.AC_Plus;
+                return SignalForm.ACPlusMinus;
 
             if (IsSignalForm_ACMinus_Selected)
-                return SignalForm.AC_Minus;
+                return SignalForm.ACMinusPlus;
 
             if (IsSignalForm_DCPlus_Selected)
-                return SignalForm.DC_Plus;
+                return SignalForm.DCPlus;
 
             if (IsSignalForm_DCMinus_Selected)
-                return SignalForm.DC_Minus;
+                return SignalForm.DCMinus;
 
             if (IsSignalForm_HWPlus_Selected)
-                return SignalForm.Half_Wave_Plus;
+                return SignalForm.HalfwavePlus;
 
             if (IsSignalForm_HWMinus_Selected)
-                return SignalForm.Half_Wave_Minus;
+                return SignalForm.HalfwaveMinus;
 
             throw new InvalidSingleTestTypeInputException(message: string.Format(Resources.InvalidFieldInSingleTest, Resources.CurrentWaveform, Resources.RCDRamp),
-                                                          accessingSingleTestType: SingleTestType.RCDRamp);
+                                                          singleTestType: SingleTestType.RCDRamp);
         }
         #endregion
 
@@ -783,7 +783,7 @@ namespace Presentation.ViewModel.ViewModels
         private RCDTrippingCurrent GetSelectedTrippingCurrent()
         {
             if (IsTrippingCurrent_Ivar_Selected)
-                return RCDTrippingCurrent.IVar;
+                return RCDTrippingCurrent.UserDefined;
 
             if (IsTrippingCurrent_I10mA_Selected)
                 return RCDTrippingCurrent._10mA;
@@ -801,10 +801,10 @@ namespace Presentation.ViewModel.ViewModels
                 return RCDTrippingCurrent._500mA;
 
             if (IsTrippingCurrent_I1A_Selected)
-                return RCDTrippingCurrent._1A;
+                return RCDTrippingCurrent._1000mA;
 
             throw new InvalidSingleTestTypeInputException(message: string.Format(Resources.InvalidFieldInSingleTest, Resources.NominalTrippingCurrent, Resources.RCDRamp),
-                                                          accessingSingleTestType: SingleTestType.RCDRamp);
+                                                          singleTestType: SingleTestType.RCDRamp);
         }
         #endregion
 
@@ -837,7 +837,7 @@ namespace Presentation.ViewModel.ViewModels
                 return RcdType.B;
 
             throw new InvalidSingleTestTypeInputException(message: string.Format(Resources.InvalidFieldInSingleTest, Resources.RCDType, Resources.RCDRamp),
-                                                          accessingSingleTestType: SingleTestType.RCDRamp);
+                                                          singleTestType: SingleTestType.RCDRamp);
         }
         #endregion
 
@@ -848,13 +848,13 @@ namespace Presentation.ViewModel.ViewModels
         private RcdTimeDelay GetRcdTimeDelay()
         {
             if (IsRCDDelay_S_Selected)
-                return RcdTimeDelay._0s;
+                return RcdTimeDelay.S;
 
             if (IsRCDDelay_G_Selected)
-                return RcdTimeDelay._60s;
+                return RcdTimeDelay.G;
 
             throw new InvalidSingleTestTypeInputException(message: string.Format(Resources.InvalidFieldInSingleTest, Resources.RCDDelay, Resources.RCDRamp),
-                                                          accessingSingleTestType: SingleTestType.RCDRamp);
+                                                          singleTestType: SingleTestType.RCDRamp);
         }
         #endregion
 
@@ -871,7 +871,7 @@ namespace Presentation.ViewModel.ViewModels
                 return FaultVoltageLimit._65V;
 
             throw new InvalidSingleTestTypeInputException(message: string.Format(Resources.InvalidFieldInSingleTest, Resources.FaultVoltage, Resources.RCDRamp),
-                                                          accessingSingleTestType: SingleTestType.RCDRamp);
+                                                          singleTestType: SingleTestType.RCDRamp);
         }
         #endregion
 
@@ -884,8 +884,8 @@ namespace Presentation.ViewModel.ViewModels
             // decides what text survives.
             NominalTrippingCurrentValueInmA = GetNominalTrippingCurrentValueInmA();
 
-            IsRCDDelay_S_Selected = rCDRamp.RcdTimeDelay == RcdTimeDelay._0s;
-            IsRCDDelay_G_Selected = rCDRamp.RcdTimeDelay == RcdTimeDelay._60s;
+            IsRCDDelay_S_Selected = rCDRamp.RcdTimeDelay == RcdTimeDelay.S;
+            IsRCDDelay_G_Selected = rCDRamp.RcdTimeDelay == RcdTimeDelay.G;
 
             // RCD type flags are written to the backing fields, not the setters, so that
             // FilterSignalForm, FilterTrippingCurrent and the threshold text do not run while the
@@ -906,12 +906,12 @@ namespace Presentation.ViewModel.ViewModels
             // Signal form flags also go to the backing fields, for the same reason: a setter would
             // call FilterTrippingCurrent before the RCD type group and the other waveform flags
             // are consistent. Events are raised by hand afterwards so bindings still refresh.
-            _isSignalForm_ACPlus_Selected = rCDRamp.SignalForm == SignalForm.AC_Plus;
-            _isSignalForm_ACMinus_Selected = rCDRamp.SignalForm == SignalForm.AC_Minus;
-            _isSignalForm_DCPlus_Selected = rCDRamp.SignalForm == SignalForm.DC_Plus;
-            _isSignalForm_DCMinus_Selected = rCDRamp.SignalForm == SignalForm.DC_Minus;
-            _isSignalForm_HWPlus_Selected = rCDRamp.SignalForm == SignalForm.Half_Wave_Plus;
-            _isSignalForm_HWMinus_Selected = rCDRamp.SignalForm == SignalForm.Half_Wave_Minus;
+            _isSignalForm_ACPlus_Selected = rCDRamp.SignalForm == SignalForm.ACPlusMinus;
+            _isSignalForm_ACMinus_Selected = rCDRamp.SignalForm == SignalForm.ACMinusPlus;
+            _isSignalForm_DCPlus_Selected = rCDRamp.SignalForm == SignalForm.DCPlus;
+            _isSignalForm_DCMinus_Selected = rCDRamp.SignalForm == SignalForm.DCMinus;
+            _isSignalForm_HWPlus_Selected = rCDRamp.SignalForm == SignalForm.HalfwavePlus;
+            _isSignalForm_HWMinus_Selected = rCDRamp.SignalForm == SignalForm.HalfwaveMinus;
             OnPropertyChanged(nameof(IsSignalForm_ACPlus_Selected));
             OnPropertyChanged(nameof(IsSignalForm_ACMinus_Selected));
             OnPropertyChanged(nameof(IsSignalForm_DCPlus_Selected));
@@ -922,13 +922,13 @@ namespace Presentation.ViewModel.ViewModels
             // These go through the setters, so any fixed-current flag that changes value clears
             // NominalTrippingCurrentValueInmA. Flags are set one by one, so for a moment two
             // options or none may be selected.
-            IsTrippingCurrent_Ivar_Selected = rCDRamp.SelectedTrippingCurrent == RCDTrippingCurrent.IVar;
+            IsTrippingCurrent_Ivar_Selected = rCDRamp.SelectedTrippingCurrent == RCDTrippingCurrent.UserDefined;
             IsTrippingCurrent_I10mA_Selected = rCDRamp.SelectedTrippingCurrent == RCDTrippingCurrent._10mA;
             IsTrippingCurrent_I30mA_Selected = rCDRamp.SelectedTrippingCurrent == RCDTrippingCurrent._30mA;
             IsTrippingCurrent_I100mA_Selected = rCDRamp.SelectedTrippingCurrent == RCDTrippingCurrent._100mA;
             IsTrippingCurrent_I300mA_Selected = rCDRamp.SelectedTrippingCurrent == RCDTrippingCurrent._300mA;
             IsTrippingCurrent_I500mA_Selected = rCDRamp.SelectedTrippingCurrent == RCDTrippingCurrent._500mA;
-            IsTrippingCurrent_I1A_Selected = rCDRamp.SelectedTrippingCurrent == RCDTrippingCurrent._1A;
+            IsTrippingCurrent_I1A_Selected = rCDRamp.SelectedTrippingCurrent == RCDTrippingCurrent._1000mA;
 
             // Filtering runs last, once all groups match the model. This order matters:
             // FilterSignalForm may switch the waveform to AC+, and FilterTrippingCurrent then
@@ -970,10 +970,10 @@ namespace Presentation.ViewModel.ViewModels
             // already.
             var allowedSignalForms = rCDRamp.GetSignalFormsFor(GetRcdType());
 
-            IsSignalForm_DCPlus_Enabled = allowedSignalForms.Contains(SignalForm.DC_Plus);
-            IsSignalForm_DCMinus_Enabled = allowedSignalForms.Contains(SignalForm.DC_Minus);
-            IsSignalForm_HWPlus_Enabled = allowedSignalForms.Contains(SignalForm.Half_Wave_Plus);
-            IsSignalForm_HWMinus_Enabled = allowedSignalForms.Contains(SignalForm.Half_Wave_Minus);
+            IsSignalForm_DCPlus_Enabled = allowedSignalForms.Contains(SignalForm.DCPlus);
+            IsSignalForm_DCMinus_Enabled = allowedSignalForms.Contains(SignalForm.DCMinus);
+            IsSignalForm_HWPlus_Enabled = allowedSignalForms.Contains(SignalForm.HalfwavePlus);
+            IsSignalForm_HWMinus_Enabled = allowedSignalForms.Contains(SignalForm.HalfwaveMinus);
 
             // Setting AC+ to true does not clear the old flag here. Clearing the old selection is
             // left to the view's radio grouping. The AC+ setter also calls FilterTrippingCurrent
@@ -1060,7 +1060,7 @@ namespace Presentation.ViewModel.ViewModels
         /// </summary>
         private void SetTrippingCurrent1A(IEnumerable<RCDTrippingCurrent> allowedTrippingCurrents)
         {
-            if (allowedTrippingCurrents.Contains(RCDTrippingCurrent._1A))
+            if (allowedTrippingCurrents.Contains(RCDTrippingCurrent._1000mA))
             {
                 IsTrippingCurrent_I1A_Enabled = true;
                 return;

@@ -1,4 +1,3 @@
-using Common.Extensions;
 using Common.Logging;
 using CommunityToolkit.Mvvm.Input;
 using Domain.Application.Services;
@@ -139,6 +138,9 @@ namespace Presentation.ViewModel.ViewModels
             // Closes the popup when any device loses connection, with no check of which device it
             // was.
             eventSubscriber.Subscribe<DeviceLostConnectionEvent>(OnDeviceLostConnection);
+            // The frame and failure handlers are added once here, not on every Show.
+            remoteDisplay.RemoteDisplayImageChanged += Refresh;
+            remoteDisplay.FailedRemoteDisplayEventArgs += HandleErrors;
         }
 
         #endregion
@@ -147,7 +149,7 @@ namespace Presentation.ViewModel.ViewModels
 
         private void OnDeviceLostConnection(DeviceLostConnectionEvent e)
         {
-            CloseDialog();
+            CloseWindow();
         }
 
         #endregion
@@ -156,10 +158,6 @@ namespace Presentation.ViewModel.ViewModels
         {
             currentDevice = device;
             remoteDisplay.StartRemote(currentDevice);
-            // Handlers are added on every Show and never removed here, so showing the dialog
-            // repeatedly adds further subscriptions.
-            remoteDisplay.RemoteDisplayImageChanged += Refresh;
-            remoteDisplay.FailedRemoteDisplayEventArgs += HandleErrors;
             SetDisplaySize(DefaultDisplaySize);
             userInteraction.ShowPopup(this);
         }
@@ -198,7 +196,7 @@ namespace Presentation.ViewModel.ViewModels
                 // closing.
                 if (currentDevice.IsConnected)
                 {
-                    CloseDialog();
+                    CloseWindow();
                 }
             }
             catch (Exception)

@@ -46,8 +46,7 @@ namespace Presentation.ViewModel.ViewModels
             this.userInteraction = userInteraction ?? throw new ArgumentNullException(nameof(userInteraction));
             this.reportGeneratorDialogContext = reportGeneratorDialogContext ?? throw new ArgumentNullException(nameof(reportGeneratorDialogContext));
 
-            // Portrait is the default; IsLandscape is not kept in step with IsPortrait here, so
-            // both flags can be true at once.
+            // Portrait is the default; setting either flag to true clears the other.
             IsPortrait = true;
         }
 
@@ -76,6 +75,8 @@ namespace Presentation.ViewModel.ViewModels
                 {
                     _isPortrait = value;
                     OnPropertyChanged(nameof(IsPortrait));
+                    if (value)
+                        IsLandscape = false;
                 }
             }
         }
@@ -89,6 +90,8 @@ namespace Presentation.ViewModel.ViewModels
                 {
                     _isLandscape = value;
                     OnPropertyChanged(nameof(IsLandscape));
+                    if (value)
+                        IsPortrait = false;
                 }
             }
         }
@@ -232,6 +235,7 @@ namespace Presentation.ViewModel.ViewModels
             Log.Debug("Preparing report generation info");
             reportGenerationInfo.TemplateFilePath = GetTemplatePath();
             reportGenerationInfo.DestinationFilePath = SavePath;
+            reportGenerationInfo.ReportMode = IsLandscape ? ReportMode.Landscape : ReportMode.Portrait;
         }
 
         private string GetTemplatePath()

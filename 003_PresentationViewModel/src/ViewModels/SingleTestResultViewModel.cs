@@ -180,7 +180,7 @@ namespace Presentation.ViewModel.ViewModels
             // Reads the current thread culture at call time, which shadows the field of the same
             // name.
             var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
-            return Common.Helpers.DateTimeExtensionsCultureSpecific.ToLocalizedShortDateTime(executedAt, culture);
+            return global::Common.Helpers.DateTimeExtensionsCultureSpecific.ToLocalizedShortDateTime(executedAt, culture);
         }
 
         private string GetDescription(string description)
@@ -227,9 +227,9 @@ namespace Presentation.ViewModel.ViewModels
         {
             return stopCriterionType switch
             {
-                StopCriterionType.Duration => Resources.Duration,
-                StopCriterionType.Button => Resources.Manual,
-                StopCriterionType.Criterion => Resources.Automatic,
+                StopCriterionType.Timer => Resources.Duration,
+                StopCriterionType.Manual => Resources.Manual,
+                StopCriterionType.Automatic => Resources.Automatic,
                 _ => throw new NotSupportedException()
             };
         }
@@ -241,10 +241,10 @@ namespace Presentation.ViewModel.ViewModels
 
             return nominalCurrent switch
             {
-                NominalCurrent.NC10A => $"10 {A}",
-                NominalCurrent.NC25A => $"25 {A}",
-                NominalCurrent.NC100mA => $"100 {mA}",
-                NominalCurrent.NC200mA => $"200 {mA}",
+                NominalCurrent._10A => $"10 {A}",
+                NominalCurrent._25A => $"25 {A}",
+                NominalCurrent._100mA => $"100 {mA}",
+                NominalCurrent._200mA => $"200 {mA}",
                 _ => throw new NotSupportedException()
             };
         }
@@ -266,13 +266,13 @@ namespace Presentation.ViewModel.ViewModels
 
             return wiresSection switch
             {
-                WiresSection.S05 => 0.5.ToString(culture) ?? "",
-                WiresSection.S075 => 0.75.ToString(culture) ?? "",
-                WiresSection.S1 => 1.ToString(culture) ?? "",
-                WiresSection.S15 => 1.5.ToString(culture) ?? "",
-                WiresSection.S25 => 2.5.ToString(culture) ?? "",
-                WiresSection.S4 => 4.ToString(culture) ?? "",
-                WiresSection.GE6 => "≥ 6",
+                WiresSection._0_5mm => 0.5.ToString(culture) ?? "",
+                WiresSection._0_75mm => 0.75.ToString(culture) ?? "",
+                WiresSection._1mm => 1.ToString(culture) ?? "",
+                WiresSection._1_5mm => 1.5.ToString(culture) ?? "",
+                WiresSection._2_5mm => 2.5.ToString(culture) ?? "",
+                WiresSection._4mm => 4.ToString(culture) ?? "",
+                WiresSection._6mmAndUp => "≥ 6",
                 _ => throw new NotSupportedException()
             };
         }
@@ -283,8 +283,8 @@ namespace Presentation.ViewModel.ViewModels
             {
                 SignalForm.ACPlusMinus => Resources.ACPlusMinus,
                 SignalForm.ACMinusPlus => Resources.ACMinusPlus,
-                SignalForm.HWPlus => Resources.HWPlus,
-                SignalForm.HWMinus => Resources.HWMinus,
+                SignalForm.HalfwavePlus => Resources.HWPlus,
+                SignalForm.HalfwaveMinus => Resources.HWMinus,
                 SignalForm.DCPlus => Resources.DCPlus,
                 SignalForm.DCMinus => Resources.DCMinus,
                 _ => throw new NotSupportedException()
@@ -295,8 +295,8 @@ namespace Presentation.ViewModel.ViewModels
         {
             return rcdTimeDelay switch
             {
-                RcdTimeDelay.Selective => Resources.SelectiveRcdTimeDelay,
-                RcdTimeDelay.General => Resources.GeneralRcdTimeDelay,
+                RcdTimeDelay.S => Resources.SelectiveRcdTimeDelay,
+                RcdTimeDelay.G => Resources.GeneralRcdTimeDelay,
                 _ => throw new NotSupportedException()
             };
         }
@@ -319,9 +319,9 @@ namespace Presentation.ViewModel.ViewModels
             // Example: U50V under the captured culture with the volt symbol "V" renders as "50 V".
             return faultVoltageLimit switch
             {
-                FaultVoltageLimit.U25V => 25.0.ToString(culture) + " " + V,
-                FaultVoltageLimit.U50V => 50.0.ToString(culture) + " " + V,
-                FaultVoltageLimit.U65V => 65.0.ToString(culture) + " " + V,
+                FaultVoltageLimit._25V => 25.0.ToString(culture) + " " + V,
+                FaultVoltageLimit._50V => 50.0.ToString(culture) + " " + V,
+                FaultVoltageLimit._65V => 65.0.ToString(culture) + " " + V,
                 _ => throw new NotSupportedException()
             };
         }
@@ -340,12 +340,12 @@ namespace Presentation.ViewModel.ViewModels
         {
             return currentFactor switch
             {
-                CurrentFactor.CF_x05 => "x0.5",
-                CurrentFactor.CF_x1 => "x1",
-                CurrentFactor.CF_x2 => "x2",
-                CurrentFactor.CF_x4 => "x4",
-                CurrentFactor.CF_x5 => "x5",
-                CurrentFactor.CF_x10 => "x10",
+                CurrentFactor.x0_5 => "x0.5",
+                CurrentFactor.x1 => "x1",
+                CurrentFactor.x2 => "x2",
+                CurrentFactor.x4 => "x4",
+                CurrentFactor.x5 => "x5",
+                CurrentFactor.x10 => "x10",
                 _ => throw new NotSupportedException()
             };
         }
@@ -372,8 +372,8 @@ namespace Presentation.ViewModel.ViewModels
                 TouchLeakageStandard.Unweighted => Resources.Unweighted,
                 TouchLeakageStandard.WeightedPerception => Resources.WeightedPerception,
                 TouchLeakageStandard.WeightedLetGo => Resources.WeightedLetGo,
-                TouchLeakageStandard.WeightedHF => Resources.WeightedForHighFrequency,
-                TouchLeakageStandard.Welding => Resources.WeldingCircuit,
+                TouchLeakageStandard.WeightedForHighFrequency => Resources.WeightedForHighFrequency,
+                TouchLeakageStandard.WeldingCircuit => Resources.WeldingCircuit,
                 _ => throw new NotSupportedException()
             };
         }

@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.Input;
 using Domain.Application.Services.SoftwareSettings;
-using Domain.Constants.Languages;
 using Domain.Exceptions;
 using Presentation.ViewModel.Helpers;
 using Presentation.ViewModel.Languages;
@@ -128,9 +127,9 @@ public class SoftwareSettingsViewModelDialog : DialogViewModel, ISoftwareSetting
             // throws if two entries share the code.
             SelectedLanguage = Languages.SingleOrDefault(x => x.LanguageCode == currentLanguageCode) ?? Languages.First();
             // The setter above skips the indication when the selection did not change, so it is
-            // set here explicitly with the stored code, even when the fallback language was
-            // chosen.
-            SetLanguageSelectionIndecation(currentLanguageCode);
+            // set here explicitly for the selected language, which is the fallback one when the
+            // stored code matched none.
+            SetLanguageSelectionIndecation(SelectedLanguage.LanguageCode);
         }
         catch (DomainException domainException)
         {

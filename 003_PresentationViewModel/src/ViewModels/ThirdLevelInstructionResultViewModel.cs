@@ -7,6 +7,13 @@ namespace Presentation.ViewModel.ViewModels
     /// </summary>
     public class ThirdLevelInstructionResultViewModel : InstructionResultViewModel
     {
+        #region Constructor
+        public ThirdLevelInstructionResultViewModel(ThirdLevelInstructionResult instructionResult) : base(instructionResult.Status, instructionResult.Name)
+        {
+            InstructionResult = instructionResult;
+        }
+        #endregion
+
         #region Properties       
         public ThirdLevelInstructionResult InstructionResult { get; }
         public override bool HasSubInstructions => false;

@@ -63,7 +63,7 @@ namespace Presentation.ViewModel.ViewModels
 
                 // A duration row appears only for the Duration stop criterion; manual and
                 // automatic stops have no duration to show.
-                if (settings.StopCriterionType == StopCriterionType.Duration)
+                if (settings.StopCriterionType == StopCriterionType.Timer)
                     items.Add(GetDuration());
 
                 return items;

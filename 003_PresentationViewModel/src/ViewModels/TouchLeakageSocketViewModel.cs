@@ -888,7 +888,7 @@ public class TouchLeakageSocketViewModel : SingleTestViewModel<TouchLeakageSocke
 
         if (IsDurationChecked)
         {
-            return StopCriterionType.Duration;
+            return StopCriterionType.Timer;
         }
 
         if (IsManualChecked)
@@ -1103,7 +1103,7 @@ public class TouchLeakageSocketViewModel : SingleTestViewModel<TouchLeakageSocke
     /// </summary>
     private void FillStopCriterionFields()
     {
-        IsDurationChecked = touchLeakageSocket.StopCriterionType == StopCriterionType.Duration;
+        IsDurationChecked = touchLeakageSocket.StopCriterionType == StopCriterionType.Timer;
         IsManualChecked = touchLeakageSocket.StopCriterionType == StopCriterionType.Manual;
         IsAutomaticChecked = touchLeakageSocket.StopCriterionType == StopCriterionType.Automatic;
 

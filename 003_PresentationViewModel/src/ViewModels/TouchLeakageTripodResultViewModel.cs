@@ -49,7 +49,7 @@ namespace Presentation.ViewModel.ViewModels
                 };
 
                 // A duration row appears only for the Duration stop criterion.
-                if (settings.StopCriterionType == StopCriterionType.Duration)
+                if (settings.StopCriterionType == StopCriterionType.Timer)
                     items.Add(GetDuration());
 
                 return items;

@@ -743,7 +743,7 @@ public class TouchLeakageTripodViewModel
             return StopCriterionType.Automatic;
         
         if (IsDurationChecked)
-            return StopCriterionType.Duration;
+            return StopCriterionType.Timer;
 
         if (IsManualChecked)
             return StopCriterionType.Manual;
@@ -883,7 +883,7 @@ public class TouchLeakageTripodViewModel
     {
         // Only one of the three flags can be true because each compares against a single enum
         // value; each setter may clear the duration text, which is refilled below.
-        IsDurationChecked = touchLeakageTripod.StopCriterionType == StopCriterionType.Duration;
+        IsDurationChecked = touchLeakageTripod.StopCriterionType == StopCriterionType.Timer;
         IsManualChecked = touchLeakageTripod.StopCriterionType == StopCriterionType.Manual;
         IsAutomaticChecked = touchLeakageTripod.StopCriterionType == StopCriterionType.Automatic;
 

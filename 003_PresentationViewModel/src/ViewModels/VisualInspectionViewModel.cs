@@ -12,7 +12,7 @@ public class VisualInspectionViewModel : ViewModel
     public VisualInspectionViewModel(VisualInspection visualInspection)
     {
         this.VisualInspection = visualInspection;
-        Id = visualInspection.Id;
+        Id = visualInspection.Id.ToString();
         Name = visualInspection.Name;
         // An empty description is shown as localized placeholder text, so Description may differ
         // from the model's own value.

@@ -17,6 +17,15 @@ namespace Presentation.ViewModel.ViewModels
         public string YesText { get; private set; }
         public string NoText { get; private set; }
 
+        public YesNoDialogViewModel(string title, string message, Action<bool> action)
+        {
+            MessageTitle = title;
+            MessageText = message;
+            YesText = Resources.Yes;
+            NoText = Resources.No;
+            this.action = action;
+        }
+
         private ICommand yes;
         public ICommand Yes
         {

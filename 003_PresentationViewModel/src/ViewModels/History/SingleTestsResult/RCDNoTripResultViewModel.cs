@@ -52,7 +52,7 @@ namespace Presentation.ViewModel.ViewModels.History.SingleTestsResult
                 };
                 // The variable current row appears only when the variable tripping current was
                 // chosen, and always just before the duration.
-                if (settings.SelectedTrippingCurrent == RCDTrippingCurrent.Variable)
+                if (settings.SelectedTrippingCurrent == RCDTrippingCurrent.UserDefined)
                 {
                     result.Add(GetVariableCurrent());
                 }
