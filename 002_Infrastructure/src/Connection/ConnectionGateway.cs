@@ -49,7 +49,8 @@ namespace Infrastructure.Connection
             catch (Exception exception)
             {
                 Log.Critical(exception, false);
-                throw new InfrastructureException("An error occurred while trying to connect to the device after multiple attempts.", exception);
+                RemoveGatewaysOf(device);
+                throw new InfrastructureException("An error occurred while trying to connect to the device.", exception);
             }
         }
         const int MaxRetryCount = 2;
@@ -64,11 +65,12 @@ namespace Infrastructure.Connection
 
         private void TryConnectWithAccess(Func<Device, FtpGateway> ftpGatewayCreator, Device device)
         {
+            RemoveGatewaysOf(device);
             CreateFtpGatewayUsing(ftpGatewayCreator, device);
             CreateTcpGatewayFor(device);
         }
 
-        private void SynchronizeDeviceDateTime(Device device) => tcpGateways[device].SynchronizeWithMachineDateTime();
+        private void SynchronizeDeviceDateTime(Device device) => TcpGatewayOf(device).SynchronizeWithMachineDateTime();
 
         private void FillDeviceInfo(Device device)
         {
@@ -81,19 +83,19 @@ namespace Infrastructure.Connection
             device.FirmwareVersion = deviceInfoJson.GetProperty("Display Software Version").GetString()!.Trim();
         }
 
-        private JsonElement ReadDeviceInfoFile(Device device) => ftpGateways[device].ReadJsonFile("/IDs/Ids.json");
+        private JsonElement ReadDeviceInfoFile(Device device) => FtpGatewayOf(device).ReadJsonFile("/IDs/Ids.json");
 
         private void CreateTcpGatewayFor(Device device)
         {
             Log.Debug($"Creating TCP gateway for '{device}'");
             TcpGateway tcpGateway = tcpGatewayFactory.CreateFor(device);
-            tcpGateways[device] = tcpGateway;
+            lock (@object) tcpGateways[device] = tcpGateway;
         }
 
         private void CreateFtpGatewayUsing(Func<Device, FtpGateway> ftpGatewayCreator, Device device)
         {
             FtpGateway ftpGateway = ftpGatewayCreator.Invoke(device);
-            ftpGateways[device] = ftpGateway;
+            lock (@object) ftpGateways[device] = ftpGateway;
         }
 
         private FtpGateway CreateFTPGatewayWithStandardAccessFor(Device device)
@@ -132,6 +134,7 @@ namespace Infrastructure.Connection
                     if (failCount > MaxRetryCount)
                     {
                         Log.Critical(exception, false);
+                        RemoveGatewaysOf(device);
                         throw new InfrastructureException("An error occurred while trying to connect to the device after multiple attempts.", exception);
                     }
                 }
@@ -174,15 +177,18 @@ namespace Infrastructure.Connection
 
         private void RemoveGatewaysOf(Device device)
         {
-            if (ftpGateways.ContainsKey(device))
+            lock (@object)
             {
-                ftpGateways[device].Dispose();
-                ftpGateways.Remove(device);
-            }
-            if (tcpGateways.ContainsKey(device))
-            {
-                tcpGateways[device].Dispose();
-                tcpGateways.Remove(device);
+                if (ftpGateways.ContainsKey(device))
+                {
+                    ftpGateways[device].Dispose();
+                    ftpGateways.Remove(device);
+                }
+                if (tcpGateways.ContainsKey(device))
+                {
+                    tcpGateways[device].Dispose();
+                    tcpGateways.Remove(device);
+                }
             }
         }
 
@@ -222,16 +228,25 @@ namespace Infrastructure.Connection
         private void OnDeviceDisconnected(Device device)
         {
             Log.Trace($"ftpGateways : {ftpGateways.Count}");
-            // Removes without disposing the gateways.
-            ftpGateways.Remove(device);
-            tcpGateways.Remove(device);
+            // Disposes and removes the gateways, so a dropped link leaks no socket.
+            RemoveGatewaysOf(device);
             DeviceDisconnected?.Invoke(this, new DeviceDisconnectedEventArgs(device));
         }
 
         internal void Accept(IConnectionGatewayVisitor visitor, Device device)
         {
             // Throws KeyNotFoundException if the device is not connected.
-            visitor.Visit(ftpGateways[device], tcpGateways[device]);
+            visitor.Visit(FtpGatewayOf(device), TcpGatewayOf(device));
+        }
+
+        private FtpGateway FtpGatewayOf(Device device)
+        {
+            lock (@object) return ftpGateways[device];
+        }
+
+        private TcpGateway TcpGatewayOf(Device device)
+        {
+            lock (@object) return tcpGateways[device];
         }
     }
 }

@@ -2,7 +2,6 @@ using System.Globalization;
 using Domain.Models.History;
 using Xceed.Document.NET;
 using Xceed.Words.NET;
-using Common.Extensions;
 using Common.Helpers;
 using Domain.Models.SingleTests.SharedTypes;
 using Domain.StringProviders;

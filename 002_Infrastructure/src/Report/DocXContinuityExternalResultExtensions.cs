@@ -1,7 +1,6 @@
 using System.Globalization;
 using Xceed.Document.NET;
 using Xceed.Words.NET;
-using Common.Extensions;
 using Common.Helpers;
 using Domain.Models.History;
 using Domain.Models.History.SingleTestResults;
@@ -251,7 +250,7 @@ public static class DocXContinuityExternalResultExtensions
             .Append($" {Language.EqualSymbol} ", DefaultFormatting)
             .Append(stopCriterion, DefaultFormatting);
 
-        if (settings.StopCriterionType == StopCriterionType.Time)
+        if (settings.StopCriterionType == StopCriterionType.Timer)
         {
             // A duration is required whenever the criterion is Time. Minutes and Seconds are
             // components, so 1 h 2 min 5 s shows as "(02:05)" and the hours are lost.
@@ -289,7 +288,7 @@ public static class DocXContinuityExternalResultExtensions
 
         // The third line is only added for compensated test wires. Otherwise the cell holds two
         // paragraphs.
-        if (settings.WireType == WireType.CompensationOnTestWires)
+        if (settings.WireType == WireType.TwoWires)
         {
             cell.InsertParagraph();
 

@@ -192,7 +192,7 @@ public static class DocXContinuitySocketResultExtensions
 
         // Only a time-based stop criterion has a duration; the null-forgiving access relies on
         // StopCriterionDuration being set whenever the type is Time.
-        if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Time)
+        if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer)
         {
             var duration = settings.StopCriterionDuration!.Value;
             // Only the minutes and seconds parts are shown, so a duration of 1 h 2 min 5 s prints

@@ -144,7 +144,7 @@ public static class DocXDielectricSingleVoltageResultExtensions
 
     private static void CreateCommentSection(
         string description,
-        Xceed.Document.NET.Row row)
+        global::Xceed.Document.NET.Row row)
     {
         // Merges all five cells of the comment row into one, so this runs before the text goes
         // into Cells[0]; after the merge the row has a single cell.
@@ -158,7 +158,7 @@ public static class DocXDielectricSingleVoltageResultExtensions
 
     private static void CreateDataSection(
         DielectricSingleVoltageResult result,
-        Xceed.Document.NET.Row row)
+        global::Xceed.Document.NET.Row row)
     {
         // Cell indexes follow ResultHeaders; reordering one needs the other reordered too.
         AppendDateTime(row.Cells[0], result.ExecutedAt);
@@ -210,7 +210,7 @@ public static class DocXDielectricSingleVoltageResultExtensions
 
         // Only a duration stop criterion has a time to show; other criteria print their name
         // alone.
-        if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Duration)
+        if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer)
         {
             var duration = settings.StopCriterionDuration;
             // Only the Minutes and Seconds parts are shown, so hours drop out: 1 h 2 min 5 s

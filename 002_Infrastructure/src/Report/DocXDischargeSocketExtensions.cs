@@ -135,7 +135,7 @@ public static class DocXDischargeSocketExtensions
 
     private static void CreateCommentSection(
         string description,
-        Xceed.Document.NET.Row row)
+        global::Xceed.Document.NET.Row row)
     {
         // Merge runs before writing so the description spans the whole row in Cells[0].
         row.MergeCells(0, 4);
@@ -148,7 +148,7 @@ public static class DocXDischargeSocketExtensions
 
     private static void CreateDataSection(
         DischargeSocketResult result,
-        Xceed.Document.NET.Row row)
+        global::Xceed.Document.NET.Row row)
     {
         AppendDateTime(row.Cells[0], result.ExecutedAt);
         AppendSettings(row.Cells[1], result.Settings);

@@ -211,7 +211,7 @@ namespace Infrastructure.Report
 
             // When the criterion is Duration, StopCriterionDuration must be set; if it is null,
             // .Value throws InvalidOperationException.
-            if (settings.StopCriterionType == StopCriterionType.Duration)
+            if (settings.StopCriterionType == StopCriterionType.Timer)
             {
                 var stopCriterionDuration = settings.StopCriterionDuration!.Value;
                 // Only the minute and second components are printed, zero-padded to two digits.

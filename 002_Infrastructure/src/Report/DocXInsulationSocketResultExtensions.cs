@@ -217,7 +217,7 @@ public static class DocXInsulationSocketResultExtensions
 
         // The duration is shown only for time-based stop criteria. When ByTime has no duration,
         // formattedDuration is empty and nothing visible is added.
-        if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.ByTime)
+        if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer)
         {
             cell.Paragraphs[1].Append(formattedDuration, DefaultFormatting);
         }

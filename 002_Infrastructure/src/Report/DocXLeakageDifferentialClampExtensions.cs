@@ -193,7 +193,7 @@ public static class DocXLeakageDifferentialClampExtensions
             .Append(stopCriterionTypeValue, DefaultFormatting);
 
         // The duration is appended only for time-based stopping, and only when one is set.
-        if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.ByTime && settings.StopCriterionDuration != null)
+        if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer && settings.StopCriterionDuration != null)
         {
             cell.Paragraphs[0].Append(formattedDuration, DefaultFormatting);
         }

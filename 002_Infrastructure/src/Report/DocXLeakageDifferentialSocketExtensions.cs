@@ -178,7 +178,7 @@ public static class DocXLeakageDifferentialSocketExtensions
 
         // The duration appears only for a timed stop criterion that has a duration. Other types
         // show just their name.
-        if (settings.StopCriterionType == StopCriterionType.Timed && settings.StopCriterionDuration.HasValue)
+        if (settings.StopCriterionType == StopCriterionType.Timer && settings.StopCriterionDuration.HasValue)
             cell.Paragraphs[0].Append(stopCriterionDurationFormatted, DefaultFormatting);
 
         cell.InsertParagraph();

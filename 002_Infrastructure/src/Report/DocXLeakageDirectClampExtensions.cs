@@ -170,7 +170,7 @@ public static class DocXLeakageDirectClampExtensions
             .Append(stopCriterionType, DefaultFormatting);
 
         // The duration is appended only when the criterion is timed and a duration exists.
-        if (settings.StopCriterionType == StopCriterionType.Timed && settings.StopCriterionDuration.HasValue)
+        if (settings.StopCriterionType == StopCriterionType.Timer && settings.StopCriterionDuration.HasValue)
             cell.Paragraphs[0].Append(stopCriterionDurationFormatted, DefaultFormatting);
     }
 

@@ -221,7 +221,7 @@ namespace Infrastructure.Report
 
             // The duration suffix is appended only when the stop criterion is Duration and a value
             // exists. Other criteria ignore any stored duration.
-            if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Duration && settings.StopCriterionDuration.HasValue)
+            if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer && settings.StopCriterionDuration.HasValue)
             {
                 cell.Paragraphs[1].Append(stopCriterionDuration, DefaultFormatting);
             }

@@ -202,7 +202,7 @@ namespace Infrastructure.Report
 
             // The duration is appended to the same first paragraph, and only for the Duration
             // criterion with a value present.
-            if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Duration && settings.StopCriterionDuration.HasValue)
+            if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer && settings.StopCriterionDuration.HasValue)
             {
                 cell.Paragraphs[0].Append(stopCriterionDuration, DefaultFormatting);
             }

@@ -173,7 +173,7 @@ public static class DocXLineImpedanceExtensions
         // Paragraph indices are positional: each InsertParagraph adds the next index, so the fuse
         // branch fills 0 to 4 (plus 5 and 6 with lead compensation) and the other branch fills 0
         // to 1 (plus 2 and 3). Adding or removing a line means shifting every later index.
-        if (limitSelection == Domain.Models.SingleTests.SharedTypes.LineImpedanceLimitSelection.FuseTimeCurrent)
+        if (limitSelection == Domain.Models.SingleTests.SharedTypes.LineImpedanceLimitSelection.Isc)
         {
             // FuseSelection is only read on the fuse time-current path and must then be present,
             // or this throws.
@@ -193,7 +193,7 @@ public static class DocXLineImpedanceExtensions
 
             // Lead resistances are only listed when compensation is enabled; otherwise the cell
             // ends after the compensation line.
-            if (leadCompensationUsage == Domain.Models.SingleTests.SharedTypes.LeadCompensationUsage.Enabled)
+            if (leadCompensationUsage == Domain.Models.SingleTests.SharedTypes.LeadCompensationUsage.UserDefined)
             {
                 cell.InsertParagraph();
                 cell.Paragraphs[5].Append($"{Resources.L_Lead}", DefaultFormatting).Append($" {Resources.EqualSymbol} ", DefaultFormatting).Append(leadInString, DefaultFormatting);
@@ -207,7 +207,7 @@ public static class DocXLineImpedanceExtensions
             cell.InsertParagraph();
             cell.Paragraphs[1].Append($"{Resources.LeadCompensation}", DefaultFormatting).Append($" {Resources.EqualSymbol} ", DefaultFormatting).Append(leadCompensationUsageString, DefaultFormatting);
 
-            if (leadCompensationUsage == Domain.Models.SingleTests.SharedTypes.LeadCompensationUsage.Enabled)
+            if (leadCompensationUsage == Domain.Models.SingleTests.SharedTypes.LeadCompensationUsage.UserDefined)
             {
                 cell.InsertParagraph();
                 cell.Paragraphs[2].Append($"{Resources.L_Lead}", DefaultFormatting).Append($" {Resources.EqualSymbol} ", DefaultFormatting).Append(leadInString, DefaultFormatting);
@@ -228,21 +228,21 @@ public static class DocXLineImpedanceExtensions
         // fault voltage line either.
         switch (limitSelection)
         {
-            case Domain.Models.SingleTests.SharedTypes.LineImpedanceLimitSelection.FixedHighPassThresholdIk:
+            case Domain.Models.SingleTests.SharedTypes.LineImpedanceLimitSelection.Ik:
                 var ikThresholdInAString = DataFormatter.Humanize(settings.IkThresholdInA, Resources.AmpereSymbolUpperCase);
 
                 cell.Paragraphs[0].Append($"{Resources.Ik}", DefaultFormatting).Append($"{Resources.High}", SubscriptFormatting).Append($" {Resources.EqualSymbol} ", DefaultFormatting).Append(ikThresholdInAString, DefaultFormatting);
                 cell.InsertParagraph();
                 cell.Paragraphs[1].Append($"{Resources.VoltageSymbolUpperCase}", DefaultFormatting).Append($"{Resources.LimitSymbol}", SubscriptFormatting).Append($" {Resources.EqualSymbol} ", DefaultFormatting).Append(faultVoltageLimitString, DefaultFormatting);
                 break;
-            case Domain.Models.SingleTests.SharedTypes.LineImpedanceLimitSelection.FixedHighPassThresholdZi:
+            case Domain.Models.SingleTests.SharedTypes.LineImpedanceLimitSelection.Zi:
                 var ziThresholdInOhmString = DataFormatter.Humanize(settings.ZiThresholdInOhm, Resources.OhmSymbol);
 
                 cell.Paragraphs[0].Append($"{Resources.Zi}", DefaultFormatting).Append($"{Resources.High}", SubscriptFormatting).Append($" {Resources.EqualSymbol} ", DefaultFormatting).Append(ziThresholdInOhmString, DefaultFormatting);
                 cell.InsertParagraph();
                 cell.Paragraphs[1].Append($"{Resources.VoltageSymbolUpperCase}", DefaultFormatting).Append($"{Resources.LimitSymbol}", SubscriptFormatting).Append($" {Resources.EqualSymbol} ", DefaultFormatting).Append(faultVoltageLimitString, DefaultFormatting);
                 break;
-            case Domain.Models.SingleTests.SharedTypes.LineImpedanceLimitSelection.FuseTimeCurrent:
+            case Domain.Models.SingleTests.SharedTypes.LineImpedanceLimitSelection.Isc:
                 // The short-circuit value is appended as the fuse selection supplies it, without
                 // going through DataFormatter and without a unit symbol.
                 var shortCircutCurrentString = settings.FuseSelection!.Value.ShortCircutCurrent;

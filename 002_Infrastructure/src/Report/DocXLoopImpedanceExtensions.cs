@@ -194,8 +194,8 @@ public static class DocXLoopImpedanceExtensions
         var testCurrent = Humanize(settings.TestCurrent);
         var leadCompensationUsage = settings.LeadCompensationUsage;
         var leadCompensation = Humanize(settings.LeadCompensationUsage);
-        var l_leadResistance = Humanize(settings.L_LeadInOhm, Resources.OhmSymbol);
-        var n_leadResistance = Humanize(settings.N_LeadInOhm, Resources.OhmSymbol);
+        var l_leadResistance = settings.L_LeadInOhm.Humanize(Resources.OhmSymbol);
+        var n_leadResistance = settings.N_LeadInOhm.Humanize(Resources.OhmSymbol);
 
         cell.Paragraphs[0]
             .Append($"{Resources.Limit ?? ""}", DefaultFormatting)
@@ -215,7 +215,7 @@ public static class DocXLoopImpedanceExtensions
             .Append($" {Resources.EqualSymbol} ", DefaultFormatting)
             .Append(leadCompensation, DefaultFormatting);
 
-        if (leadCompensationUsage == LeadCompensationUsage.Enabled)
+        if (leadCompensationUsage == LeadCompensationUsage.UserDefined)
         {
             cell.InsertParagraph();
             // Paragraphs[3] and Paragraphs[4] exist only because InsertParagraph was just called;
@@ -245,14 +245,14 @@ public static class DocXLoopImpedanceExtensions
         // Reading Value throws if LimitSelection has no value, so a result without a limit
         // selection cannot be reported.
         var limitSelection = settings.LimitSelection.Value;
-        var voltageLimit = Humanize(settings.FaultVoltageLimit);
+        var voltageLimit = settings.FaultVoltageLimit.Humanize();
 
         // A selection not listed here leaves the first paragraph empty and still writes the
         // voltage line below.
         switch (limitSelection)
         {
             case LoopImpedanceLimitSelection.Ik:
-                var ik = Humanize(settings.IkThresholdInA, Resources.AmpereSymbolUpperCase);
+                var ik = settings.IkThresholdInA.Humanize(Resources.AmpereSymbolUpperCase);
                 cell.Paragraphs[0]
                     .Append($"{Resources.Ik ?? ""}", DefaultFormatting)
                     .Append($"{Resources.High ?? ""}", SubscriptFormatting)
@@ -260,14 +260,14 @@ public static class DocXLoopImpedanceExtensions
                     .Append(ik, DefaultFormatting);
                 break;
             case LoopImpedanceLimitSelection.Zs:
-                var zs = Humanize(settings.ZsThresholdInOhm, Resources.OhmSymbol);
+                var zs = settings.ZsThresholdInOhm.Humanize(Resources.OhmSymbol);
                 cell.Paragraphs[0]
                     .Append($"{Resources.Zi ?? ""}", DefaultFormatting)
                     .Append($"{Resources.High ?? ""}", SubscriptFormatting)
                     .Append($" {Resources.EqualSymbol} ", DefaultFormatting)
                     .Append(zs, DefaultFormatting);
                 break;
-            case LoopImpedanceLimitSelection.Fuse:
+            case LoopImpedanceLimitSelection.Isc:
                 // FuseSelection is assumed to be set whenever the Fuse limit is selected; a null
                 // here throws.
                 var isc = settings.FuseSelection!.Value.ShortCircutCurrent;
@@ -293,7 +293,7 @@ public static class DocXLoopImpedanceExtensions
     private static void AppendResults(Cell cell, LoopImpedanceResult result)
     {
         cell.VerticalAlignment = VerticalAlignment.Center;
-        var resistanceInOhm = Humanize(result.ResistanceInOhm, Resources.OhmSymbol);
+        var resistanceInOhm = result.ResistanceInOhm.Humanize(Resources.OhmSymbol);
 
         cell.Paragraphs[0]
             .Append($"{Resources.ResistanceSymbolUpperCase ?? ""}", DefaultFormatting)

@@ -173,7 +173,7 @@ public static class DocXPowerAndLeakageExtensions
 
         // The duration suffix is added only for a time-limit stop criterion that has a duration;
         // other criteria show just their name.
-        if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.TimeLimit &&
+        if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer &&
             settings.StopCriterionDuration != null)
             cell.Paragraphs[1]
                 .Append(stopCriterionDuration, DefaultFormatting);

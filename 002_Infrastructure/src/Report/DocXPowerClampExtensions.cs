@@ -198,9 +198,9 @@ public static class DocXPowerClampExtensions
         // The text keeps its leading space, so it follows the criterion name directly, as in "=
         // AcquisitionPeriod (01:30)".
         if (settings.StopCriterionType ==
-        Domain.Models.SingleTests.SharedTypes.StopCriterionType.AcquisitionPeriod &&
+        Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer &&
         settings.StopCriterionType ==
-        Domain.Models.SingleTests.SharedTypes.StopCriterionType.AcquisitionPeriod)
+        Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer)
         {
             cell.Paragraphs[1].Append(stopCriterionDuration, DefaultFormatting);
         }

@@ -171,9 +171,9 @@ public static class DocXPowerSocketExtensions
             .Append(stopCriterionType, DefaultFormatting);
 
         if (settings.StopCriterionType ==
-        Domain.Models.SingleTests.SharedTypes.StopCriterionType.AcquisitionPeriod &&
+        Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer &&
         settings.StopCriterionType ==
-        Domain.Models.SingleTests.SharedTypes.StopCriterionType.AcquisitionPeriod)
+        Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer)
         {
             cell.Paragraphs[0].Append(stopCriterionDuration, DefaultFormatting);
         }

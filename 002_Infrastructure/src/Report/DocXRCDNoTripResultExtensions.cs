@@ -154,7 +154,7 @@ namespace Infrastructure.Report
 
             var current = DataFormatter.Humanize(settings.VariableCurrent, Resources.AmpereSymbolUpperCase);
             // Every RcdTimeDelay value other than General is shown with the selective symbol.
-            var delay = settings.RcdTimeDelay == Domain.Models.SingleTests.SharedTypes.RcdTimeDelay.General
+            var delay = settings.RcdTimeDelay == Domain.Models.SingleTests.SharedTypes.RcdTimeDelay.G
                 ? Resources.GeneralRcdTimeDelaySymbol
                 : Resources.SelectiveRcdTimeDelaySymbol;
             var rcdType = DataFormatter.Humanize(settings.RcdType);

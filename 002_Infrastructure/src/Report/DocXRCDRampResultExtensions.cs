@@ -4,7 +4,6 @@ using Infrastructure.Report;
 using Common.Helpers;
 using Domain.Models.History;
 using Domain.Models.History.SingleTestResults;
-using Domain.Models.ReportHandling;
 using Domain.StringProviders;
 using System.Globalization;
 
@@ -165,7 +164,7 @@ namespace Infrastructure.Report
             cell.VerticalAlignment = VerticalAlignment.Center;
             var currentValue = settings.VariableCurrent.Humanize(Languages.Resources.AmpereSymbolUpperCase);
             // Any delay other than General is printed with the selective symbol.
-            string rcdTimeDelay = settings.RcdTimeDelay == Domain.Models.SingleTests.SharedTypes.RcdTimeDelay.General
+            string rcdTimeDelay = settings.RcdTimeDelay == Domain.Models.SingleTests.SharedTypes.RcdTimeDelay.G
                 ? Languages.Resources.GeneralRcdTimeDelaySymbol
                 : Languages.Resources.SelectiveRcdTimeDelaySymbol;
             var rcdType = settings.RcdType.Humanize();

@@ -4,7 +4,6 @@ using Infrastructure.Report;
 using Common.Helpers;
 using Domain.Models.History;
 using Domain.Models.History.SingleTestResults;
-using Domain.Models.ReportHandling;
 using Domain.StringProviders;
 using System.Linq;
 using System.Globalization;
@@ -168,7 +167,7 @@ namespace Infrastructure.Report
 
             // The duration is appended to the stop-criterion line only when the criterion is
             // Duration and a duration is set.
-            if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Duration &&
+            if (settings.StopCriterionType == Domain.Models.SingleTests.SharedTypes.StopCriterionType.Timer &&
                 settings.StopCriterionDuration.HasValue)
             {
                 cell.Paragraphs[1].Append(stopCriterionDuration, DefaultFormatting);

@@ -165,7 +165,7 @@ public static class DocXTouchLeakageTripodExtensions
 
         // The duration is appended only when the stop criterion is Duration and a value exists.
         // Any other type leaves the line unchanged.
-        if (settings.StopCriterionType == StopCriterionType.Duration && settings.StopCriterionDuration.HasValue)
+        if (settings.StopCriterionType == StopCriterionType.Timer && settings.StopCriterionDuration.HasValue)
         {
             cell.Paragraphs[1].Append(duration, DefaultFormatting);
         }

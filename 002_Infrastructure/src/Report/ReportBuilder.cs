@@ -592,9 +592,9 @@ public class ReportBuilder : IReportBuilder
     /// </summary>
     public void AppendAutomaticScripts(IEnumerable<MeasureResult> measures)
     {
-        if (measures.Any(m => m.Type is MeasureType.AutoScript))
+        if (measures.Any(m => m.Type is MeasureType.AutomaticScript))
         {
-            AppendMeasureTypeHeader(MeasureType.AutoScript, 32, ReportColors.SingleTestHeaderBackground);
+            AppendMeasureTypeHeader(MeasureType.AutomaticScript, 32, ReportColors.SingleTestHeaderBackground);
             AppendAutomaticScriptResults(measures);
         }
     }
@@ -626,7 +626,7 @@ public class ReportBuilder : IReportBuilder
 
                 BuildMeasureTypeHeader(Resources.VisualInspections, height, background, isAutoScript);
                 break;
-            case MeasureType.AutoScript:
+            case MeasureType.AutomaticScript:
                 AppendEmptyLineWithSpacingAfter();
 
                 if (!isAutoScript)
@@ -651,12 +651,12 @@ public class ReportBuilder : IReportBuilder
     {
         switch (singleTestType)
         {
-            case SingleTestType.ContactResistance:
-            case SingleTestType.EquipotentialBonding:
+            case SingleTestType.ContinuityExternal:
+            case SingleTestType.ContinuitySocket:
                 BuildSingleTestHeader(Resources.Continuity, autoScriptName);
                 break;
-            case SingleTestType.InsulationResistanceExternalPotential:
-            case SingleTestType.InsulationResistanceSocket:
+            case SingleTestType.InsulationExternal:
+            case SingleTestType.InsulationSocket:
                 BuildSingleTestHeader(Resources.Insulation, autoScriptName);
                 break;
             case SingleTestType.DielectricSingleVoltage:
@@ -767,7 +767,7 @@ public class ReportBuilder : IReportBuilder
     {
         if (HasContinuityMeasures(measures))
         {
-            AppendSingleTestHeader(SingleTestType.ContactResistance, autoScriptName);
+            AppendSingleTestHeader(SingleTestType.ContinuityExternal, autoScriptName);
         }
 
         AppendContinuityExternalResults(measures);
@@ -782,8 +782,8 @@ public class ReportBuilder : IReportBuilder
     static bool HasContinuityMeasures(IEnumerable<MeasureResult> measures)
     {
         return measures.Any(m => m.Type == MeasureType.SingleTest &&
-                                 (m.SingleTestType == SingleTestType.ContactResistance ||
-                                  m.SingleTestType == SingleTestType.EquipotentialBonding));
+                                 (m.SingleTestType == SingleTestType.ContinuityExternal ||
+                                  m.SingleTestType == SingleTestType.ContinuitySocket));
     }
 
     /// <summary>
@@ -794,7 +794,7 @@ public class ReportBuilder : IReportBuilder
     void AppendContinuityExternalResults(IEnumerable<MeasureResult> measures)
     {
         var continuityExternalResults = measures
-            .Where(m => m.Type == MeasureType.SingleTest && m.SingleTestType == SingleTestType.ContactResistance)
+            .Where(m => m.Type == MeasureType.SingleTest && m.SingleTestType == SingleTestType.ContinuityExternal)
             .Select(m => m.GetResult<ContinuityExternalResult>())
             .ToArray();
 
@@ -808,7 +808,7 @@ public class ReportBuilder : IReportBuilder
     {
         var continuitySocketResults = measures
             .Where(m => m.Type == MeasureType.SingleTest &&
-                        m.SingleTestType == SingleTestType.EquipotentialBonding)
+                        m.SingleTestType == SingleTestType.ContinuitySocket)
             .Select(m => m.GetResult<ContinuitySocketResult>())
             .ToArray();
 
@@ -826,7 +826,7 @@ public class ReportBuilder : IReportBuilder
     {
         if (HasInsulationMeasures(measures))
         {
-            AppendSingleTestHeader(SingleTestType.InsulationResistanceExternalPotential, autoScriptName);
+            AppendSingleTestHeader(SingleTestType.InsulationExternal, autoScriptName);
         }
 
         AppendInsulationExternalResults(measures);
@@ -841,14 +841,14 @@ public class ReportBuilder : IReportBuilder
     static bool HasInsulationMeasures(IEnumerable<MeasureResult> measures)
     {
         return measures.Any(m => m.Type == MeasureType.SingleTest &&
-                                 (m.SingleTestType == SingleTestType.InsulationResistanceExternalPotential ||
-                                  m.SingleTestType == SingleTestType.InsulationResistanceSocket));
+                                 (m.SingleTestType == SingleTestType.InsulationExternal ||
+                                  m.SingleTestType == SingleTestType.InsulationSocket));
     }
 
     void AppendInsulationExternalResults(IEnumerable<MeasureResult> measures)
     {
         InsulationExternalResult[] insulationExternalResults = measures
-            .Where(m => m.Type == MeasureType.SingleTest && m.SingleTestType == SingleTestType.InsulationResistanceExternalPotential)
+            .Where(m => m.Type == MeasureType.SingleTest && m.SingleTestType == SingleTestType.InsulationExternal)
             .Select(m => m.GetResult<InsulationExternalResult>())
             .ToArray();
 
@@ -861,7 +861,7 @@ public class ReportBuilder : IReportBuilder
     void AppendInsulationSocketResults(IEnumerable<MeasureResult> measures)
     {
         InsulationSocketResult[] insulationSocketResults = measures
-            .Where(m => m.Type == MeasureType.SingleTest && m.SingleTestType == SingleTestType.InsulationResistanceSocket)
+            .Where(m => m.Type == MeasureType.SingleTest && m.SingleTestType == SingleTestType.InsulationSocket)
             .Select(m => m.GetResult<InsulationSocketResult>())
             .ToArray();
 
@@ -1365,7 +1365,7 @@ public class ReportBuilder : IReportBuilder
     /// </summary>
     void AppendAutomaticScriptResults(IEnumerable<MeasureResult> results)
     {
-        AutomaticScriptResult[] automaticScriptResults = results.Where(m => m.Type == MeasureType.AutoScript)
+        AutomaticScriptResult[] automaticScriptResults = results.Where(m => m.Type == MeasureType.AutomaticScript)
                                                                 .Select(m => m.GetResult<AutomaticScriptResult>())
                                                                 .ToArray();
 

@@ -24,7 +24,7 @@ public static class ReportStyles
             {
                 UnderlineStyle = UnderlineStyle.none,
                 Size = FontSize,
-                FontColor = Xceed.Drawing.Color.Black,
+                FontColor = global::Xceed.Drawing.Color.Black,
                 FontFamily = DefaultFont,
             };
             return format;
@@ -40,7 +40,7 @@ public static class ReportStyles
                 UnderlineStyle = UnderlineStyle.none,
                 Bold = true,
                 Size = FontSize,
-                FontColor = Xceed.Drawing.Color.Black,
+                FontColor = global::Xceed.Drawing.Color.Black,
                 FontFamily = DefaultFont,
             };
             return format;
@@ -58,7 +58,7 @@ public static class ReportStyles
             {
                 UnderlineStyle = UnderlineStyle.none,
                 Size = FontSize,
-                FontColor = Xceed.Drawing.Color.Black,
+                FontColor = global::Xceed.Drawing.Color.Black,
                 FontFamily = DefaultFont,
                 Script = Script.subscript,
                 CapsStyle = CapsStyle.caps
@@ -79,7 +79,7 @@ public static class ReportStyles
                 UnderlineStyle = UnderlineStyle.none,
                 Bold = true,
                 Size = FontSize + 6,
-                FontColor = Xceed.Drawing.Color.Black,
+                FontColor = global::Xceed.Drawing.Color.Black,
                 FontFamily = DefaultFont,
             };
             return format;
@@ -98,7 +98,7 @@ public static class ReportStyles
                 UnderlineStyle = UnderlineStyle.none,
                 Bold = true,
                 Size = FontSize + 5,
-                FontColor = Xceed.Drawing.Color.White,
+                FontColor = global::Xceed.Drawing.Color.White,
                 FontFamily = DefaultFont,
             };
             return format;
@@ -117,7 +117,7 @@ public static class ReportStyles
                 UnderlineStyle = UnderlineStyle.none,
                 Bold = true,
                 Size = FontSize + 5,
-                FontColor = Xceed.Drawing.Color.Black,
+                FontColor = global::Xceed.Drawing.Color.Black,
                 FontFamily = DefaultFont,
             };
             return format;
@@ -133,7 +133,7 @@ public static class ReportStyles
                 UnderlineStyle = UnderlineStyle.none,
                 Bold = true,
                 Size = FontSize,
-                FontColor = Xceed.Drawing.Color.White,
+                FontColor = global::Xceed.Drawing.Color.White,
                 FontFamily = DefaultFont,
             };
             return format;
@@ -149,7 +149,7 @@ public static class ReportStyles
                 UnderlineStyle = UnderlineStyle.none,
                 Bold = true,
                 Size = FontSize,
-                FontColor = Xceed.Drawing.Color.Black,
+                FontColor = global::Xceed.Drawing.Color.Black,
                 FontFamily = DefaultFont,
             };
             return format;
@@ -184,7 +184,7 @@ public static class ReportStyles
                 UnderlineStyle = UnderlineStyle.none,
                 Bold = true,
                 Size = FontSize + 2,
-                FontColor = Xceed.Drawing.Color.Black,
+                FontColor = global::Xceed.Drawing.Color.Black,
                 FontFamily = DefaultFont,
             };
             return format;
@@ -218,7 +218,7 @@ public static class ReportStyles
             {
                 Bold = true,
                 Size = FontSize,
-                FontColor = Xceed.Drawing.Color.Black,
+                FontColor = global::Xceed.Drawing.Color.Black,
                 FontFamily = DefaultFont,
             };
             return format;
