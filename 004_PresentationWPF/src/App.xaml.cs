@@ -94,7 +94,7 @@ namespace Presentation.WPF
             Log.Critical("----------------------------------------------------------------------");
             Log.Critical("---------------------  Unhandled Exception  --------------------------");
             Log.Critical("----------------------------------------------------------------------");
-            Log.Critical(exception, includeStack: true);
+            Log.Critical(exception, isUserNotified: true);
         }
 
         private void ExecuteInUIThread(Action action)

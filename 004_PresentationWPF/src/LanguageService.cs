@@ -1,5 +1,6 @@
 using Common.Logging;
 using Domain.Application.Services.SoftwareSettings;
+using System.IO;
 using System.Windows;
 
 namespace Presentation.WPF;

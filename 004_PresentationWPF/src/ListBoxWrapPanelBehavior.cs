@@ -281,13 +281,13 @@ public class ListBoxWrapPanelBehavior
             if (currentItemPosition.Y != firstRowHeight)
             {
                 // Linha não é a mesma, atualizar e usar esta como primeira
-                WrapPanelExtensions.SetIsFirstInRow(current, isFirst: true);
+                WrapPanelExtensions.SetIsFirstInRow(current, value: true);
                 firstRowHeight = currentItemPosition.Y;
             }
             else
             {
                 // Se for a mesma, não é a primeira
-                WrapPanelExtensions.SetIsFirstInRow(current, isFirst: false);
+                WrapPanelExtensions.SetIsFirstInRow(current, value: false);
             }
 
             // Checar se é o último de uma linha
@@ -299,18 +299,18 @@ public class ListBoxWrapPanelBehavior
                 if (nextItemPosition.Y != firstRowHeight)
                 {
                     // A próxima linha tem uma posição diferente, esta deve ser a última da primeira linha
-                    WrapPanelExtensions.SetIsLastInRow(current, isLast: true);
+                    WrapPanelExtensions.SetIsLastInRow(current, value: true);
                 }
                 else
                 {
                     // Continua na mesma linha
-                    WrapPanelExtensions.SetIsLastInRow(current, isLast: false);
+                    WrapPanelExtensions.SetIsLastInRow(current, value: false);
                 }
             }
             else
             {
                 // Não tem outro viewItem, é o último da lista - e da linha
-                WrapPanelExtensions.SetIsLastInRow(current, isLast: true);
+                WrapPanelExtensions.SetIsLastInRow(current, value: true);
             }
         }
     }

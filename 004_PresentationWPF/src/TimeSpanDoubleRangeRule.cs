@@ -1,7 +1,5 @@
 using Presentation.ViewModel.Helpers;
 using Presentation.ViewModel.Languages;
-using Presentation.ViewModel.Models.GeneralSetupSubClasses.TimeSpanSubClasses;
-using Presentation.ViewModel.Models.SmsCacheSubClasses.GeneralConfigurationSubClasses.ActiveProtectionMainParametersSubClasses.TimelineSubClasses;
 using System.Globalization;
 using System.Windows.Controls;
 using System.Windows.Data;

@@ -5,7 +5,6 @@ namespace Infrastructure.Report;
 
 /// <summary>
 /// Shared palette for the report tables so every section uses the same fills.
-/// Each property builds a new Color on every read, so callers never share or mutate one instance.
 /// </summary>
 public static class ReportColors
 {

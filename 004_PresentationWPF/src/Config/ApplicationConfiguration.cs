@@ -2,12 +2,16 @@ using Common.Logging;
 using Domain.Application.Mappers;
 using Domain.Application.Services;
 using Microsoft.Extensions.Configuration;
+using Infrastructure.AIAssistants;
+using Infrastructure.Connection;
+using Infrastructure.FirmwareUpdate;
 using Presentation.ViewModel.Languages;
 using Presentation.ViewModel.ViewModels;
 using System.Text.Json;
 using Presentation.ViewModel.ViewModels.Update;
 using System.Reflection;
 using System.Globalization;
+using System.IO;
 
 namespace Presentation.WPF.Config
 {
@@ -26,7 +30,10 @@ namespace Presentation.WPF.Config
         ILanguageServiceContext,
         IImportExportAutomaticScriptContext,
         IImportExportVisualInspectionContext,
-        IDeviceVersionCheckerContext
+        IDeviceVersionCheckerContext,
+        IDeviceAccessContext,
+        IFirmwareUpdateServerContext,
+        ITextAssistantContext
     {
         private const string ReportTemplatesDirectoryName = "ReportTemplates";
 
@@ -72,7 +79,7 @@ namespace Presentation.WPF.Config
                     return logLevel;
 
                 //default
-                return LogLevels.Info;
+                return LogLevels.Information;
             }
         }
 
@@ -193,5 +200,25 @@ namespace Presentation.WPF.Config
         }
 
         string IDeviceVersionCheckerContext.MinimumRequiredFrimwareVersion => "0.1.4.2";
+
+        int IDeviceAccessContext.DeviceFtpPort => appSettings.DeviceFtpPort;
+
+        int IDeviceAccessContext.DeviceTcpPort => appSettings.DeviceTcpPort;
+
+        string IDeviceAccessContext.DeviceStandardFtpUser => appSettings.DeviceStandardFtpUser;
+
+        string IDeviceAccessContext.DeviceStandardFtpPassword => appSettings.DeviceStandardFtpPassword;
+
+        string IDeviceAccessContext.DeviceFirmwareUpdateFtpUser => appSettings.DeviceFirmwareUpdateFtpUser;
+
+        string IDeviceAccessContext.DeviceFirmwareUpdateFtpPassword => appSettings.DeviceFirmwareUpdateFtpPassword;
+
+        string IFirmwareUpdateServerContext.FirmwareUpdateServerAddress => appSettings.FirmwareUpdateServerAddress;
+
+        string ITextAssistantContext.TextAssistantEndpoint => appSettings.TextAssistantEndpoint;
+
+        string ITextAssistantContext.TextAssistantModel => appSettings.TextAssistantModel;
+
+        string ITextAssistantContext.TextAssistantApiKey => appSettings.TextAssistantApiKey;
     }
 }

@@ -28,6 +28,7 @@ using Infrastructure.Software;
 using Infrastructure.Xceed;
 using Microsoft.Extensions.DependencyInjection;
 using Presentation.ViewModel.Events;
+using Presentation.ViewModel.Languages;
 using Presentation.ViewModel.ViewModels;
 using Presentation.ViewModel.ViewModels.Common;
 using Presentation.ViewModel.ViewModels.Update;
@@ -89,6 +90,9 @@ internal static class CompositionRoot
         Services.AddSingleton<IImportExportProfileContext>(applicationConfiguration);
         Services.AddSingleton<IImportExportAutomaticScriptContext>(applicationConfiguration);
         Services.AddSingleton<IImportExportVisualInspectionContext>(applicationConfiguration);
+        Services.AddSingleton<IDeviceAccessContext>(applicationConfiguration);
+        Services.AddSingleton<IFirmwareUpdateServerContext>(applicationConfiguration);
+        Services.AddSingleton<ITextAssistantContext>(applicationConfiguration);
         Services.AddSingleton<IClock, Clock>();
         Services.AddSingleton<IEventAggregator, Messenger>();
         Services.AddSingleton<IViewModelProvider, Presentation.ViewModel.ViewModelProvider.ViewModelProvider>();

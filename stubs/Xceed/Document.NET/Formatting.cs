@@ -39,7 +39,7 @@ public class Formatting
         }
         if (Bold.HasValue)
         {
-            properties.Bold = new W.Bold { Val = Bold.Value };
+            properties.Bold = Bold.Value ? new W.Bold() : new W.Bold { Val = false };
         }
         if (CapsStyle.HasValue)
         {
