@@ -41,7 +41,6 @@ public sealed class DeviceStandIn : IDisposable
     private readonly CancellationTokenSource stopping = new();
     private readonly List<string> receivedCommands = new();
     private readonly List<TcpClient> commandClients = new();
-    private readonly ControlConnections controlConnections = new();
 
     public int FtpPort { get; }
     public int TcpPort { get; }
@@ -88,7 +87,6 @@ public sealed class DeviceStandIn : IDisposable
         services.AddSingleton<IMembershipProvider>(new AccountsMembershipProvider(accounts));
         services.AddSingleton<IAccountDirectoryQuery>(new AccountsDirectoryQuery(accounts));
         services.AddSingleton<IFtpCatalogLoader>(new MissingFileCatalogLoader());
-        services.AddSingleton<IFtpControlStreamAdapter>(controlConnections);
         ftpServices = services.BuildServiceProvider();
 
         ftpHost = ftpServices.GetRequiredService<IFtpServerHost>();
@@ -228,6 +226,8 @@ public sealed class DeviceStandIn : IDisposable
 
     public void Dispose()
     {
+        if (stopping.IsCancellationRequested)
+            return;
         stopping.Cancel();
         commandListener.Stop();
         lock (commandClients)
@@ -235,7 +235,6 @@ public sealed class DeviceStandIn : IDisposable
             commandClients.ForEach(client => client.Dispose());
         }
         ftpHost.StopAsync(CancellationToken.None).GetAwaiter().GetResult();
-        controlConnections.CloseAll();
         ftpServices.Dispose();
         try
         {
@@ -271,33 +270,6 @@ public sealed class DeviceStandIn : IDisposable
         {
             var folder = accounts[accountInformation.FtpUser.Identity!.Name!].Folder;
             return new GenericAccountDirectories(folder);
-        }
-    }
-
-    /// <summary>
-    /// Keeps the FTP control streams, so that stopping the stand-in closes them as a powered-off
-    /// device would (FubarDev's stop leaves them open and silent).
-    /// </summary>
-    private sealed class ControlConnections : IFtpControlStreamAdapter
-    {
-        private readonly List<Stream> streams = new();
-
-        public Task<Stream> WrapAsync(Stream stream, CancellationToken cancellationToken)
-        {
-            lock (streams)
-            {
-                streams.Add(stream); Console.Error.WriteLine("DBG wrap " + stream.GetType().FullName);
-            }
-            return Task.FromResult(stream);
-        }
-
-        public void CloseAll()
-        {
-            lock (streams)
-            {
-                Console.Error.WriteLine("DBG close " + streams.Count); streams.ForEach(stream => stream.Dispose());
-                streams.Clear();
-            }
         }
     }
 
