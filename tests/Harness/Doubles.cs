@@ -30,9 +30,11 @@ public sealed class ScriptedUserInteraction : IUserInteraction
 
     public List<string> Confirmations { get; } = new();
 
-    public void CloseWaitingDialogIfOpened() { }
+    public bool IsWaitingDialogOpen { get; private set; }
 
-    public void ShowWaitingDialog() { }
+    public void CloseWaitingDialogIfOpened() => IsWaitingDialogOpen = false;
+
+    public void ShowWaitingDialog() => IsWaitingDialogOpen = true;
 
     public void ShowMessageDialog(string title, string message) => Add(Messages, $"{title}: {message}");
 

@@ -168,7 +168,7 @@ namespace Presentation.ViewModel.ViewModelProvider
             {
                 if (_newDevicePageViewModel == null)
                 {
-                    _newDevicePageViewModel = new NewDeviceViewModel(Resources.NewDevice, Resources.NewDeviceDescription, "add_darkgrey.png", ipAddressValiditor, deviceService, userInteraction, eventAggregator, NewDeviceMenuViewModel, MyDevicesMenuViewModel, deviceConnectionService);
+                    _newDevicePageViewModel = new NewDeviceViewModel(Resources.NewDevice, Resources.NewDeviceDescription, "add_darkgrey.png", ipAddressValiditor, deviceService, userInteraction, eventAggregator, NewDeviceMenuViewModel, MyDevicesMenuViewModel, deviceConnectionService, deviceValidator);
                 }
                 return _newDevicePageViewModel;
             }
@@ -663,7 +663,8 @@ namespace Presentation.ViewModel.ViewModelProvider
                                  IImportExportAutomaticScriptContext importExportAutomaticScriptContext,
                                  IDeviceVersionChecker deviceVersionChecker,
                                  IDeviceVersionCheckerContext deviceVersionCheckerContext,
-                                 IEndUserLicenseAgreementProvider endUserLicenseAgreementProvider)
+                                 IEndUserLicenseAgreementProvider endUserLicenseAgreementProvider,
+                                 IDeviceValidator deviceValidator)
         {
             // Every dependency is checked here, because the lazy getters use the fields without
             // any null checks of their own.
@@ -712,6 +713,7 @@ namespace Presentation.ViewModel.ViewModelProvider
             this.deviceVersionChecker = deviceVersionChecker ?? throw new ArgumentNullException(nameof(deviceVersionChecker));
             this.deviceVersionCheckerContext = deviceVersionCheckerContext ?? throw new ArgumentNullException(nameof(deviceVersionCheckerContext));
             this.endUserLicenseAgreementProvider = endUserLicenseAgreementProvider ?? throw new ArgumentNullException(nameof(endUserLicenseAgreementProvider));
+            this.deviceValidator = deviceValidator ?? throw new ArgumentNullException(nameof(deviceValidator));
             // This must stay the last statement. The page getters pass the injected fields to the
             // objects they create, so an earlier call would hand them fields that are still null.
             // Because the cached instances are then kept, those nulls would stay in place for the
@@ -758,6 +760,7 @@ namespace Presentation.ViewModel.ViewModelProvider
         IDeviceService deviceService;
         IDeviceConnectionService deviceConnectionService;
         IIpAddressValiditor ipAddressValiditor;
+        IDeviceValidator deviceValidator;
         IFuseService fuseService;
         IOperatorService operatorService;
         ISupplierService supplierService;

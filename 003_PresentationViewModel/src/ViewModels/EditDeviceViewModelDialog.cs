@@ -62,8 +62,10 @@ namespace Presentation.ViewModel.ViewModels
 
         void SetProperties()
         {
+            // Read before the mode is set, because a mode change resets the clone's address.
+            var ipAddress = clonedDevice.IpAddress;
             ConnectionMode = clonedDevice.ConnectionMode;
-            IpAddress = clonedDevice.IpAddress;
+            IpAddress = ipAddress;
             DeviceAlias = clonedDevice.Alias;
         }
 

@@ -23,6 +23,7 @@ namespace Presentation.ViewModel.ViewModels
         private readonly IDeviceConnectionService deviceConnectionService;
         private readonly Common.IUserInteraction userInteraction;
         private readonly IIpAddressValiditor iPAddressValiditor;
+        private readonly IDeviceValidator deviceValidator;
 
         private readonly ViewModelInfo newDeviceMenuViewModel;
         private readonly ViewModelInfo myDevicesMenuViewModel;
@@ -172,7 +173,8 @@ namespace Presentation.ViewModel.ViewModels
             IEventPublisher eventPublisher,
             ViewModelInfo newDeviceMenuViewModel,
             ViewModelInfo myDevicesMenuViewModel,
-            IDeviceConnectionService deviceConnectionService) : base(title, description, iconFileName)
+            IDeviceConnectionService deviceConnectionService,
+            IDeviceValidator deviceValidator) : base(title, description, iconFileName)
         {
             this.eventPublisher = eventPublisher ?? throw new ArgumentNullException(nameof(eventPublisher));
             this.deviceService = deviceService ?? throw new ArgumentNullException(nameof(deviceService));
@@ -181,6 +183,7 @@ namespace Presentation.ViewModel.ViewModels
             this.myDevicesMenuViewModel = myDevicesMenuViewModel ?? throw new ArgumentNullException(nameof(myDevicesMenuViewModel));
             this.iPAddressValiditor = iPAddressValiditor ?? throw new ArgumentNullException(nameof(iPAddressValiditor));
             this.deviceConnectionService = deviceConnectionService ?? throw new ArgumentNullException(nameof(deviceConnectionService));
+            this.deviceValidator = deviceValidator ?? throw new ArgumentNullException(nameof(deviceValidator));
 
             // Runs after all fields are set; ResetProperties goes through setters that touch Save,
             // which needs the validator to be assigned.
@@ -280,7 +283,9 @@ namespace Presentation.ViewModel.ViewModels
 
         private void SaveMethod(Device device)
         {
-            // Connects first, so a device that cannot be reached is never saved.
+            // The alias is checked before connecting, because connecting already stores the device.
+            // Connects next, so a device that cannot be reached is never saved.
+            deviceValidator.Validate(device);
             deviceConnectionService.Connect(device);
             deviceService.Save(device);
         }
