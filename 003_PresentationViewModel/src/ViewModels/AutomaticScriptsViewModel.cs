@@ -267,10 +267,9 @@ namespace Presentation.ViewModel.ViewModels
 
         private void OnAutomaticScriptImportedEvent(AutomaticScriptImportedEvent e)
         {
-            // The reload runs on another thread, so the search below sees the collection as it is
-            // now, not the reloaded one. If the imported name is not present yet, nothing gets
-            // selected.
-            ReloadDataAsync();
+            // The event comes from the import's worker thread, so the data is reloaded right here
+            // and the search below sees the reloaded collection.
+            TryLoadData();
             if (AutomaticScripts.Any(p => p.AutomaticScript.Name.Equals(e.ImportedAutomaticScriptName)))
             {
                 // Picks the first match by name. If several scripts share a name, only the first

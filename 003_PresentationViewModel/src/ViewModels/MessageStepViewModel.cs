@@ -428,14 +428,14 @@ namespace Presentation.ViewModel.ViewModels
             ClearMessageSuggestions();
             HideTextAssitantMessagesMethod();
 
+            // Set before the thread starts, so the reset in the finally block of even a quick
+            // reply comes after it.
+            IsTextAssistantAnalysisInProgress = true;
+
             // The assistant call runs on its own thread so the UI stays responsive; the properties
             // it sets are raised from that thread.
             var thread = new Thread(RetrieveMessageSuggestions);
             thread.Start();
-
-            // Set after the thread starts, so a quick reply can reset it to false in the finally
-            // block before this line runs and leave it true.
-            IsTextAssistantAnalysisInProgress = true;
         }
 
         private void ClearMessageSuggestions()

@@ -55,9 +55,9 @@ public class VisualInspectionsPageViewModel : PageViewModel
 
     private void OnVisualInspectionImportedEvent(VisualInspectionImportedEvent e)
     {
-        // Loading runs on another thread, so this check may still see the old list; the imported
-        // inspection is selected only if its name is already present.
-        LoadVisualInspectionsAsync();
+        // The event comes from the import's worker thread, so the list is reloaded right here and
+        // the check below sees the imported inspection.
+        TryLoadVisualInspections();
 
         if (VisualInspections.Any(p => p.VisualInspection.Name.Equals(e.ImportedVisualInspectionName)))
         {
@@ -319,13 +319,28 @@ public class VisualInspectionsPageViewModel : PageViewModel
 
     private void SetVisualInspections(IEnumerable<VisualInspection> visualInspections)
     {
-        // The collection is replaced rather than refilled, and no change notification is raised
-        // here for it.
+        // The collection is replaced rather than refilled, so its change is raised here.
         VisualInspections = new ObservableCollection<VisualInspectionViewModel>(visualInspections.Select(v => new VisualInspectionViewModel(v)));
+        OnPropertyChanged(nameof(VisualInspections));
         SelectedVisualInspection = VisualInspections.FirstOrDefault();
     }
 
-    public VisualInspectionViewModel SelectedVisualInspection { get; private set; }
+    private VisualInspectionViewModel selectedVisualInspection;
+
+    /// <summary>
+    /// Selecting an inspection shows its instructions.
+    /// </summary>
+    public VisualInspectionViewModel SelectedVisualInspection
+    {
+        get => selectedVisualInspection;
+        private set
+        {
+            selectedVisualInspection = value;
+            OnPropertyChanged(nameof(SelectedVisualInspection));
+            AddNewInstruction.NotifyCanExecuteChanged();
+            FillInstructions();
+        }
+    }
 
     private IEnumerable<VisualInspection> LoadVisualInspections()
     {
