@@ -304,7 +304,9 @@ namespace Presentation.ViewModel.ViewModels
 
         private void OnProfileImportedEvent(ProfileImportedEvent e)
         {
-            ReloadProfilesMethodAsync();
+            // Reloads on the importing thread, so the imported profile is in the list before it
+            // is looked up below.
+            ReloadProfilesMethod();
 
             if (Profiles.Any(p => p.Profile.Name.Equals(e.ImportedProfileName)))
             {
