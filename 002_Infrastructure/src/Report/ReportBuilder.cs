@@ -71,6 +71,8 @@ public class ReportBuilder : IReportBuilder
         // Loading the template replaces any template loaded by an earlier call. Placeholder
         // replacement below works on this fresh copy, not on the template file on disk.
         firstDocument = DocX.Load(reportGenerationInfo.TemplateFilePath);
+        // The page is turned as the report dialog asks; Save repeats it for the measurements.
+        firstDocument.PageLayout.Orientation = reportGenerationInfo.ReportMode == ReportMode.Landscape ? Orientation.Landscape : Orientation.Portrait;
 
         // The five sections use disjoint placeholder prefixes (Insp_, Op_, Si_, Con_, Inst_), so
         // the order of these calls does not change the result.

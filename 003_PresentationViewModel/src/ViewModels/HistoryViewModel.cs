@@ -1041,15 +1041,16 @@ namespace Presentation.ViewModel.ViewModels
         }
 
         /// <summary>
-        /// Only reloads when a device event or the constructor has set shouldReloadHistory, so
-        /// showing the screen again keeps the state it had. The descending flag is set through its
-        /// field, so no sort or notification runs. It affects only how the loaded measures are
-        /// ordered.
+        /// Device history only reloads when a device event or the constructor has set
+        /// shouldReloadHistory, so showing the screen again keeps the state it had. Local history
+        /// reloads on every Show, as a backup may have been imported since. The descending flag is
+        /// set through its field, so no sort or notification runs. It affects only how the loaded
+        /// measures are ordered.
         /// </summary>
         internal void Show(Device device = null)
         {
             SetCurrentDeviceIfRequired(device);
-            if (shouldReloadHistory)
+            if (shouldReloadHistory || IsLocalHistory)
             {
                 LoadHistoryAsync();
                 shouldReloadHistory = false;

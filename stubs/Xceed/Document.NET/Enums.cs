@@ -27,3 +27,5 @@ public enum AutoFit { Contents }
 /// Remote: the inserted document keeps its own formatting.
 /// </summary>
 public enum MergingMode { Remote }
+
+public enum Orientation { Portrait, Landscape }

@@ -27,6 +27,8 @@ public class DocX
     public IReadOnlyList<Paragraph> Paragraphs =>
         Body.Descendants<W.Paragraph>().Select(p => new Paragraph(p)).ToList();
 
+    public PageLayout PageLayout => new(Body);
+
     /// <summary>
     /// A new empty A4 portrait document; filename is where a later save would go, nothing is
     /// written now.
