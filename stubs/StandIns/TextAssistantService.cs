@@ -2,12 +2,9 @@
 // Infrastructure.AIAssistants.OpenAiClient posts to. It reads the limits (at most N suggestions of
 // at most M characters, the culture) from the system message that RequestBuilder writes and
 // answers with rephrasings COMPUTED from the user's text (punctuated, emphasised, upper-cased,
-// compacted and shortened variants), one per line, in the usual chat.completion shape. The HTTP is
-// a minimal HTTP/1.1 over a TcpListener (one request per connection), so it needs no URL
-// reservation on Windows.
+// compacted and shortened variants), one per line, in the usual chat.completion shape, served by
+// LoopbackHttpServer.
 using System.Globalization;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -20,16 +17,16 @@ public sealed class TextAssistantService : IDisposable
     private const int DefaultMaxSuggestions = 3;
     private const int DefaultMaxCharacters = 500;
 
-    private readonly TcpListener listener;
+    private readonly LoopbackHttpServer server;
     private int answeredRequests;
 
     public int Port { get; }
     public string Endpoint { get; }
 
-    private TextAssistantService(TcpListener listener, string address)
+    private TextAssistantService(string address, int port)
     {
-        this.listener = listener;
-        Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        server = LoopbackHttpServer.Start(address, port, Serve);
+        Port = server.Port;
         Endpoint = $"http://{address}:{Port}{ChatCompletionsPath}";
     }
 
@@ -37,17 +34,15 @@ public sealed class TextAssistantService : IDisposable
     /// Starts serving on the given address; port 0 picks a free port.
     /// </summary>
     public static TextAssistantService Start(string address, int port)
+        => new(address, port);
+
+    public void Dispose() => server.Dispose();
+
+    private (string Status, string ContentType, byte[] Body) Serve(string method, string path, byte[] body)
     {
-        var ipAddress = IPAddress.TryParse(address, out var parsed) ? parsed : Dns.GetHostAddresses(address)[0];
-        var listener = new TcpListener(ipAddress, port);
-        listener.Start();
-
-        var service = new TextAssistantService(listener, address);
-        _ = service.AcceptLoopAsync();
-        return service;
+        var answer = Answer(method, path, body, out var status);
+        return (status, "application/json; charset=utf-8", Encoding.UTF8.GetBytes(answer));
     }
-
-    public void Dispose() => listener.Stop();
 
     private string Answer(string method, string path, byte[] body, out string status)
     {
@@ -163,74 +158,4 @@ public sealed class TextAssistantService : IDisposable
 
     private static string Error(string message)
         => new JsonObject { ["error"] = new JsonObject { ["message"] = message, ["type"] = "invalid_request_error" } }.ToJsonString();
-
-    private async Task AcceptLoopAsync()
-    {
-        while (true)
-        {
-            TcpClient client;
-            try
-            {
-                client = await listener.AcceptTcpClientAsync();
-            }
-            catch (Exception e) when (e is ObjectDisposedException or SocketException or InvalidOperationException)
-            {
-                return; // stopped
-            }
-            _ = Task.Run(() => Serve(client));
-        }
-    }
-
-    private void Serve(TcpClient client)
-    {
-        using (client)
-        {
-            try
-            {
-                var stream = client.GetStream();
-                var (method, path, body) = ReadRequest(stream);
-                var answer = Answer(method, path, body, out var status);
-                WriteResponse(stream, status, "application/json", Encoding.UTF8.GetBytes(answer));
-            }
-            catch (IOException)
-            {
-                // The client went away; nothing to answer.
-            }
-        }
-    }
-
-    /// <summary>
-    /// Reads the request head, then the body by its Content-Length.
-    /// </summary>
-    private static (string Method, string Path, byte[] Body) ReadRequest(Stream stream)
-    {
-        var head = new List<byte>();
-        while (head.Count < 4 || head[^4] != '\r' || head[^3] != '\n' || head[^2] != '\r' || head[^1] != '\n')
-        {
-            var next = stream.ReadByte();
-            if (next < 0)
-                throw new IOException("The connection closed before the request head ended.");
-            head.Add((byte)next);
-        }
-
-        var lines = Encoding.ASCII.GetString(head.ToArray()).Split("\r\n");
-        var contentLength = lines.Skip(1)
-                                 .Select(line => line.Split(':', 2))
-                                 .Where(pair => pair.Length == 2 && pair[0].Trim().Equals("Content-Length", StringComparison.OrdinalIgnoreCase))
-                                 .Select(pair => int.Parse(pair[1].Trim()))
-                                 .FirstOrDefault();
-        var body = new byte[contentLength];
-        stream.ReadExactly(body);
-
-        var requestLine = lines[0].Split(' ');
-        return (requestLine[0], requestLine.Length > 1 ? requestLine[1] : "/", body);
-    }
-
-    private static void WriteResponse(Stream stream, string status, string contentType, byte[] body)
-    {
-        var head = $"HTTP/1.1 {status}\r\nContent-Type: {contentType}; charset=utf-8\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n";
-        stream.Write(Encoding.ASCII.GetBytes(head));
-        stream.Write(body);
-        stream.Flush();
-    }
 }
