@@ -50,7 +50,7 @@ namespace Infrastructure.Connection
             {
                 Log.Critical(exception, false);
                 RemoveGatewaysOf(device);
-                throw new InfrastructureException("An error occurred while trying to connect to the device.", exception);
+                throw new InfrastructureException("An error occurred while trying to connect to the device after multiple attempts.", exception);
             }
         }
         const int MaxRetryCount = 2;

@@ -154,13 +154,8 @@ public static class DocXVisualInspectionResultExtensions
 
         ProcessFirstLevel(instructionsResults);
 
-        // The row count equals the flattened line count. With no instructions no table is
-        // written, since a table needs at least one row.
-        if (instructionLines.Count is 0)
-        {
-            return;
-        }
-
+        // The row count equals the flattened line count. With no instructions this inserts a table
+        // with zero rows.
         var table = document.InsertTable(instructionLines.Count, 2);
         table.SetWidths(new[] { 400f, 100f });
         table.AutoFit = AutoFit.Contents;

@@ -216,7 +216,7 @@ public record RCDPulse
     public double GetVariableCurrentThresholdMinFor(RcdType rcdType, CurrentFactor currentFactor, SignalForm signalForm)
     {
         // The provider returns milliamps and the variable current is held in amps, so the value is
-        // divided by 1000.0. For example, 30 from the provider gives 0.03 A. The provider returns
+        // divided by 1000. For example, 30 from the provider gives 0.03 A. The provider returns
         // an int, so the divisor must be a double for the division to keep fractions.
         return RCDVariableCurrentThresholdProvider.GetVariableCurrentThresholdMinInmAFor(
             rcdType, currentFactor, signalForm) / 1000.0;

@@ -175,7 +175,7 @@ namespace Domain.Models.SingleTests
             var variableCurrentOfMilliAmpere = RCDVariableCurrentThresholdProvider.GetVariableCurrentThresholdMinInmAFor(rcdType, currentFactor, signalForm);
             
             // The provider works in milliamperes while VariableCurrent is in amperes, so the
-            // threshold is divided by 1000.0; for example a 300 mA limit becomes 0.3 A.
+            // threshold is divided by 1000; for example a 300 mA limit becomes 0.3 A.
             return variableCurrentOfMilliAmpere / 1000.0;
         }
         
