@@ -22,24 +22,24 @@ namespace Presentation.WPF
         
         [Required] public string RemoteWorkspacePath { get; set; }
 
-        [Required] public int DeviceFtpPort { get; set; } = 2121;
+        [Required] public int DeviceFtpPort { get; set; }
 
-        [Required] public int DeviceTcpPort { get; set; } = 5025;
+        [Required] public int DeviceTcpPort { get; set; }
 
-        [Required] public string DeviceStandardFtpUser { get; set; } = "operator";
+        [Required] public string DeviceStandardFtpUser { get; set; }
 
-        [Required] public string DeviceStandardFtpPassword { get; set; } = "operator";
+        [Required] public string DeviceStandardFtpPassword { get; set; }
 
-        [Required] public string DeviceFirmwareUpdateFtpUser { get; set; } = "update";
+        [Required] public string DeviceFirmwareUpdateFtpUser { get; set; }
 
-        [Required] public string DeviceFirmwareUpdateFtpPassword { get; set; } = "update";
+        [Required] public string DeviceFirmwareUpdateFtpPassword { get; set; }
 
-        [Required] public string FirmwareUpdateServerAddress { get; set; } = "http://127.0.0.1:8085/";
+        [Required] public string FirmwareUpdateServerAddress { get; set; }
 
-        [Required] public string TextAssistantEndpoint { get; set; } = "http://127.0.0.1:8086/v1/chat/completions";
+        [Required] public string TextAssistantEndpoint { get; set; }
 
-        [Required] public string TextAssistantModel { get; set; } = "text-assistant";
+        [Required] public string TextAssistantModel { get; set; }
 
-        [Required] public string TextAssistantApiKey { get; set; } = "local";
+        [Required] public string TextAssistantApiKey { get; set; }
     }
 }

@@ -33,7 +33,7 @@ namespace Presentation.ViewModel.ViewModels
         /// </summary>
         public static string GetStatusIcon(this MeasureStatus measureStatus)
         {
-            // None shares the not-applicable icon, not a separate empty-box icon.
+            // The default NotApplicable status has the not-applicable icon, not an empty-box icon.
             return measureStatus switch
             {
                 MeasureStatus.NotApplicable => notApplicableIcon,

@@ -487,7 +487,7 @@ namespace Presentation.ViewModel.ViewModels
                 if (selectedProfile is not null && Profiles.Any(p => p.Profile.Equals(selectedProfile.Profile)))
                 {
                     // Writes the backing field directly instead of the setter. The setter would go
-                    // through ModifySelectedProfile, which shows the ProfileInformation test and
+                    // through ModifySelectedProfile, which shows the ContinuitySocket test and
                     // discards the captured single test.
                     _selectedProfile = Profiles.Single(p => p.Profile.Equals(selectedProfile.Profile));
                     _selectedProfile.IsSelected = true;
