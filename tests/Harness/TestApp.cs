@@ -130,6 +130,20 @@ public sealed class TestApp : IDisposable
         }
     }
 
+    /// <summary>
+    /// Adds the stand-in device on the New device page, as a user does, and returns its row on My devices.
+    /// </summary>
+    public DeviceViewModel AddDevice()
+    {
+        var newDevice = (NewDeviceViewModel)ViewModels.GetViewModelByInfo(ViewModels.GetDeviceMenusViewModels().Last());
+        newDevice.IpAddress = "127.0.0.1";
+        newDevice.DeviceAlias = "Bench";
+        newDevice.Save.Execute(null);
+        var myDevices = (MyDevicesViewModel)ViewModels.GetViewModelByInfo(ViewModels.MyDevicesMenuViewModel);
+        WaitUntil(() => myDevices.DevicesCount == 1);
+        return myDevices.Devices.Single();
+    }
+
     private static void ClearLocalDatabase()
     {
         if (Directory.Exists(LocalDatabaseDirectory))

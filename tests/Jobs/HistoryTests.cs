@@ -67,7 +67,7 @@ public class HistoryTests
         var local = backups.HistoryViewModel;
         TestApp.WaitUntil(() => local.Sites?.Count() == 2 && local.SelectedMeasureResult != null);
         Assert.True(backups.CanLoadHistory);
-        Assert.Contains("bench", backups.Description);
+        Assert.Contains("Bench", backups.Description);
         Assert.Equal(page.HistoryViewModel.Sites.Select(s => s.Name).OrderBy(n => n), local.Sites.Select(s => s.Name).OrderBy(n => n));
         local.SelectedSite = local.Sites.Single(s => s.Name == "Workshop");
         TestApp.WaitUntil(() => Settled(local));
@@ -184,13 +184,7 @@ public class HistoryTests
     internal static HistoryPageViewModel OpenHistory(TestApp app)
     {
         var main = app.ViewModels.MainWindowViewModel;
-        var newDevice = (NewDeviceViewModel)app.ViewModels.GetViewModelByInfo(app.ViewModels.GetDeviceMenusViewModels().Last());
-        newDevice.IpAddress = "127.0.0.1";
-        newDevice.DeviceAlias = "bench";
-        newDevice.Save.Execute(null);
-        var myDevices = (MyDevicesViewModel)app.ViewModels.GetViewModelByInfo(app.ViewModels.MyDevicesMenuViewModel);
-        TestApp.WaitUntil(() => myDevices.DevicesCount == 1);
-        myDevices.Devices.Single().Connect.Execute(null);
+        app.AddDevice().Connect.Execute(null);
         TestApp.WaitUntil(() => main.IsDeviceSelected);
         var menu = main.MeasuresMenus.Single(m => m.Name == Resources.History);
         menu.ChangeMenu.Execute(menu);

@@ -179,17 +179,9 @@ internal static class ProfilesSteps
     {
         // The main window is what turns menu changes into shown pages; the program builds it once.
         var main = app.ViewModels.MainWindowViewModel;
-        var deviceMenus = app.ViewModels.GetDeviceMenusViewModels().ToArray();
-        var newDevice = (NewDeviceViewModel)app.ViewModels.GetViewModelByInfo(deviceMenus[1]);
-        newDevice.ConnectionMode = ConnectionMode.Wifi;
-        newDevice.IpAddress = "127.0.0.1";
-        newDevice.DeviceAlias = "Bench";
-        newDevice.Save.Execute(null);
-
-        var myDevices = (MyDevicesViewModel)app.ViewModels.GetViewModelByInfo(deviceMenus[0]);
-        TestApp.WaitUntil(() => myDevices.Devices.Count == 1);
-        myDevices.Devices[0].Connect.Execute(null);
-        TestApp.WaitUntil(() => myDevices.Devices[0].IsSelected);
+        var device = app.AddDevice();
+        device.Connect.Execute(null);
+        TestApp.WaitUntil(() => device.IsSelected);
 
         var profilesMenu = app.ViewModels.GetSettingsMenusViewModels().First();
         profilesMenu.ChangeMenu.Execute(profilesMenu);

@@ -43,7 +43,7 @@ public class ProgramStartTests
         using var app = new TestApp();
         var main = app.ViewModels.MainWindowViewModel;
         var backups = app.ViewModels.GetMeasuresMenusViewModels().Last();
-        var device = AddDevice(app);
+        var device = app.AddDevice();
 
         device.Connect.Execute(null);
         TestApp.WaitUntil(() => main.IsDeviceSelected);
@@ -163,7 +163,7 @@ public class ProgramStartTests
     {
         using var app = new TestApp();
         _ = app.ViewModels.MainWindowViewModel;
-        var device = AddDevice(app);
+        var device = app.AddDevice();
 
         device.ShowSettings.Execute(null);
         var dialog = app.UserInteraction.LastPopup<DeviceSettingsViewModelDialog>();
@@ -172,17 +172,5 @@ public class ProgramStartTests
         dialog.Close.Execute(null);
 
         Assert.True(closed);
-    }
-
-    // Adds the stand-in device as a user does on the New device page and returns its row on My devices.
-    private static DeviceViewModel AddDevice(TestApp app)
-    {
-        var newDevice = (NewDeviceViewModel)app.ViewModels.GetViewModelByInfo(app.ViewModels.GetDeviceMenusViewModels().Last());
-        newDevice.IpAddress = "127.0.0.1";
-        newDevice.DeviceAlias = "bench";
-        newDevice.Save.Execute(null);
-        var myDevices = (MyDevicesViewModel)app.ViewModels.GetViewModelByInfo(app.ViewModels.MyDevicesMenuViewModel);
-        TestApp.WaitUntil(() => myDevices.DevicesCount == 1);
-        return myDevices.Devices.Single();
     }
 }

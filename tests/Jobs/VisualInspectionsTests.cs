@@ -139,19 +139,10 @@ public class VisualInspectionsTests
     private static string InspectionName(TestApp app, string fileName)
         => (string)ReadDeviceJson(app, "/definitions/visual_inspections/" + fileName)["Header"]!["Visual Inspection Name"]!;
 
-    // Adds the stand-in device (Wi-Fi at the loopback address) through the New device page and
-    // selects it on My devices, as a user would.
+    // Adds the stand-in device through the New device page and selects it on My devices, as a user would.
     internal static DeviceViewModel SelectDevice(TestApp app)
     {
-        var menus = app.ViewModels.GetDeviceMenusViewModels().ToArray();
-        var newDevice = (NewDeviceViewModel)app.ViewModels.GetViewModelByInfo(menus[1]);
-        var myDevices = (MyDevicesViewModel)app.ViewModels.GetViewModelByInfo(menus[0]);
-        newDevice.ConnectionMode = ConnectionMode.Wifi;
-        newDevice.IpAddress = "127.0.0.1";
-        newDevice.DeviceAlias = "Bench";
-        newDevice.Save.Execute(null);
-        TestApp.WaitUntil(() => myDevices.Devices.Count == 1);
-        var device = myDevices.Devices.Single();
+        var device = app.AddDevice();
         device.Select.Execute(null);
         return device;
     }
