@@ -136,6 +136,52 @@ public class VisualInspectionsTests
         Assert.Single(Directory.GetFiles(Path.Combine(app.Device.RootFolder, "definitions/visual_inspections")));
     }
 
+    [Fact]
+    public void The_inspection_chosen_in_the_list_shows_its_instructions_and_saves_to_its_own_file()
+    {
+        using var app = new TestApp();
+        var second = ReadDeviceJson(app, SeedInspection);
+        second["Header"]!["Visual Inspection Name"] = "Ladder check";
+        second["Header"]!["Number Of Checks"] = 1;
+        second["Settings"] = new JsonObject { ["Check 001"] = new JsonObject { ["QUESTION"] = "Rungs" } };
+        File.WriteAllText(Path.Combine(app.Device.RootFolder, "definitions/visual_inspections/VID_002.json"), second.ToJsonString());
+        SelectDevice(app);
+        var page = ShowInspectionsPage(app);
+
+        page.SelectedVisualInspection = page.VisualInspections.Single(v => v.Name == "Ladder check");
+        Assert.Equal(["Rungs"], page.Instructions.Select(i => i.Name));
+        page.AddNewInstruction.Execute(null);
+        page.Instructions.Last().EditedName = "Feet";
+        page.Instructions.Last().Save.Execute(null);
+        page.Save.Execute(null);
+        TestApp.WaitUntil(() => app.UserInteraction.AllMessages().Contains(Resources.VisualInspectionEdited));
+
+        var settings = ReadDeviceJson(app, "/definitions/visual_inspections/VID_002.json")["Settings"]!;
+        Assert.Equal("Feet", (string)settings["Check 002"]!["QUESTION"]!);
+        Assert.Null(ReadDeviceJson(app, SeedInspection)["Settings"]!["Check 004"]);
+    }
+
+    [Fact]
+    public void A_description_edited_after_the_automatic_scripts_page_was_shown_is_saved()
+    {
+        using var app = new TestApp();
+        SelectDevice(app);
+        var page = ShowInspectionsPage(app);
+        page.IsShown = false;
+        AutomaticScriptsTests.ShowPage(app).IsShown = false;
+        page.IsShown = true;
+
+        page.EditVisualInspection.Execute(page.VisualInspections.Single());
+        var edit = app.UserInteraction.LastPopup<EditVisualInspectionViewModelDialog>();
+        edit.Description = "After unplugging";
+        var messagesBefore = app.UserInteraction.AllMessages();
+        edit.Ok.Execute(null);
+        TestApp.WaitUntil(() => app.UserInteraction.AllMessages() != messagesBefore);
+
+        Assert.Contains(Resources.VisualInspectionEdited, app.UserInteraction.AllMessages());
+        Assert.Equal("After unplugging", (string)ReadDeviceJson(app, SeedInspection)["Header"]!["Description"]!);
+    }
+
     private static string InspectionName(TestApp app, string fileName)
         => (string)ReadDeviceJson(app, "/definitions/visual_inspections/" + fileName)["Header"]!["Visual Inspection Name"]!;
 

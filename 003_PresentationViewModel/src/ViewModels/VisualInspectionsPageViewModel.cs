@@ -333,7 +333,7 @@ public class VisualInspectionsPageViewModel : PageViewModel
     public VisualInspectionViewModel SelectedVisualInspection
     {
         get => selectedVisualInspection;
-        private set
+        set
         {
             selectedVisualInspection = value;
             OnPropertyChanged(nameof(SelectedVisualInspection));

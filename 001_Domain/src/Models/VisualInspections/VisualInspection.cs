@@ -2,8 +2,8 @@ namespace Domain.Models.VisualInspections;
 
 /// <summary>
 /// A named checklist of instructions, three levels deep, stored on the device beside the profiles.
-/// Identity is the Id alone, as for Profile, so renaming an inspection keeps it equal to its stored
-/// copy.
+/// Identity is the file on the device once there is one, so every load of that file gives the same
+/// inspection; one not yet saved is identified by its Id.
 /// </summary>
 public class VisualInspection
 {
@@ -26,7 +26,7 @@ public class VisualInspection
     public string? LowLevelFileName { get; set; }
 
     /// <summary>
-    /// Equality is by Id and exact runtime type, as for Profile.
+    /// Equality is by device file when both have one, else by Id, and by exact runtime type.
     /// </summary>
     public override bool Equals(object obj)
     {
@@ -36,12 +36,14 @@ public class VisualInspection
         }
 
         VisualInspection other = (VisualInspection)obj;
-        return Id.Equals(other.Id);
+        return LowLevelFileName != null && other.LowLevelFileName != null
+            ? LowLevelFileName == other.LowLevelFileName
+            : Id.Equals(other.Id);
     }
 
     public override int GetHashCode()
     {
-        return Id.GetHashCode();
+        return LowLevelFileName?.GetHashCode() ?? Id.GetHashCode();
     }
 
     public override string ToString()
