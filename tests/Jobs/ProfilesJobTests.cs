@@ -143,6 +143,9 @@ public class ProfilesJobTests
         loop.SelectedFuseType = "gG";
         loop.SelectedFuse = loop.Fuses.Single(f => f.StartsWith("16"));
 
+        var substitution = ProfilesSteps.Select<LeakageSubstitutionViewModel>(measures, SingleTestType.LeakageSubstitution);
+        substitution.HighThresholdCurrentValueInmA = "2.5";
+
         measures.Save.Execute(null);
         ProfilesSteps.WaitForMessage(app, Resources.SingleTestsProfileEdited);
 
@@ -160,6 +163,7 @@ public class ProfilesJobTests
         insulation = ProfilesSteps.Select<InsulationSocketViewModel>(measures, SingleTestType.InsulationSocket);
         rcd = ProfilesSteps.Select<RCDNoTripViewModel>(measures, SingleTestType.RCDNoTrip);
         loop = ProfilesSteps.Select<LoopImpedanceViewModel>(measures, SingleTestType.LoopImpedance);
+        substitution = ProfilesSteps.Select<LeakageSubstitutionViewModel>(measures, SingleTestType.LeakageSubstitution);
         Assert.True(continuity.Is10ASelected);
         Assert.True(insulation.Is1000VSelected);
         Assert.Equal(("2", "200"), (insulation.LowResistanceValue, insulation.HighResistanceValue));
@@ -167,6 +171,7 @@ public class ProfilesJobTests
         Assert.True(loop.IsIscSelected);
         Assert.Equal(("5 s", "gG"), (loop.SelectedFuseDelay, loop.SelectedFuseType));
         Assert.StartsWith("16", loop.SelectedFuse);
+        Assert.Equal("2.5", substitution.HighThresholdCurrentValueInmA);
     }
 }
 

@@ -16,8 +16,8 @@ public static partial class LeakageSubstitutionExtensions
     /// </summary>
     public static void FillWith(this JsonNode settingsNode, LeakageSubstitution settings)
     {
-        settingsNode["I Subs Low"] = settings.LowThresholdCurrent.ToAmpere();
-        settingsNode["I Subs High"] = settings.HighThresholdCurrent.ToAmpere();
+        settingsNode["I Subs Low"] = settings.LowThresholdCurrent.ToAmpere(5);
+        settingsNode["I Subs High"] = settings.HighThresholdCurrent.ToAmpere(5);
         settingsNode["Stop Criterion Substitution"] = settings.StopCriterionType.ToNormalized();
         // The duration key is written only for a time-based stop criterion, and
         // StopCriterionDuration must then hold a value or the forced Value access fails.
