@@ -113,8 +113,7 @@ public sealed class TestApp : IDisposable
 
     public T Get<T>() where T : notnull => provider.GetRequiredService<T>();
 
-    public static string LocalDatabaseDirectory
-        => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "MiriFen", "MTT2", "database");
+    public static string LocalDatabaseDirectory => Path.GetDirectoryName(Paths.DeviceDirectory)!;
 
     /// <summary>
     /// Polls until the condition holds: the view models do their device work on threads of their own.
