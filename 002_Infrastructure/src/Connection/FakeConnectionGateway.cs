@@ -55,18 +55,25 @@ namespace Infrastructure.Connection
             // Collected first because removing from devices inside the first loop would break
             // enumeration.
             var disconnectedDevices = new List<Device>();
-            foreach (var device in devices)
+            lock (devices)
             {
-                var isNotFound = !File.Exists(Path.Join(devicesStorePath, device.Id.ToString()));
-                if (isNotFound)
+                foreach (var device in devices)
                 {
-                    disconnectedDevices.Add(device);
+                    var isNotFound = !File.Exists(Path.Join(devicesStorePath, device.Id.ToString()));
+                    if (isNotFound)
+                    {
+                        disconnectedDevices.Add(device);
+                    }
+                }
+
+                foreach (var device in disconnectedDevices)
+                {
+                    devices.Remove(device);
                 }
             }
 
             foreach (var device in disconnectedDevices)
             {
-                devices.Remove(device);
                 DeviceDisconnected?.Invoke(this, new DeviceDisconnectedEventArgs(device));
             }
         }
@@ -76,26 +83,32 @@ namespace Infrastructure.Connection
             var filePath = Path.Combine(devicesStorePath, device.Id.ToString());
 
             // Connecting an already connected device does nothing and keeps its model name.
-            if (!File.Exists(filePath))
+            lock (devices)
             {
-                File.Create(filePath).Dispose();
-                device.ModelName = "Device" + new Random().Next(1, 10).ToString();
-                device.LastConnectionDate = DateTime.Now;
-                devices.Add(device);
+                if (!File.Exists(filePath))
+                {
+                    File.Create(filePath).Dispose();
+                    device.ModelName = "Device" + new Random().Next(1, 10).ToString();
+                    device.LastConnectionDate = DateTime.Now;
+                    devices.Add(device);
+                }
             }
         }
 
         public void Disconnect(Device device)
         {
             var filePath = Path.Combine(devicesStorePath, device.Id.ToString());
-            if (File.Exists(filePath))
+            lock (devices)
             {
-                File.Delete(filePath);
-            }
+                if (File.Exists(filePath))
+                {
+                    File.Delete(filePath);
+                }
 
-            // Removed here without raising the event; the watcher's delete callback then finds no
-            // match.
-            devices.Remove(device);
+                // Removed here without raising the event; the watcher's delete callback then finds no
+                // match.
+                devices.Remove(device);
+            }
         }
     }
 }
