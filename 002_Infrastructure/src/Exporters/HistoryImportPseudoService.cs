@@ -24,8 +24,22 @@ public class HistoryImportPseudoService(
         {
             Log.Information("Import started");
 
+            var stagingDirectory = Path.TrimEndingDirectorySeparator(context.LocalHistoryDirectory) + ".import-" + Guid.NewGuid().ToString("N");
+            try
+            {
+                DirectoryHelper.CreateDirectoryIfNotExisting(stagingDirectory);
+                archiver.ExtractArchive(archiveFilePath, stagingDirectory);
+            }
+            catch
+            {
+                if (Directory.Exists(stagingDirectory))
+                    Directory.Delete(stagingDirectory, true);
+                throw;
+            }
+
             CleanLocalHistory(context.LocalHistoryDirectory);
-            archiver.ExtractArchive(archiveFilePath, context.LocalHistoryDirectory);
+            MoveDirectoryContents(stagingDirectory, context.LocalHistoryDirectory);
+            Directory.Delete(stagingDirectory, true);
 
             Log.Information("Import completed successfully");
         }
@@ -35,6 +49,14 @@ public class HistoryImportPseudoService(
             Log.Critical(e);
             throw new InfrastructureException("An error occurred during import", e);
         }
+    }
+
+    private static void MoveDirectoryContents(string sourceDirectory, string targetDirectory)
+    {
+        foreach (var directory in Directory.GetDirectories(sourceDirectory))
+            Directory.Move(directory, Path.Combine(targetDirectory, Path.GetFileName(directory)));
+        foreach (var file in Directory.GetFiles(sourceDirectory))
+            File.Move(file, Path.Combine(targetDirectory, Path.GetFileName(file)));
     }
 
     private static void CleanLocalHistory(string measuresDirectory)
