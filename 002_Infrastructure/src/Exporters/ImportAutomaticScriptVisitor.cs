@@ -135,9 +135,10 @@ internal class ImportAutomaticScriptVisitor : ConnectionGatewayVisitorBase
             return AutomaticScriptImageHelper.GetDefaultImage().Item1;
         }
 
-        var imagePath = Path.Combine(imagesDirectory, imageName);
+        var imagePath = Path.GetFullPath(Path.Combine(imagesDirectory, imageName));
+        var imagesRoot = Path.GetFullPath(imagesDirectory) + Path.DirectorySeparatorChar;
 
-        if (!File.Exists(imagePath))
+        if (!imagePath.StartsWith(imagesRoot, StringComparison.OrdinalIgnoreCase) || !File.Exists(imagePath))
         {
             Log.Warning("Image file not found: " + imagePath);
             return AutomaticScriptImageHelper.GetDefaultImage().Item1;
