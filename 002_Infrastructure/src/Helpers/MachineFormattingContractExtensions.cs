@@ -330,6 +330,7 @@ public static class MachineFormattingContractExtensions
         Language.English => "English",
         Language.French => "French",
         Language.German => "German",
+        Language.Bulgarian => "Bulgarian",
         Language.Italian => "Italian",
         Language.Spanish => "Spanish",
         Language.Swedish => "Swedish",
@@ -347,7 +348,7 @@ public static class MachineFormattingContractExtensions
     };
 
     /// <summary>
-    /// Bulgarian can be read here but has no case in ToNormalized, so writing it back throws.
+    /// Bulgarian is read here and written back by ToNormalized with the same label.
     /// </summary>
     public static Language ParseLanguage(this string value) => value switch
     {
