@@ -107,11 +107,11 @@ internal class SaveProfileVisitor : ConnectionGatewayVisitorBase
 
     /// <summary>
     /// Takes the highest existing number plus one, e.g. PROF_001 and PROF_004 give 5, so gaps are
-    /// never reused. Max throws on an empty directory.
+    /// never reused. An empty directory gives 1.
     /// </summary>
     private int GetFreeProfileNumber(IEnumerable<string> profileFiles)
     {
-        return profileFiles.Max(ExtractProfileNumber) + 1;
+        return profileFiles.Select(ExtractProfileNumber).DefaultIfEmpty(0).Max() + 1;
     }
 
     private int ExtractProfileNumber(string filePath)
