@@ -179,7 +179,7 @@ public static class DocXPowerClampExtensions
         string stopCriterionType = DataFormatter.Humanize(settings.StopCriterionType);
         // The duration is read before the criterion type is checked, so this line runs for every
         // stop criterion.
-        var duration = settings.StopCriterionDuration!.Value;
+        var duration = settings.StopCriterionDuration.GetValueOrDefault();
         // Only the Minutes and Seconds parts are shown, each padded to two digits. For example, 90
         // seconds prints " (01:30)".
         string stopCriterionDuration = $" ({duration.Minutes:D2}:{duration.Seconds:D2})";
