@@ -154,8 +154,13 @@ public static class DocXVisualInspectionResultExtensions
 
         ProcessFirstLevel(instructionsResults);
 
-        // The row count equals the flattened line count. With no instructions this inserts a table
-        // with zero rows.
+        // The row count equals the flattened line count. With no instructions no table is
+        // inserted.
+        if (instructionLines.Count == 0)
+        {
+            return;
+        }
+
         var table = document.InsertTable(instructionLines.Count, 2);
         table.SetWidths(new[] { 400f, 100f });
         table.AutoFit = AutoFit.Contents;
