@@ -169,8 +169,8 @@ public class AutomaticScriptResultDetailsDialog : DialogViewModel, IAutomaticScr
             {
                 _isOrderByAscending = value;
                 OnPropertyChanged(nameof(IsOrderByAscending));
-                // Sorting works on the currently shown list. It does not sort the full source, so
-                // a later filter pass returns the original source order.
+                // Sorting works on the currently shown list. It does not sort the full source; a
+                // later filter pass reapplies the chosen time order.
                 OrderMeasuresByOldestToNewset();
             }
         }
@@ -187,7 +187,10 @@ public class AutomaticScriptResultDetailsDialog : DialogViewModel, IAutomaticScr
                 OnPropertyChanged(nameof(IsOrderByDescending));
                 // Show sets this to true. A second Show on the same instance does not sort again
                 // while the flag is still true.
-                OrderMeasuresByNewsetToOldest();
+                if (value)
+                {
+                    OrderMeasuresByNewsetToOldest();
+                }
             }
         }
     }
@@ -342,10 +345,8 @@ public class AutomaticScriptResultDetailsDialog : DialogViewModel, IAutomaticScr
 
     private void ClearMeasuresSearchByNameMethod()
     {
-        // Setting SearchMeasures already refilters. The next line then replaces the result with
-        // the whole source and drops any active status or type filters.
+        // Setting SearchMeasures already refilters and keeps any active status or type filters.
         SearchMeasures = string.Empty;
-        MeasuresResultViewModels = new ObservableCollection<MeasureResultViewModel>(allMeasuresResultViewModels);
     }
 
     /// <summary>
@@ -412,7 +413,16 @@ public class AutomaticScriptResultDetailsDialog : DialogViewModel, IAutomaticScr
             measures = measures.Where(measure => filtredTypes.Contains(measure.MeasureResult.Type));
         }
 
-        // The result follows source order, not the chosen time order. ToArray evaluates the query
+        if (IsOrderByAscending)
+        {
+            measures = measures.OrderBy(m => m.MeasureResult.ExecutedAt);
+        }
+        else if (IsOrderByDescending)
+        {
+            measures = measures.OrderByDescending(m => m.MeasureResult.ExecutedAt);
+        }
+
+        // The result follows the chosen time order. ToArray evaluates the query
         // once, before assignment.
         MeasuresResultViewModels = new ObservableCollection<MeasureResultViewModel>(measures.ToArray());
     }
