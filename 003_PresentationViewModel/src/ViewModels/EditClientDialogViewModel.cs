@@ -116,6 +116,7 @@ namespace Presentation.ViewModel.ViewModels
                 {
                     _companyName = value;
                     OnPropertyChanged(nameof(CompanyName));
+                    OK.NotifyCanExecuteChanged();
                 }
             }
         }
@@ -129,6 +130,7 @@ namespace Presentation.ViewModel.ViewModels
                 {
                     _address = value;
                     OnPropertyChanged(nameof(Address));
+                    OK.NotifyCanExecuteChanged();
                 }
             }
         }
@@ -142,6 +144,7 @@ namespace Presentation.ViewModel.ViewModels
                 {
                     _city = value;
                     OnPropertyChanged(nameof(City));
+                    OK.NotifyCanExecuteChanged();
                 }
             }
         }
@@ -155,6 +158,7 @@ namespace Presentation.ViewModel.ViewModels
                 {
                     _country = value;
                     OnPropertyChanged(nameof(Country));
+                    OK.NotifyCanExecuteChanged();
                 }
             }
         }
@@ -168,6 +172,7 @@ namespace Presentation.ViewModel.ViewModels
                 {
                     _postalCode = value;
                     OnPropertyChanged(nameof(PostalCode));
+                    OK.NotifyCanExecuteChanged();
                 }
             }
         }
@@ -181,6 +186,7 @@ namespace Presentation.ViewModel.ViewModels
                 {
                     _phoneNumber = value;
                     OnPropertyChanged(nameof(PhoneNumber));
+                    OK.NotifyCanExecuteChanged();
                 }
             }
         }
@@ -211,6 +217,7 @@ namespace Presentation.ViewModel.ViewModels
                 {
                     _fax = value;
                     OnPropertyChanged(nameof(Fax));
+                    OK.NotifyCanExecuteChanged();
                 }
             }
         }
@@ -290,9 +297,8 @@ namespace Presentation.ViewModel.ViewModels
         public IRelayCommand Close => _close ?? (_close = new RelayCommand(ClosePopup));
 
         /// <summary>
-        /// CanSave is queried again only when a property setter calls NotifyCanExecuteChanged. Only
-        /// Contact, Email and Comment do this, so edits to the other fields alone do not refresh
-        /// OK.
+        /// CanSave is queried again only when a property setter calls NotifyCanExecuteChanged. Every
+        /// field setter does this, so an edit to any field refreshes OK.
         /// </summary>
         public IRelayCommand OK => _ok ?? (_ok = new RelayCommand(SaveClientAsync, CanSave));
 
