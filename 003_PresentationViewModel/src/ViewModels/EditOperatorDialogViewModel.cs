@@ -75,9 +75,8 @@ public class EditOperatorDialogViewModel : DialogViewModel, IEditOperatorDialog
       {
         _name = value;
         OnPropertyChanged(nameof(Name));
-        // Name and Email are the only fields that CanSave checks directly, so only their setters
-        // refresh OK. Edits to other fields update the button only when one of these changes or
-        // the command is requeried some other way.
+        // Name and Email are the only fields that CanSave checks directly, but every field's setter
+        // refreshes OK because HasAnyChanges reads all of them.
         OK.NotifyCanExecuteChanged();
       }
     }
@@ -94,6 +93,7 @@ public class EditOperatorDialogViewModel : DialogViewModel, IEditOperatorDialog
       {
         _companyName = value;
         OnPropertyChanged(nameof(CompanyName));
+        OK.NotifyCanExecuteChanged();
       }
     }
   }
@@ -109,6 +109,7 @@ public class EditOperatorDialogViewModel : DialogViewModel, IEditOperatorDialog
       {
         _address = value;
         OnPropertyChanged(nameof(Address));
+        OK.NotifyCanExecuteChanged();
       }
     }
   }
@@ -124,6 +125,7 @@ public class EditOperatorDialogViewModel : DialogViewModel, IEditOperatorDialog
       {
         _city = value;
         OnPropertyChanged(nameof(City));
+        OK.NotifyCanExecuteChanged();
       }
     }
   }
@@ -139,6 +141,7 @@ public class EditOperatorDialogViewModel : DialogViewModel, IEditOperatorDialog
       {
         _country = value;
         OnPropertyChanged(nameof(Country));
+        OK.NotifyCanExecuteChanged();
       }
     }
   }
@@ -154,6 +157,7 @@ public class EditOperatorDialogViewModel : DialogViewModel, IEditOperatorDialog
       {
         _postalCode = value;
         OnPropertyChanged(nameof(PostalCode));
+        OK.NotifyCanExecuteChanged();
       }
     }
   }
@@ -169,6 +173,7 @@ public class EditOperatorDialogViewModel : DialogViewModel, IEditOperatorDialog
       {
         _phoneNumber = value;
         OnPropertyChanged(nameof(PhoneNumber));
+        OK.NotifyCanExecuteChanged();
       }
     }
   }
@@ -200,6 +205,7 @@ public class EditOperatorDialogViewModel : DialogViewModel, IEditOperatorDialog
       {
         _fax = value;
         OnPropertyChanged(nameof(Fax));
+        OK.NotifyCanExecuteChanged();
       }
     }
   }
