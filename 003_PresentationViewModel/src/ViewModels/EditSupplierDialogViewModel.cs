@@ -104,9 +104,8 @@ public class EditSupplierDialogViewModel : DialogViewModel, IEditSupplierDialog
             {
                 _name = value;
                 OnPropertyChanged();
-                // Name and Email are the only inputs that re-query OK, because CanSave depends
-                // only on them and HasAnyChanges; edits to other fields alone do not refresh the
-                // button.
+                // Every input re-queries OK, because CanSave depends on Name, Email and
+                // HasAnyChanges, which reads all fields.
                 OK.NotifyCanExecuteChanged();
             }
         }
@@ -120,6 +119,7 @@ public class EditSupplierDialogViewModel : DialogViewModel, IEditSupplierDialog
             {
                 _companyName = value;
                 OnPropertyChanged();
+                OK.NotifyCanExecuteChanged();
             }
         }
     }
@@ -132,6 +132,7 @@ public class EditSupplierDialogViewModel : DialogViewModel, IEditSupplierDialog
             {
                 _streetAddress = value;
                 OnPropertyChanged();
+                OK.NotifyCanExecuteChanged();
             }
         }
     }
@@ -144,6 +145,7 @@ public class EditSupplierDialogViewModel : DialogViewModel, IEditSupplierDialog
             {
                 _city = value;
                 OnPropertyChanged();
+                OK.NotifyCanExecuteChanged();
             }
         }
     }
@@ -156,6 +158,7 @@ public class EditSupplierDialogViewModel : DialogViewModel, IEditSupplierDialog
             {
                 _country = value;
                 OnPropertyChanged();
+                OK.NotifyCanExecuteChanged();
             }
         }
     }
@@ -168,6 +171,7 @@ public class EditSupplierDialogViewModel : DialogViewModel, IEditSupplierDialog
             {
                 _postalCode = value;
                 OnPropertyChanged();
+                OK.NotifyCanExecuteChanged();
             }
         }
     }
@@ -180,6 +184,7 @@ public class EditSupplierDialogViewModel : DialogViewModel, IEditSupplierDialog
             {
                 _phoneNumber = value;
                 OnPropertyChanged();
+                OK.NotifyCanExecuteChanged();
             }
         }
     }
@@ -207,6 +212,7 @@ public class EditSupplierDialogViewModel : DialogViewModel, IEditSupplierDialog
             {
                 _fax = value;
                 OnPropertyChanged();
+                OK.NotifyCanExecuteChanged();
             }
         }
     }
