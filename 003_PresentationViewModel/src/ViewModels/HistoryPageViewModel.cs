@@ -438,9 +438,9 @@ public class HistoryPageViewModel : PageViewModel
     {
         var culture = CultureInfo.CurrentCulture;
         var date = DateTime.Now.ToLocalizedTimeStamp(culture);
-        // This reads currentDevice.Alias, so a device must have been selected or loaded first. For
-        // example, an alias of "Lab" gives "History <localized timestamp> (Lab)".
-        return $"{Resources.History} {date} ({currentDevice.Alias})";
+        // This reads currentDevice.Alias when a device has been selected or loaded; otherwise the
+        // alias part is left out. For example, an alias of "Lab" gives "History <localized timestamp> (Lab)".
+        return currentDevice is null ? $"{Resources.History} {date}" : $"{Resources.History} {date} ({currentDevice.Alias})";
     }
 
     private void ExportHistoryAsync(string destinationPath)
