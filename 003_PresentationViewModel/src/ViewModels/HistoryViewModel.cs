@@ -223,14 +223,19 @@ namespace Presentation.ViewModel.ViewModels
         /// </summary>
         private void FilterSitesByName()
         {
+            if (_sites == null)
+            {
+                return;
+            }
+
             if (string.IsNullOrWhiteSpace(SearchSites))
             {
                 SetSites(_sites);
                 return;
             }
 
-            // _sites is null until the first load finishes, so typing a search before then throws
-            // here.
+            // _sites is null until the first load finishes, so a search typed before then is
+            // ignored above.
             var filteredSites = _sites.Where(s => s.Name.Contains(SearchSites, StringComparison.OrdinalIgnoreCase));
             SetSites(filteredSites.ToArray());
         }
@@ -472,7 +477,10 @@ namespace Presentation.ViewModel.ViewModels
                 {
                     _isOrderByDescending = value;
                     OnPropertyChanged(nameof(IsOrderByDescending));
-                    OrderMeasuresByNewsetToOldest();
+                    if (value)
+                    {
+                        OrderMeasuresByNewsetToOldest();
+                    }
                 }
             }
         }
@@ -666,6 +674,7 @@ namespace Presentation.ViewModel.ViewModels
             {
                 Log.Debug("Reload measures of " + SelectedTestedObject.Name + " object");
                 LoadMeasures();
+                _isRollingBackSelection = false;
                 Log.Debug("Measures are reloaded");
                 CloseWaiting();
             }
@@ -674,31 +683,34 @@ namespace Presentation.ViewModel.ViewModels
                 Log.Critical("Error occurred on loading measures", exception.ToString());
                 CloseWaiting();
                 ShowErrorMessge(exception);
-                SelectLastSelectedTestedObject();
+                userInteraction.DispatcherInvoke(SelectLastSelectedTestedObject);
             }
             catch (System.Exception exception)
             {
                 Log.Critical("Error occurred on loading measures", exception.ToString());
                 CloseWaiting();
                 ShowErrorMessge(Resources.Error, Resources.ErrorOnLoadingHistory);
-                SelectLastSelectedTestedObject();
+                userInteraction.DispatcherInvoke(SelectLastSelectedTestedObject);
             }
         }
 
         /// <summary>
-        /// If the failed object is not the previous one, this goes back to the previous one, which
-        /// loads again. Otherwise it clears the selection, which ends the chain of retries instead
-        /// of reloading the same failing object. SelectedTestedObject is dereferenced here, so it
-        /// is assumed to be non-null.
+        /// If the failed object is not the previous one and the failed load was not itself a move
+        /// back, this goes back to the previous one, which loads again. Otherwise it clears the
+        /// selection, which ends the chain of retries instead of reloading a failing object.
+        /// SelectedTestedObject is dereferenced here, so it is assumed to be non-null.
         /// </summary>
+        private bool _isRollingBackSelection;
         private void SelectLastSelectedTestedObject()
         {
-            if (!SelectedTestedObject.Equals(_lastSelectedTestedObject))
+            if (!_isRollingBackSelection && !SelectedTestedObject.Equals(_lastSelectedTestedObject))
             {
+                _isRollingBackSelection = _lastSelectedTestedObject != null;
                 SelectedTestedObject = _lastSelectedTestedObject;
             }
             else
             {
+                _isRollingBackSelection = false;
                 SelectedTestedObject = null;
             }
         }
@@ -752,15 +764,14 @@ namespace Presentation.ViewModel.ViewModels
         #endregion
 
         /// <summary>
-        /// Restores the full list in stored order and ignores the active status and type filters
-        /// and the chosen sort. allMeasuresResultViewModels is null if no load has finished yet.
+        /// Rebuilds the list with the active status and type filters and the chosen sort.
+        /// allMeasuresResultViewModels is null if no load has finished yet.
         /// </summary>
         private void ClearMeasuresSearchByNameMethod()
         {
             SearchMeasures = string.Empty;
             if (SelectedTestedObject != null)
             {
-                MeasuresResultViewModels = new ObservableCollection<MeasureResultViewModel>(allMeasuresResultViewModels);
                 OnPropertyChanged(nameof(EmptyMeasuresResultMessageVisible));
             }
         }
@@ -784,8 +795,8 @@ namespace Presentation.ViewModel.ViewModels
         }
 
         /// <summary>
-        /// Rebuilds the visible list from the full set on every call and drops any earlier
-        /// ordering. The search text, status flags and type flags are combined with AND. Within the
+        /// Rebuilds the visible list from the full set on every call, in the chosen order. The
+        /// search text, status flags and type flags are combined with AND. Within the
         /// status group and within the type group, the checked flags are combined with OR, and a
         /// group with no flag checked does not filter at all. Example: Failed and Success checked
         /// with only SingleTest checked shows single tests that failed or succeeded.
@@ -844,15 +855,20 @@ namespace Presentation.ViewModel.ViewModels
             }
 
             MeasuresResultViewModels = new ObservableCollection<MeasureResultViewModel>(filteredMeasures.ToArray());
+            OrderMeasures();
             OnPropertyChanged(nameof(EmptyMeasuresResultMessageVisible));
         }
 
         /// <summary>
-        /// Sorts only the currently visible list, so a later FilterMeasuresMethod drops this order
-        /// until OrderMeasures runs again.
+        /// Sorts only the currently visible list; FilterMeasuresMethod sorts again through
+        /// OrderMeasures.
         /// </summary>
         private void OrderMeasuresByNewsetToOldest()
         {
+            if (MeasuresResultViewModels == null)
+            {
+                return;
+            }
             var measures = MeasuresResultViewModels.OrderByDescending(m => m.MeasureResult.ExecutedAt).ToArray();
             MeasuresResultViewModels = new ObservableCollection<MeasureResultViewModel>(measures);
             OnPropertyChanged(nameof(MeasuresResultViewModels));
@@ -860,6 +876,10 @@ namespace Presentation.ViewModel.ViewModels
 
         private void OrderMeasuresByOldestToNewset()
         {
+            if (MeasuresResultViewModels == null)
+            {
+                return;
+            }
             var measures = MeasuresResultViewModels.OrderBy(m => m.MeasureResult.ExecutedAt).ToArray();
             MeasuresResultViewModels = new ObservableCollection<MeasureResultViewModel>(measures);
             OnPropertyChanged(nameof(MeasuresResultViewModels));
