@@ -1063,7 +1063,12 @@ public class LineImpedanceViewModel : SingleTestViewModel<LineImpedance>
             return;
         }
         FuseTypes = fuseTable.Value[fuseDelay].Types.Select(t => t.ToString());
-        SelectedFuseType = FuseTypes.First();
+        var firstType = FuseTypes.First();
+        if (_selectedFuseType == firstType)
+        {
+            FillFusesFrom(firstType);
+        }
+        SelectedFuseType = firstType;
     }
 
     private void FillFusesFrom(string fuseType)
