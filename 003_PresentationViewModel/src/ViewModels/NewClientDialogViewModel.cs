@@ -263,8 +263,8 @@ namespace Presentation.ViewModel.ViewModels
         }
 
         /// <summary>
-        /// Comment is not reset here, so text from an earlier use of this instance stays in the
-        /// form.
+        /// Comment is reset here too, so text from an earlier use of this instance does not stay
+        /// in the form.
         /// </summary>
         private void InitializeProperties()
         {
@@ -277,6 +277,7 @@ namespace Presentation.ViewModel.ViewModels
             PhoneNumber = string.Empty;
             Email = string.Empty;
             Fax = string.Empty;
+            Comment = string.Empty;
         }
 
         private bool CanSave()
