@@ -94,11 +94,10 @@ namespace Presentation.ViewModel.ViewModels
         /// </summary>
         public ResultItem HighlightedResult => Results.SingleOrDefault(r => r.IsHighlighted);
         /// <summary>
-        /// Everything after the first ordered item. When one reading is highlighted, this is every
-        /// other reading; when none is, the first reading in Results is dropped from this list as
-        /// well.
+        /// Everything after the highlighted item. When one reading is highlighted, this is every
+        /// other reading; when none is, every reading in Results is kept in this list.
         /// </summary>
-        public IEnumerable<ResultItem> ShownResults => OrdredResults.Skip(1).ToArray();
+        public IEnumerable<ResultItem> ShownResults => OrdredResults.Skip(Results.Any(r => r.IsHighlighted) ? 1 : 0).ToArray();
 
         /// <summary>
         /// Results with the highlighted reading moved to the front and the others kept in their
