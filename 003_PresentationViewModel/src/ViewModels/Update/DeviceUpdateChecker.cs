@@ -103,10 +103,14 @@ namespace Presentation.ViewModel.ViewModels.Update
 			// timer or reaches the caller.
 			try
 			{
-				Log.Trace($"Checking firmware updates for device: {currentDevice}");
-				FirmwareUpdateInfo updateInfo = firmwareUpdateService.GetLatestUpdate(currentDevice);
+				Device device = currentDevice;
+				Log.Trace($"Checking firmware updates for device: {device}");
+				FirmwareUpdateInfo updateInfo = firmwareUpdateService.GetLatestUpdate(device);
 				Log.Trace($"Device is up to date: {updateInfo.IsUpToDate}");
-				PublishNewDeviceUpdateAvailable(updateInfo);
+				if (ReferenceEquals(device, currentDevice))
+				{
+					PublishNewDeviceUpdateAvailable(updateInfo);
+				}
 			}
 			catch (Exception e)
 			{
