@@ -90,7 +90,12 @@ namespace Presentation.WPF.Dialogs
                 // the UI-thread call returns only after the window closes.
                 currentWaitingWindow ??= GetPopup(WaitingDialogViewModel);
                 if (currentWaitingWindow.IsVisible == false)
-                    currentWaitingWindow.ShowDialog();
+                {
+                    var window = currentWaitingWindow;
+                    window.ShowDialog();
+                    if (currentWaitingWindow == window)
+                        currentWaitingWindow = null;
+                }
             });
         }
 
