@@ -20,9 +20,9 @@ internal class EmailValidationRule : ValidationRule
             return ValidationResult.ValidResult;
         }
 
-        // A BindingExpression whose property value is null makes ToString throw here, because null
-        // is checked only before extraction.
-        var email = GetValueFromBinding(value).ToString();
+        // A BindingExpression whose property value is null yields a null email here, which passes
+        // as blank below.
+        var email = GetValueFromBinding(value)?.ToString();
 
         if (string.IsNullOrWhiteSpace(email))
         {
