@@ -12,12 +12,11 @@ internal class EmptyAliasRule
     #region Methods
 
     /// <summary>
-    /// Rejects only the empty string; whitespace-only text passes. No null check is made before
-    /// ToString.
+    /// Rejects only a null value or the empty string; whitespace-only text passes.
     /// </summary>
     public override ValidationResult Validate(object value, CultureInfo cultureInfo)
     {
-        if (string.IsNullOrEmpty(GetValueFromBinding(value).ToString()))
+        if (string.IsNullOrEmpty(GetValueFromBinding(value)?.ToString()))
         {
             return new ValidationResult(false, Resources.AliasShouldNotBeEmpty);
         }
