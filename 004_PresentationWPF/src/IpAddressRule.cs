@@ -26,7 +26,7 @@ internal class IpAddressRule
     public override ValidationResult Validate(object value, CultureInfo cultureInfo)
     {
         // Null or blank text is not skipped here, so the field must hold an address.
-        var ipAddress = GetValueFromBinding(value).ToString();
+        var ipAddress = GetValueFromBinding(value)?.ToString() ?? string.Empty;
 
         if (ipv4AddressValidator.IsValid(ipAddress))
         {
