@@ -268,8 +268,8 @@ public class ListBoxWrapPanelBehavior
 
         // Calcular qual a altura da linha inicial
         var firstItemPosition = items[0].TransformToVisual(wrapPanel).Transform(new Point(0, 0));
-        // Starting from the first item's own Y means item 0 matches and is marked not first; only
-        // items that start a later row get IsFirstInRow = true.
+        // Starting from the first item's own Y; item 0 and the items that start a later row get
+        // IsFirstInRow = true.
         double firstRowHeight = firstItemPosition.Y;
 
         for (int i = 0; i < items.Count; i++)
@@ -278,7 +278,7 @@ public class ListBoxWrapPanelBehavior
             var currentItemPosition = current.TransformToVisual(wrapPanel).Transform(new Point(0, 0));
             // Exact double comparison: children in one row must share the same top Y, so alignment
             // that offsets an item inside its row makes it count as a new row.
-            if (currentItemPosition.Y != firstRowHeight)
+            if (i == 0 || currentItemPosition.Y != firstRowHeight)
             {
                 // Linha não é a mesma, atualizar e usar esta como primeira
                 WrapPanelExtensions.SetIsFirstInRow(current, value: true);
