@@ -51,7 +51,7 @@ namespace Presentation.WPF
 				// Only the bound-to-control direction is handled. The control shows the same
 				// FlowDocument instance, so edits change that object in place rather than pushing
 				// a new value back.
-				rtb.Document = e.NewValue as FlowDocument;
+				rtb.Document = e.NewValue as FlowDocument ?? new FlowDocument();
 			}
 		}
 	}
