@@ -160,7 +160,7 @@ public static class DocXPowerSocketExtensions
         string stopCriterionType = DataFormatter.Humanize(settings.StopCriterionType);
         // The duration is read before the criterion type is checked, so this runs for every stop
         // criterion.
-        var duration = settings.StopCriterionDuration!.Value;
+        var duration = settings.StopCriterionDuration.GetValueOrDefault();
         // Only Minutes and Seconds are printed, each padded to two digits. For example, 125
         // seconds prints " (02:05)".
         string stopCriterionDuration = $" ({duration.Minutes:D2}:{duration.Seconds:D2})";
