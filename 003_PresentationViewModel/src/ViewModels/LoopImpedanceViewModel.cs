@@ -1417,7 +1417,12 @@ namespace Presentation.ViewModel.ViewModels
             FuseTypes = fuseTable.Value[fuseDelay].Types.Select(t => t.ToString());
             // Picking the first type cascades through the SelectedFuseType setter, which fills the
             // fuse list and selects its first fuse. This throws if the delay has no types.
-            SelectedFuseType = FuseTypes.First();
+            var firstType = FuseTypes.First();
+            if (_selectedFuseType == firstType)
+            {
+                FillFusesFrom(firstType);
+            }
+            SelectedFuseType = firstType;
         }
 
         private void FillFusesFrom(string fuseType)
