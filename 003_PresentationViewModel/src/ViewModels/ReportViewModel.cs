@@ -337,11 +337,14 @@ namespace Presentation.ViewModel.ViewModels
 
         private void FilterSitesByName()
         {
+            if (_sites == null)
+            {
+                return;
+            }
+
             if (string.IsNullOrWhiteSpace(SearchSites))
             {
-                // An empty or whitespace-only search restores the full list. This path assumes the
-                // sites have already been loaded, since _sites is used with the null-forgiving
-                // operator.
+                // An empty or whitespace-only search restores the full list.
                 SetSites(_sites!);
             }
             else
