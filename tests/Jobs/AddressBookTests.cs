@@ -71,7 +71,7 @@ public class AddressBookTests
     }
 
     [Fact]
-    public void AddressBook_dialogs_refuse_a_missing_name_a_bad_email_and_an_unchanged_entry()
+    public void AddressBook_dialogs_refuse_a_missing_name_a_bad_email_and_an_unchanged_entry_and_take_an_edit_of_any_field()
     {
         using var app = new TestApp();
         app.Get<IOperatorService>().Save(Operator.CreateNew("Olga", "", "", "", "", "", "", "olga@checks.test", ""));
@@ -101,6 +101,7 @@ public class AddressBookTests
         report.OperatorsViewModel.Operators[0].Edit.Execute(null);
         var editOperator = app.UserInteraction.LastPopup<EditOperatorDialogViewModel>();
         Assert.False(editOperator.OK.CanExecute(null));
+        Assert.True(EnablesOk(editOperator.OK, () => editOperator.City = "Testville"));
         editOperator.Email = "olga@new.checks.test";
         Assert.True(editOperator.OK.CanExecute(null));
         editOperator.Email = "olga@@checks.test";
@@ -109,16 +110,27 @@ public class AddressBookTests
         report.SuppliersViewModel.Suppliers[0].Edit.Execute(null);
         var editSupplier = app.UserInteraction.LastPopup<EditSupplierDialogViewModel>();
         Assert.False(editSupplier.OK.CanExecute(null));
+        Assert.True(EnablesOk(editSupplier.OK, () => editSupplier.CompanyName = "Parts Inc"));
         editSupplier.Email = "sam@parts.t";
         Assert.False(editSupplier.OK.CanExecute(null));
         report.ClientsViewModel.Load();
         report.ClientsViewModel.Clients[0].Edit.Execute(null);
         var editClient = app.UserInteraction.LastPopup<EditClientDialogViewModel>();
         Assert.False(editClient.OK.CanExecute(null));
+        Assert.True(EnablesOk(editClient.OK, () => editClient.City = "Deskton"));
         editClient.Email = "carla@office";
         Assert.False(editClient.OK.CanExecute(null));
         editClient.Email = "carla@office.test";
         Assert.True(editClient.OK.CanExecute(null));
+    }
+
+    // What a bound button sees: the command tells it to ask again, and the answer is yes.
+    private static bool EnablesOk(System.Windows.Input.ICommand ok, Action edit)
+    {
+        var told = false;
+        ok.CanExecuteChanged += (_, _) => told = true;
+        edit();
+        return told && ok.CanExecute(null);
     }
 
     private static ReportViewModel OpenReport(TestApp app)

@@ -135,7 +135,7 @@ public class HistoryTests
     }
 
     [Fact]
-    public void History_imported_again_replaces_the_listed_backup_and_a_broken_archive_shows_the_error()
+    public void History_imported_again_replaces_the_listed_backup_and_a_broken_archive_shows_the_error_and_keeps_it()
     {
         using var app = new TestApp();
         var page = OpenHistory(app);
@@ -164,6 +164,8 @@ public class HistoryTests
         app.FileDialogs.Answers.Enqueue(broken);
         backups.ImportHistory.Execute(null);
         TestApp.WaitUntil(() => app.UserInteraction.AllMessages().Contains(Resources.ErrorOnImportHistory));
+        // The backup imported before is kept.
+        Assert.True(Directory.EnumerateFiles(TestApp.LocalDatabaseDirectory, "VI_001.json", SearchOption.AllDirectories).Any());
     }
 
     // The selected object's results are loaded and one of them is shown (filters cleared).

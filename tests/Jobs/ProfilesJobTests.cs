@@ -61,6 +61,26 @@ public class ProfilesJobTests
     }
 
     [Fact]
+    public void A_device_without_profiles_takes_its_first_profile_as_profile_one()
+    {
+        using var app = new TestApp();
+        var page = ProfilesSteps.OpenProfilesPage(app);
+        foreach (var file in Directory.GetFiles(ProfilesSteps.DevicePath(app, "profilemanagement/profiles")))
+            File.Delete(file);
+        File.WriteAllText(ProfilesSteps.DevicePath(app, "profilemanagement/profilelist.json"), """{ "Profile List": [] }""");
+        page.ReloadProfiles.Execute(null);
+        TestApp.WaitUntil(() => page.Profiles.Count == 0);
+
+        page.AddNewProfile.Execute(null);
+        var dialog = app.UserInteraction.LastPopup<AddProfileViewModelDialog>();
+        dialog.Name = "Kitchen";
+        dialog.Ok.Execute(null);
+
+        TestApp.WaitUntil(() => page.SelectedProfile?.Name == "Kitchen");
+        Assert.Equal("Kitchen", (string)ProfilesSteps.DeviceJson(app, "profilemanagement/profiles/PROF_001.json")["Profile Name"]);
+    }
+
+    [Fact]
     public void An_exported_profile_is_imported_back_under_the_next_free_name()
     {
         using var app = new TestApp();

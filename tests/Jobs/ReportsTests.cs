@@ -85,6 +85,15 @@ public class ReportsTests
     public void Reports_from_device_history_hold_each_tested_object_with_a_table_per_result_kind()
     {
         using var app = new TestApp();
+        // A power test stopped by hand has no duration, and an inspection may hold no instruction.
+        var drillPress = Path.Combine(app.Device.RootFolder, "tests", "Workshop", "Drill press");
+        var kettle = Path.Combine(app.Device.RootFolder, "tests", "Office Building", "Kettle");
+        File.WriteAllText(Path.Combine(kettle, "PWR_001.json"), File.ReadAllText(Path.Combine(drillPress, "PWR_001.json"))
+            .Replace("\"Stop Criterion Socket\": \"Timer\"", "\"Stop Criterion Socket\": \"Manual\""));
+        File.WriteAllText(Path.Combine(kettle, "VI_001.json"), """
+            { "Header": { "File Type": "Visual Inspection", "Function Name": "Visual Inspection", "Visual Inspection Name": "Empty check",
+              "Description": "", "Status": "Passed", "Date Time": "2024-05-03 09:00:00" }, "Settings": {} }
+            """);
         var history = HistoryTests.OpenHistory(app).HistoryViewModel;
         var objects = history.Sites.SelectMany(s => s.TestedObjects).Where(t => t.Name is "Drill press" or "Kettle").ToArray();
         var folder = Directory.CreateTempSubdirectory("report-").FullName;
@@ -99,7 +108,7 @@ public class ReportsTests
         generator.Generate(info);
 
         var report = ReadReport(info.DestinationFilePath);
-        foreach (var expected in new[] { "Object: Drill press", "Object: Kettle", "DP-0042", "R = 45 mΩ", "I = 2.1 mA", "1.2.2. Warning labels present", "Description: Protective conductor" })
+        foreach (var expected in new[] { "Object: Drill press", "Object: Kettle", "DP-0042", "Manual", "Empty check", "R = 45 mΩ", "I = 2.1 mA", "1.2.2. Warning labels present", "Description: Protective conductor" })
             Assert.Contains(expected, report.Text);
         var R = Infrastructure.Languages.Resources.ResourceManager;
         foreach (var kind in new[] { "SingleTests", "VisualInspections", "AutomaticScripts", "Continuity", "Insulation", "RCD", "Impedance", "Power", "Dielectric", "Leakage", "TouchLeakage", "PhaseRotation" })
