@@ -694,13 +694,14 @@ namespace Presentation.ViewModel.ViewModels
             }
         }
 
+        private bool _isRollingBackSelection;
+
         /// <summary>
         /// If the failed object is not the previous one and the failed load was not itself a move
         /// back, this goes back to the previous one, which loads again. Otherwise it clears the
         /// selection, which ends the chain of retries instead of reloading a failing object.
         /// SelectedTestedObject is dereferenced here, so it is assumed to be non-null.
         /// </summary>
-        private bool _isRollingBackSelection;
         private void SelectLastSelectedTestedObject()
         {
             if (!_isRollingBackSelection && !SelectedTestedObject.Equals(_lastSelectedTestedObject))
