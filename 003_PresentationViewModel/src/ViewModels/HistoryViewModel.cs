@@ -729,14 +729,12 @@ namespace Presentation.ViewModel.ViewModels
         }
 
         /// <summary>
-        /// Order matters here. Filtering builds a new list from allMeasuresResultViewModels in
-        /// stored order, so ordering must follow it. The first visible measure is selected only
-        /// after both, so it is the top item of the final list.
+        /// Filtering builds a new list from allMeasuresResultViewModels and orders it. The first
+        /// visible measure is selected only after that, so it is the top item of the final list.
         /// </summary>
         private void RefreshMeasures()
         {
             FilterMeasuresMethod();
-            OrderMeasures();
             SelectedMeasureResult = MeasuresResultViewModels.FirstOrDefault();
         }
 
