@@ -97,7 +97,7 @@ namespace Presentation.ViewModel.ViewModels
         /// Everything after the highlighted item. When one reading is highlighted, this is every
         /// other reading; when none is, every reading in Results is kept in this list.
         /// </summary>
-        public IEnumerable<ResultItem> ShownResults => OrdredResults.Skip(Results.Any(r => r.IsHighlighted) ? 1 : 0).ToArray();
+        public IEnumerable<ResultItem> ShownResults => OrdredResults.Skip(HighlightedResult is null ? 0 : 1).ToArray();
 
         /// <summary>
         /// Results with the highlighted reading moved to the front and the others kept in their
