@@ -27,19 +27,17 @@ public class HistoryImportPseudoService(
             var stagingDirectory = Path.TrimEndingDirectorySeparator(context.LocalHistoryDirectory) + ".import-" + Guid.NewGuid().ToString("N");
             try
             {
+                // The local history is cleared only once the archive has been extracted.
                 DirectoryHelper.CreateDirectoryIfNotExisting(stagingDirectory);
                 archiver.ExtractArchive(archiveFilePath, stagingDirectory);
+                CleanLocalHistory(context.LocalHistoryDirectory);
+                MoveDirectoryContents(stagingDirectory, context.LocalHistoryDirectory);
             }
-            catch
+            finally
             {
                 if (Directory.Exists(stagingDirectory))
                     Directory.Delete(stagingDirectory, true);
-                throw;
             }
-
-            CleanLocalHistory(context.LocalHistoryDirectory);
-            MoveDirectoryContents(stagingDirectory, context.LocalHistoryDirectory);
-            Directory.Delete(stagingDirectory, true);
 
             Log.Information("Import completed successfully");
         }
