@@ -345,12 +345,12 @@ namespace Presentation.ViewModel.ViewModels
             if (string.IsNullOrWhiteSpace(SearchSites))
             {
                 // An empty or whitespace-only search restores the full list.
-                SetSites(_sites!);
+                SetSites(_sites);
             }
             else
             {
                 // Matching is a case-insensitive substring test, so "lab" matches "Main Lab".
-                var filteredSites = _sites!.Where(s => s.Name.Contains(SearchSites, StringComparison.OrdinalIgnoreCase));
+                var filteredSites = _sites.Where(s => s.Name.Contains(SearchSites, StringComparison.OrdinalIgnoreCase));
                 SetSites(filteredSites.ToArray());
             }
         }
