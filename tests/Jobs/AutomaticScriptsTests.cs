@@ -112,6 +112,32 @@ public class AutomaticScriptsTests
     }
 
     [Fact]
+    public void An_rcd_step_with_a_variable_current_shows_that_current_when_edited()
+    {
+        using var app = new TestApp();
+        SelectDevice(app);
+        var steps = OpenSteps(ShowPage(app));
+
+        foreach (var type in new[] { FlattenStepType.RCDNoTrip, FlattenStepType.RCDPulse, FlattenStepType.RCDRamp })
+        {
+            steps.AddLastStep.Execute(null);
+            var add = app.UserInteraction.LastPopup<AddAutomaticScriptStepViewModelDialog>();
+            add.ContinuitySocketIsSelected = false;
+            typeof(AddAutomaticScriptStepViewModelDialog).GetProperty($"{type}IsSelected")!.SetValue(add, true);
+            add.SelectStep.Execute(type);
+            dynamic rcd = add.CurrentStepViewModel;
+            rcd.IsTrippingCurrent_I10mA_Selected = false;
+            rcd.IsTrippingCurrent_Ivar_Selected = true;
+            rcd.NominalTrippingCurrentValueInmA = "25";
+            add.Ok.Execute(null);
+
+            steps.EditStep.Execute(steps.Steps[^1]);
+            dynamic edited = app.UserInteraction.LastPopup<EditAutomaticScriptStepViewModelDialog>().CurrentStepViewModel;
+            Assert.Equal("25", (string)edited.NominalTrippingCurrentValueInmA);
+        }
+    }
+
+    [Fact]
     public void Script_dialogs_refuse_blank_or_unchanged_input_and_a_declined_delete_keeps_the_script()
     {
         using var app = new TestApp();

@@ -750,10 +750,6 @@ namespace Presentation.ViewModel.ViewModels
 
         public override void ResetProperties()
         {
-            // The custom current text is set first; the tripping current setters below clear it
-            // whenever their flag changes, so a model with a fixed current ends with an empty text
-            // box.
-            NominalTrippingCurrentValueInmA = GetNominalTrippingCurrentValueInmA();
             IsRCDDelay_S_Selected = rCDNoTrip.RcdTimeDelay == RcdTimeDelay.S;
             IsRCDDelay_G_Selected = rCDNoTrip.RcdTimeDelay == RcdTimeDelay.G;
 
@@ -784,8 +780,8 @@ namespace Presentation.ViewModel.ViewModels
             OnPropertyChanged(nameof(IsSignalForm_DCPlus_Selected));
             OnPropertyChanged(nameof(IsSignalForm_DCMinus_Selected));
 
-            // Ivar is assigned before the fixed currents, and its setter does not clear the text,
-            // so a restored custom value survives unless one of the later flags actually changes.
+            // The fixed-current setters clear the custom text whenever their flag changes, so the
+            // text is set after them; a model with a fixed current ends with an empty text box.
             IsTrippingCurrent_Ivar_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent.UserDefined;
             IsTrippingCurrent_I10mA_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent._10mA;
             IsTrippingCurrent_I30mA_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent._30mA;
@@ -793,6 +789,7 @@ namespace Presentation.ViewModel.ViewModels
             IsTrippingCurrent_I300mA_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent._300mA;
             IsTrippingCurrent_I500mA_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent._500mA;
             IsTrippingCurrent_I1A_Selected = rCDNoTrip.SelectedTrippingCurrent == RCDTrippingCurrent._1000mA;
+            NominalTrippingCurrentValueInmA = GetNominalTrippingCurrentValueInmA();
 
             IsTestDuration_1sec_Selected = rCDNoTrip.TestDuration == RCDNoTripDuration.OneSecond;
             IsTestDuration_2sec_Selected = rCDNoTrip.TestDuration == RCDNoTripDuration.TwoSeconds;

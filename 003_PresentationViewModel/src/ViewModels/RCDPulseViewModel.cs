@@ -1228,11 +1228,6 @@ namespace Presentation.ViewModel.ViewModels
     /// </summary>
     public override void ResetProperties()
     {
-      // This is set before the tripping current flags. The fixed-current setters below clear the
-      // text whenever their flag changes, so a restored variable current only survives if those
-      // flags do not change.
-      NominalTrippingCurrentValueInmA = GetNominalTrippingCurrentValueInmA();
-
       IsRCDDelay_S_Selected = rCDPulse.RcdTimeDelay == RcdTimeDelay.S;
       IsRCDDelay_G_Selected = rCDPulse.RcdTimeDelay == RcdTimeDelay.G;
 
@@ -1261,8 +1256,7 @@ namespace Presentation.ViewModel.ViewModels
       OnPropertyChanged(nameof(IsSignalForm_HWMinus_Selected));
 
       // These go through the setters. A change on any fixed current clears
-      // NominalTrippingCurrentValueInmA, so loading a model whose fixed current differs from the
-      // current state empties the custom value.
+      // NominalTrippingCurrentValueInmA, so the stored variable current is set after them.
       IsTrippingCurrent_Ivar_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent.UserDefined;
       IsTrippingCurrent_I10mA_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent._10mA;
       IsTrippingCurrent_I30mA_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent._30mA;
@@ -1270,6 +1264,7 @@ namespace Presentation.ViewModel.ViewModels
       IsTrippingCurrent_I300mA_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent._300mA;
       IsTrippingCurrent_I500mA_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent._500mA;
       IsTrippingCurrent_I1A_Selected = rCDPulse.SelectedTrippingCurrent == RCDTrippingCurrent._1000mA;
+      NominalTrippingCurrentValueInmA = GetNominalTrippingCurrentValueInmA();
 
       _isCurrentFactor_x1_Selected = rCDPulse.CurrentFactor == CurrentFactor.x1;
       _isCurrentFactor_x2_Selected = rCDPulse.CurrentFactor == CurrentFactor.x2;

@@ -878,12 +878,6 @@ namespace Presentation.ViewModel.ViewModels
         #region ResetProperties
         public override void ResetProperties()
         {
-            // The custom current text is loaded first. The tripping current setters below each
-            // call ResetNominalTrippingCurrentValueInmA when their value changes, so a preset
-            // option going from true to false here clears this text again. The order of the groups
-            // decides what text survives.
-            NominalTrippingCurrentValueInmA = GetNominalTrippingCurrentValueInmA();
-
             IsRCDDelay_S_Selected = rCDRamp.RcdTimeDelay == RcdTimeDelay.S;
             IsRCDDelay_G_Selected = rCDRamp.RcdTimeDelay == RcdTimeDelay.G;
 
@@ -920,8 +914,8 @@ namespace Presentation.ViewModel.ViewModels
             OnPropertyChanged(nameof(IsSignalForm_HWMinus_Selected));
 
             // These go through the setters, so any fixed-current flag that changes value clears
-            // NominalTrippingCurrentValueInmA. Flags are set one by one, so for a moment two
-            // options or none may be selected.
+            // NominalTrippingCurrentValueInmA, which is therefore loaded after them. Flags are set
+            // one by one, so for a moment two options or none may be selected.
             IsTrippingCurrent_Ivar_Selected = rCDRamp.SelectedTrippingCurrent == RCDTrippingCurrent.UserDefined;
             IsTrippingCurrent_I10mA_Selected = rCDRamp.SelectedTrippingCurrent == RCDTrippingCurrent._10mA;
             IsTrippingCurrent_I30mA_Selected = rCDRamp.SelectedTrippingCurrent == RCDTrippingCurrent._30mA;
@@ -929,6 +923,7 @@ namespace Presentation.ViewModel.ViewModels
             IsTrippingCurrent_I300mA_Selected = rCDRamp.SelectedTrippingCurrent == RCDTrippingCurrent._300mA;
             IsTrippingCurrent_I500mA_Selected = rCDRamp.SelectedTrippingCurrent == RCDTrippingCurrent._500mA;
             IsTrippingCurrent_I1A_Selected = rCDRamp.SelectedTrippingCurrent == RCDTrippingCurrent._1000mA;
+            NominalTrippingCurrentValueInmA = GetNominalTrippingCurrentValueInmA();
 
             // Filtering runs last, once all groups match the model. This order matters:
             // FilterSignalForm may switch the waveform to AC+, and FilterTrippingCurrent then
