@@ -108,7 +108,7 @@ public class ReportsTests
         generator.Generate(info);
 
         var report = ReadReport(info.DestinationFilePath);
-        foreach (var expected in new[] { "Object: Drill press", "Object: Kettle", "DP-0042", "Manual", "Empty check", "R = 45 mΩ", "I = 2.1 mA", "1.2.2. Warning labels present", "Description: Protective conductor" })
+        foreach (var expected in new[] { "Object: Drill press", "Object: Kettle", "DP-0042", "Manual", "Empty check", "R = 45 mΩ", "Rotation = 1-2-3", "I = 2.1 mA", "1.2.2. Warning labels present", "Description: Protective conductor" })
             Assert.Contains(expected, report.Text);
         var R = Infrastructure.Languages.Resources.ResourceManager;
         foreach (var kind in new[] { "SingleTests", "VisualInspections", "AutomaticScripts", "Continuity", "Insulation", "RCD", "Impedance", "Power", "Dielectric", "Leakage", "TouchLeakage", "PhaseRotation" })

@@ -164,7 +164,7 @@ public static class DocXPhaseRotationResultExtensions
             : Resources.UndefinedResult;
 
         cell.Paragraphs[0]
-            .Append($"{Resources.ResistanceSymbolUpperCase ?? ""}", DefaultFormatting)
+            .Append(Resources.PhaseRotation, DefaultFormatting)
             .Append($" {Resources.EqualSymbol} ", DefaultFormatting)
             .Append(PhaseRotation, DefaultFormatting);
     }
