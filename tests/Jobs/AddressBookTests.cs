@@ -71,12 +71,12 @@ public class AddressBookTests
     }
 
     [Fact]
-    public void AddressBook_dialogs_refuse_a_missing_name_a_bad_email_and_an_unchanged_entry_and_take_an_edit_of_any_field()
+    public void AddressBook_dialogs_refuse_a_missing_name_a_bad_email_and_an_unchanged_entry_and_take_an_edit_or_a_clearing_of_any_field()
     {
         using var app = new TestApp();
-        app.Get<IOperatorService>().Save(Operator.CreateNew("Olga", "", "", "", "", "", "", "olga@checks.test", ""));
-        app.Get<ISupplierService>().Save(Supplier.CreateNew("Sam", "", "", "", "", "", "", "", ""));
-        app.Get<IClientService>().Save(Client.CreateNew("Carla", "", "", "", "", "", "", "", "", ""));
+        app.Get<IOperatorService>().Save(Operator.CreateNew("Olga", "", "", "", "", "", "", "olga@checks.test", "0101"));
+        app.Get<ISupplierService>().Save(Supplier.CreateNew("Sam", "", "", "", "", "", "", "", "0201"));
+        app.Get<IClientService>().Save(Client.CreateNew("Carla", "", "", "", "", "", "", "", "0301", ""));
         var menu = app.ViewModels.MainWindowViewModel.MeasuresMenus.Single(m => m.Name == Resources.History);
         var report = ((HistoryPageViewModel)app.ViewModels.GetViewModelByInfo(menu)).ReportViewModel;
 
@@ -101,6 +101,7 @@ public class AddressBookTests
         report.OperatorsViewModel.Operators[0].Edit.Execute(null);
         var editOperator = app.UserInteraction.LastPopup<EditOperatorDialogViewModel>();
         Assert.False(editOperator.OK.CanExecute(null));
+        Assert.True(EnablesOk(editOperator.OK, () => editOperator.Fax = ""));
         Assert.True(EnablesOk(editOperator.OK, () => editOperator.City = "Testville"));
         editOperator.Email = "olga@new.checks.test";
         Assert.True(editOperator.OK.CanExecute(null));
@@ -110,6 +111,7 @@ public class AddressBookTests
         report.SuppliersViewModel.Suppliers[0].Edit.Execute(null);
         var editSupplier = app.UserInteraction.LastPopup<EditSupplierDialogViewModel>();
         Assert.False(editSupplier.OK.CanExecute(null));
+        Assert.True(EnablesOk(editSupplier.OK, () => editSupplier.Fax = ""));
         Assert.True(EnablesOk(editSupplier.OK, () => editSupplier.CompanyName = "Parts Inc"));
         editSupplier.Email = "sam@parts.t";
         Assert.False(editSupplier.OK.CanExecute(null));
@@ -117,6 +119,7 @@ public class AddressBookTests
         report.ClientsViewModel.Clients[0].Edit.Execute(null);
         var editClient = app.UserInteraction.LastPopup<EditClientDialogViewModel>();
         Assert.False(editClient.OK.CanExecute(null));
+        Assert.True(EnablesOk(editClient.OK, () => editClient.Fax = ""));
         Assert.True(EnablesOk(editClient.OK, () => editClient.City = "Deskton"));
         editClient.Email = "carla@office";
         Assert.False(editClient.OK.CanExecute(null));

@@ -240,10 +240,8 @@ namespace Presentation.ViewModel.ViewModels
         }
 
         /// <summary>
-        /// True if at least one field differs from currentClient. A field that is blank or
-        /// whitespace never counts as changed. For example, clearing a saved Fax to "" does not
-        /// enable OK by itself, but if OK is enabled by another change, the blank Fax is still
-        /// written back.
+        /// True if at least one field differs from currentClient. Only a blank contact never counts
+        /// as changed; clearing a saved Fax to "" does, so the removal can be saved.
         /// </summary>
         public bool HasAnyChanges => ContactHasChanged()
             || CompanyNameHasChanged()
@@ -257,38 +255,29 @@ namespace Presentation.ViewModel.ViewModels
             || CommentHasChanged();
 
         /// <summary>
-        /// The null-or-whitespace test comes first, so a blank field returns false before
+        /// The null-or-whitespace test comes first, so a blank contact returns false before
         /// currentClient is read.
         /// </summary>
         private bool ContactHasChanged() => !string.IsNullOrWhiteSpace(Contact) &&
             Contact != currentClient.Contact;
 
-        private bool CompanyNameHasChanged() => !string.IsNullOrWhiteSpace(CompanyName) &&
-            CompanyName != currentClient.CompanyName;
+        private bool CompanyNameHasChanged() => CompanyName != currentClient.CompanyName;
 
-        private bool AddressHasChanged() => !string.IsNullOrWhiteSpace(Address) &&
-            Address != currentClient.Address;
+        private bool AddressHasChanged() => Address != currentClient.Address;
 
-        private bool CountryHasChanged() => !string.IsNullOrWhiteSpace(Country) &&
-            Country != currentClient.Country;
+        private bool CountryHasChanged() => Country != currentClient.Country;
 
-        private bool CityHasChanged() => !string.IsNullOrWhiteSpace(City) &&
-            City != currentClient.City;
+        private bool CityHasChanged() => City != currentClient.City;
 
-        private bool PostalCodeHasChanged() => !string.IsNullOrWhiteSpace(PostalCode) &&
-            PostalCode != currentClient.PostalCode;
+        private bool PostalCodeHasChanged() => PostalCode != currentClient.PostalCode;
 
-        private bool PhoneNumberHasChanged() => !string.IsNullOrWhiteSpace(PhoneNumber) &&
-            PhoneNumber != currentClient.PhoneNumber;
+        private bool PhoneNumberHasChanged() => PhoneNumber != currentClient.PhoneNumber;
 
-        private bool EmailHasChanged() => !string.IsNullOrWhiteSpace(Email) &&
-            Email != currentClient.Email;
+        private bool EmailHasChanged() => Email != currentClient.Email;
 
-        private bool FaxHasChanged() => !string.IsNullOrWhiteSpace(Fax) &&
-            Fax != currentClient.Fax;
+        private bool FaxHasChanged() => Fax != currentClient.Fax;
 
-        private bool CommentHasChanged() => !string.IsNullOrWhiteSpace(Comment) &&
-            Comment != currentClient.Comment;
+        private bool CommentHasChanged() => Comment != currentClient.Comment;
 
         /// <summary>
         /// Created once on first access, so the enabled state stays tied to a single RelayCommand

@@ -211,8 +211,8 @@ public class EditOperatorDialogViewModel : DialogViewModel, IEditOperatorDialog
   }
 
   /// <summary>
-  /// Clearing a field or setting it to whitespace never counts as a change. Blanking the fax alone,
-  /// for example, leaves this false, so OK stays disabled.
+  /// Clearing an optional field counts as a change, so blanking the fax alone enables OK. A blank
+  /// name never counts as a change.
   /// </summary>
   public bool HasAnyChanges
   {
@@ -235,42 +235,42 @@ public class EditOperatorDialogViewModel : DialogViewModel, IEditOperatorDialog
 
   private bool CompanyNameHasChanged()
   {
-    return !string.IsNullOrWhiteSpace(CompanyName) && CompanyName != currentOperator.CompanyName;
+    return CompanyName != currentOperator.CompanyName;
   }
 
   private bool AddressHasChanged()
   {
-    return !string.IsNullOrWhiteSpace(Address) && Address != currentOperator.Address;
+    return Address != currentOperator.Address;
   }
 
   private bool CountryHasChanged()
   {
-    return !string.IsNullOrWhiteSpace(Country) && Country != currentOperator.Country;
+    return Country != currentOperator.Country;
   }
 
   private bool CityHasChanged()
   {
-    return !string.IsNullOrWhiteSpace(City) && City != currentOperator.City;
+    return City != currentOperator.City;
   }
 
   private bool PostalCodeHasChanged()
   {
-    return !string.IsNullOrWhiteSpace(PostalCode) && PostalCode != currentOperator.PostalCode;
+    return PostalCode != currentOperator.PostalCode;
   }
 
   private bool PhoneNumberHasChanged()
   {
-    return !string.IsNullOrWhiteSpace(PhoneNumber) && PhoneNumber != currentOperator.PhoneNumber;
+    return PhoneNumber != currentOperator.PhoneNumber;
   }
 
   private bool EmailHasChanged()
   {
-    return !string.IsNullOrWhiteSpace(Email) && Email != currentOperator.Email;
+    return Email != currentOperator.Email;
   }
 
   private bool FaxHasChanged()
   {
-    return !string.IsNullOrWhiteSpace(Fax) && Fax != currentOperator.Fax;
+    return Fax != currentOperator.Fax;
   }
 
   private IRelayCommand _close;

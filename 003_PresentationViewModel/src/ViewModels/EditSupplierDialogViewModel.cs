@@ -222,8 +222,8 @@ public class EditSupplierDialogViewModel : DialogViewModel, IEditSupplierDialog
     #region HasChanged
 
     /// <summary>
-    /// True when at least one field is non-blank and differs from the stored supplier. Clearing a
-    /// field to blank does not count as a change.
+    /// True when at least one field differs from the stored supplier. Clearing an optional field
+    /// to blank counts as a change; a blank name does not.
     /// </summary>
     public bool HasAnyChanges => NameHasChanged()
                                  || CompanyNameHasChanged()
@@ -244,42 +244,42 @@ public class EditSupplierDialogViewModel : DialogViewModel, IEditSupplierDialog
     
     private bool CompanyNameHasChanged()
     {
-        return !string.IsNullOrWhiteSpace(CompanyName) && CompanyName != currentSupplier.CompanyName;
+        return CompanyName != currentSupplier.CompanyName;
     }
     
     private bool AddressHasChanged()
     {
-        return !string.IsNullOrWhiteSpace(Address) && Address != currentSupplier.Address;
+        return Address != currentSupplier.Address;
     }
     
     private bool CountryHasChanged()
     {
-        return !string.IsNullOrWhiteSpace(Country) && Country != currentSupplier.Country;
+        return Country != currentSupplier.Country;
     }
     
     private bool CityHasChanged()
     {
-        return !string.IsNullOrWhiteSpace(City) && City != currentSupplier.City;
+        return City != currentSupplier.City;
     }
     
     private bool PostalCodeHasChanged()
     {
-        return !string.IsNullOrWhiteSpace(PostalCode) && PostalCode != currentSupplier.PostalCode;
+        return PostalCode != currentSupplier.PostalCode;
     }
     
     private bool PhoneNumberHasChanged()
     {
-        return !string.IsNullOrWhiteSpace(PhoneNumber) && PhoneNumber != currentSupplier.PhoneNumber;
+        return PhoneNumber != currentSupplier.PhoneNumber;
     }
     
     private bool EmailHasChanged()
     {
-        return !string.IsNullOrWhiteSpace(Email) && Email != currentSupplier.Email;
+        return Email != currentSupplier.Email;
     }
     
     private bool FaxHasChanged()
     {
-        return !string.IsNullOrWhiteSpace(Fax) && Fax != currentSupplier.Fax;
+        return Fax != currentSupplier.Fax;
     }
     
     #endregion
