@@ -135,6 +135,9 @@ public class DevicesJobTests
         var display = app.UserInteraction.LastPopup<RemoteDisplayViewModelDialog>();
         TestApp.WaitUntil(() => display.RemoteDisplayImage != null);
         Assert.Equal(Convert.ToBase64String(File.ReadAllBytes(frame)), display.RemoteDisplayImage);
+        // Another device losing its connection leaves this display running.
+        app.Get<IEventAggregator>().Publish(new DeviceLostConnectionEvent(new Device(ConnectionMode.Usb, "127.0.0.1", "Other")));
+        Assert.DoesNotContain("StopStream", app.Device.ReceivedCommands);
         display.Close.Execute(null);
         row.ShowRemoteDisplay.Execute(null);
         display.Close.Execute(null);

@@ -135,8 +135,7 @@ namespace Presentation.ViewModel.ViewModels
 
         private void Subscribe()
         {
-            // Closes the popup when any device loses connection, with no check of which device it
-            // was.
+            // Closes the popup when the device it shows loses connection.
             eventSubscriber.Subscribe<DeviceLostConnectionEvent>(OnDeviceLostConnection);
             // The frame and failure handlers are added once here, not on every Show.
             remoteDisplay.RemoteDisplayImageChanged += Refresh;
@@ -149,7 +148,8 @@ namespace Presentation.ViewModel.ViewModels
 
         private void OnDeviceLostConnection(DeviceLostConnectionEvent e)
         {
-            CloseWindow();
+            if (e.Device.Equals(currentDevice))
+                CloseWindow();
         }
 
         #endregion
