@@ -410,15 +410,14 @@ namespace Presentation.ViewModel.ViewModels
         {
             Log.Debug($"Starting to check for network update...");
 
+            // Set before the thread starts, so the reset made by even a very fast check comes
+            // after it.
+            IsCheckingForUpdates = true;
+
             // The check runs on a dedicated thread so the blocking service call does not freeze
             // the UI. Every property change it makes afterwards goes through DispatcherInvoke.
             Thread checkForUpdatesThread = new Thread(TryCheckForNetworkUpdate);
             checkForUpdatesThread.Start();
-
-            // This is set after Start, so a very fast check could finish first, and
-            // IsCheckingForUpdates could be left true. Keep this ordering in mind if the flag must
-            // reflect completion reliably.
-            IsCheckingForUpdates = true;
         }
 
         private void TryCheckForNetworkUpdate()
